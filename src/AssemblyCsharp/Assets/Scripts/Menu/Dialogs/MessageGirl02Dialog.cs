@@ -1,0 +1,3 @@
+public class MessageGirl02Dialog : MessageGirl01Dialog
+{
+}

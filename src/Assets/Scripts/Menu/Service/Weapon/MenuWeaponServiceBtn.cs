@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MenuWeaponServiceBtn : MonoBehaviour {
+
+    public int             handletype;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MenuArmoryWeaponButton : MonoBehaviour {
+
+    public int weaponType;
+
+}

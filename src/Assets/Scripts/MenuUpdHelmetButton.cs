@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class MenuUpdHelmetButton : MenuUpgradeBaseButton {
+	public HelmetPart.HelmetPartType helmetPart;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class MenuUpdWeaponButton : MenuUpgradeBaseButton {
+	public WeaponPart.WeaponPartType weaponPart;
+}

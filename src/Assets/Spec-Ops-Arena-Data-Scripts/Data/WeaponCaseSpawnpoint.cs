@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class WeaponCaseSpawnpoint : MonoBehaviour 
+{
+		 
+	void Start () 
+	{
+	
+	}
+
+	void Update () 
+	{
+
+	}
+}

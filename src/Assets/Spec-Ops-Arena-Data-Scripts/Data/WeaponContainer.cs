@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class WeaponContainer : MonoBehaviour 
+{
+	void Start () 
+	{
+	
+	}
+
+	void Update () 
+	{
+
+	}
+}

@@ -1,0 +1,107 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+public class PreviewMenuSwitch : MonoBehaviour {
+    public tk2dUIItem leftBtn;
+    public tk2dUIItem rightBtn;
+
+    public float fadeTime;
+
+    private PreviewMenuElements previewMenuElements;
+    private tk2dSprite leftSprite;
+    private tk2dSprite rightSprite;
+    private Vector3[] startPositions = new Vector3[2];
+    private List<GameObject> elements;
+    private float[] velo = new float[2];
+    private Vector3[] veloV3 = new Vector3[2];
+
+    private bool allowPlay = true;
+
+
+	// Use this for initialization
+	void Start () {
+        previewMenuElements = transform.parent.GetComponent<PreviewMenuElements>();
+        leftBtn.OnDown += OnLeftBtnDown;
+        rightBtn.OnDown += OnRightBtnDown;
+        leftBtn.OnUp += OnLeftBtnUp;
+        rightBtn.OnUp += OnRightBtnUp;
+        leftSprite = leftBtn.GetComponentInChildren<tk2dSprite>();
+        rightSprite = rightBtn.GetComponentInChildren<tk2dSprite>();
+        startPositions[0] = leftBtn.transform.localPosition;
+        startPositions[1] = rightBtn.transform.localPosition;
+	}
+
+    private void OnLeftBtnDown()
+    {
+        elements = previewMenuElements.GetElements();
+        elements[0].GetComponentInChildren<PreviewMenuFill>().renderer.enabled = true;
+    }
+
+    private void OnLeftBtnUp()
+    {
+        previewMenuElements.Move(true);
+        Sounds.menu.PlaySound("swipe");
+    }
+
+    private void OnRightBtnDown()
+    {
+        elements = previewMenuElements.GetElements();
+        elements[2].GetComponentInChildren<PreviewMenuFill>().renderer.enabled = true;
+    }
+
+    private void OnRightBtnUp()
+    {
+        previewMenuElements.Move(false);
+        Sounds.menu.PlaySound("swipe");
+    }
+
+    private void SetBtnsInvisible()
+    {
+        leftSprite.color = new Color(leftSprite.color.r, leftSprite.color.g, leftSprite.color.b, 0);
+        rightSprite.color = new Color(rightSprite.color.r, rightSprite.color.g, rightSprite.color.b, 0);
+    }
+
+    public void Off()
+    {
+        allowPlay = false;
+
+        SetBtnsInvisible();
+        leftBtn.collider.enabled = false;
+        rightBtn.collider.enabled = false;
+        leftBtn.transform.localPosition = startPositions[0];
+        rightBtn.transform.localPosition = startPositions[1];
+    }
+
+    public void On()
+    {
+        allowPlay = true;
+
+        SetBtnsInvisible();
+        leftBtn.collider.enabled = true;
+        rightBtn.collider.enabled = true;
+        StartCoroutine(Showing());
+    }
+
+    IEnumerator Showing()
+    {
+        Vector3 offset = new Vector3(15, 0, 0);
+        leftBtn.transform.localPosition += offset;
+        rightBtn.transform.localPosition -= offset;
+        float time = 0;
+        while (time < fadeTime)
+        {
+            if (!allowPlay)
+            {
+                break;
+            }
+            leftSprite.color = new Color(leftSprite.color.r, leftSprite.color.g, leftSprite.color.b, Mathf.SmoothDamp(leftSprite.color.a, 1, ref velo[0], fadeTime - time));
+            rightSprite.color = new Color(rightSprite.color.r, rightSprite.color.g, rightSprite.color.b, Mathf.SmoothDamp(rightSprite.color.a, 1, ref velo[1], fadeTime - time));
+            leftBtn.transform.localPosition = Vector3.SmoothDamp(leftBtn.transform.localPosition, startPositions[0], ref veloV3[0], fadeTime - time);
+            rightBtn.transform.localPosition = Vector3.SmoothDamp(rightBtn.transform.localPosition, startPositions[1], ref veloV3[1], fadeTime - time);
+            yield return 0;
+            time += Time.deltaTime;
+        }
+    }
+	
+}

@@ -1,0 +1,8 @@
+using GalreNor.Unity.Utils;
+using Assets.Scripts.WELLETRA;
+
+public class GameActionButtons : UnityEngine.MonoBehaviour {
+    public tk2dUIItem shootButton;
+    public tk2dUIItem hideButton;
+    public tk2dUIItem scopeButton;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ProfileTab: MonoBehaviour
+{
+	public static ProfileMenuBase.Sections tabWhenProfileOpen;
+
+}

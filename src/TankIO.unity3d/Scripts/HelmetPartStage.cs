@@ -1,0 +1,8 @@
+public class HelmetPartStage : BattleItemPartStage 
+{
+	public HelmetAttributes attributes;         // param's changes
+
+    public HelmetPartStage()
+    {
+	}
+}

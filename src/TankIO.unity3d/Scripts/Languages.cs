@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Languages : MonoBehaviour {
+	
+	public string language;
+	
+}

@@ -1,0 +1,8 @@
+public class WeaponPartStage : BattleItemPartStage 
+{
+    public WeaponAttributes attributes;         // param's changes
+
+    public WeaponPartStage()
+    {
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PreviewMenuFill : MonoBehaviour {
+
+	private void Start () {
+	}	
+	
+	private void Update () {
+	}
+}

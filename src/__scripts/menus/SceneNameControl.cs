@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class SceneNameControl : MonoBehaviour 
+{
+	public SniperArena.SceneNames sceneName;
+	void Awake () 
+	{
+		SniperArena.currentSceneName = sceneName;
+	}
+}
