@@ -81,7 +81,7 @@ public class GUIScroll : MonoBehaviour
                 }
                 positionTouchOnScreen = currentPositionTouchOnScreen;
             }
-            else if (SniperArena.inputType == SniperArena.InputType.device)
+            else if (SniperArena.inputType == SniperArena.InputType.mobile)
             {
                 foreach (Touch t in Input.touches)
                 {

@@ -1,0 +1,6 @@
+public enum AlignPoint
+{
+	None,
+	Left,
+	Right
+}

@@ -1,0 +1,50 @@
+// Stand-in for UnityEngine (Unity 4.x engine): Resources (TextAssets from the Resources folder), TextAsset, AssetBundle, AsyncOperation.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+
+		// Only text: <program folder>/Resources/<path>.xml|.txt|.json|.bytes|.csv; anything else is null.
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
+			foreach (var ext in new[] { ".xml", ".txt", ".json", ".bytes", ".csv" })
+			{
+				var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
+				if (File.Exists(file)) return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
+			}
+			return null;
+		}
+
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+	}
+
+	public class TextAsset : Object
+	{
+		public TextAsset(string text) { this.text = text; }
+
+		public string text { get; }
+	}
+
+	// Plain: holds nothing.
+	public class AssetBundle : Object
+	{
+		public Object Load(string name) { return null; }
+		public Object Load(string name, Type type) { return null; }
+		public Object[] LoadAll() { return new Object[0]; }
+		public void Unload(bool unloadAllLoadedObjects) { }
+	}
+
+	// Always done: there is nothing to load.
+	public class AsyncOperation : YieldInstruction
+	{
+		public bool isDone { get { return true; } }
+		public float progress { get { return 1; } }
+	}
+}
