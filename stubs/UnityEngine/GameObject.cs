@@ -68,6 +68,7 @@ namespace UnityEngine
 		public T GetComponent<T>() { return comps.OfType<T>().FirstOrDefault(); }
 
 		public Component GetComponent(Type type) { return comps.FirstOrDefault(type.IsInstanceOfType); }
+		public Component GetComponent(string type) { return comps.FirstOrDefault(c => c.GetType().Name == type); }
 
 		// Self first, then descendants; active objects only.
 		public T GetComponentInChildren<T>() { return Tree(false).SelectMany(g => g.comps.OfType<T>()).FirstOrDefault(); }

@@ -32,11 +32,24 @@ namespace UnityEngine
 		public string text { get; }
 	}
 
-	// Plain: holds nothing.
+	// A downloaded bundle file here is its one text asset; any other asset asked for is a blank placeholder (no art).
 	public class AssetBundle : Object
 	{
-		public Object Load(string name) { return null; }
-		public Object Load(string name, Type type) { return null; }
+		readonly string content;
+
+		internal AssetBundle(string content) { this.content = content; }
+
+		public Object Load(string name) { return Load(name, typeof(TextAsset)); }
+
+		public Object Load(string name, Type type)
+		{
+			if (type == typeof(TextAsset)) return string.IsNullOrEmpty(content) ? null : new TextAsset(content) { name = name };
+			if (type == typeof(GameObject)) return new GameObject(name);
+			if (type == typeof(AudioClip)) return new AudioClip { name = name };
+			if (type == typeof(Texture2D)) return new Texture2D(1, 1, TextureFormat.RGB24, false) { name = name };
+			return null;
+		}
+
 		public Object[] LoadAll() { return new Object[0]; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}

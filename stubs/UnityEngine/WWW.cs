@@ -57,7 +57,7 @@ namespace UnityEngine
 		public float progress { get { return done ? 1 : 0; } }
 		public string error { get { return done ? err : null; } }
 		public string text { get { return done && data != null ? Encoding.UTF8.GetString(data) : ""; } }
-		public AssetBundle assetBundle { get { return done && err == null ? bundle ?? (bundle = new AssetBundle()) : null; } }
+		public AssetBundle assetBundle { get { return done && err == null ? bundle ?? (bundle = new AssetBundle(text)) : null; } }
 
 		public void Dispose() { }
 	}

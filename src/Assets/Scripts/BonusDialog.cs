@@ -79,7 +79,7 @@ public class BonusDialog : DialogBasic
 		{
 			crystals.SetActive(true);
 		}
-		if(type == Money.MoneyTypes.Crowns)
+		if(type == Money.MoneyTypes.Dollars)
 		{
 			dollars.SetActive(true);
 		}

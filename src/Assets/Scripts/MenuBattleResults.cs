@@ -468,7 +468,7 @@ public class MenuBattleResults : MonoBehaviour
             {
                 MenuLevel menuLevel = FindObjectOfType(typeof(MenuLevel)) as MenuLevel;
                 menuLevel.DoBonusDialog(BattleResults.GetPopupMoneyType(), BattleResults.GetPopupMoneyValue());
-                if (BattleResults.GetPopupMoneyType() == Money.MoneyType.Dollars)
+                if (BattleResults.GetPopupMoneyType() == Money.MoneyTypes.Dollars)
                     Money.Dollars += BattleResults.GetPopupMoneyValue();
                 else
                     Money.Cry += BattleResults.GetPopupMoneyValue();
@@ -477,7 +477,7 @@ public class MenuBattleResults : MonoBehaviour
             else if (BattleResults.IsRankUp())
             {
                 menuRankpoints.DoBonusDialog(BattleResults.GetPopupMoneyType(), BattleResults.GetPopupMoneyValue());
-                if (BattleResults.GetPopupMoneyType() == Money.MoneyType.Dollars)
+                if (BattleResults.GetPopupMoneyType() == Money.MoneyTypes.Dollars)
                     Money.Dollars += BattleResults.GetPopupMoneyValue();
                 else
                     Money.Cry += BattleResults.GetPopupMoneyValue();

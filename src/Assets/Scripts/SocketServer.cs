@@ -7,7 +7,7 @@ using Sfs2X.Requests;
 using Sfs2X.Entities.Data;
 using Sfs2X.Logging;
 using Sfs2X.Entities;
-using Money;
+using static Money;
 
 public class SocketServer : MonoBehaviour 
 {

@@ -1,5 +1,4 @@
 using GalreNor.Unity.Utils;
-using Assets.Scripts.WELLETRA;
 
 public class GameActionButtons : UnityEngine.MonoBehaviour {
     public tk2dUIItem shootButton;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GalreNor.Common.Localization;
 
 public class GameBattleLogKillElement : MonoBehaviour {
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using GalreNor.Unity.Utils;
 using System.Collections;
-using Assets.Scripts.WELLETRA;
 
 [RequireComponent(typeof(GameScopeControl))]
 [RequireComponent(typeof(GameShoot))]

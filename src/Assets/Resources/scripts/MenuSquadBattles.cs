@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using JSONObject = JSONObject3;
 
 
 public class MenuSquadBattles : MonoBehaviour

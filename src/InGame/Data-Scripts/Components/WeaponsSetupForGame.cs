@@ -1,5 +1,4 @@
 using GalreNor.Unity.Utils;
-using SmartLocalization;
 using UnityEngine;
 
 [RequireComponent(typeof(GameScopeControl))]

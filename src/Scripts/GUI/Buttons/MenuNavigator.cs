@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SmartLocalization;
 
 public class MenuNavigator : MonoBehaviour {
 	public delegate void OnMenuDgt(MenuElements element);

@@ -1,7 +1,4 @@
-using Assets.src;
-using SmartLocalization;
 using UnityEngine;
-using Logger = GalreNor.Core.Logger;
 
 public class YesNoDialog : DialogBasic
 {

@@ -1,0 +1,4 @@
+public static class Rankpoints
+{
+	public static int Value;
+}
