@@ -31,9 +31,8 @@ public interface ISFSObject
 	void PutUtfString(string key, string value);
 }
 
-public interface ISFSArray : IEnumerable
+public interface ISFSArray : ICollection
 {
-	int Count { get; }
 	int Size();
 	ISFSObject GetSFSObject(int index);
 	string GetUtfString(int index);
@@ -143,4 +142,7 @@ public class SFSArray : ISFSArray
 	public ISFSObject GetSFSObject(int index) => items[index] as ISFSObject;
 	public string GetUtfString(int index) => SFSObject.Str(items[index]);
 	public IEnumerator GetEnumerator() => items.GetEnumerator();
+	public bool IsSynchronized => false;
+	public object SyncRoot => items;
+	public void CopyTo(Array array, int index) => ((ICollection)items).CopyTo(array, index);
 }
