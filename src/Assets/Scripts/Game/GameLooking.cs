@@ -115,7 +115,7 @@ public class GameLooking : MonoBehaviour
                     axis.y = Input.GetAxis("Mouse Y") * sensitivity.y;
                 }
             } else
-            if (SniperArena.inputType == SniperArena.InputType.touches)
+            if (SniperArena.inputType == SniperArena.InputType.mobile)
             {
                 if (lookingButtonFingerId != -1)
                 {

@@ -12,7 +12,7 @@ public class MenuPaintNavigateRequest : MonoBehaviour {
 	}
 	
 	void OnClick () {
-		if(navigator.GetCurrentMenu() != requestWeaponMenu && SniperArena.currentItem == SniperArena.Items.None)
+		if(navigator.GetCurrentMenu() != requestWeaponMenu && SniperArena.currentItem == SniperArena.Items.weapon)
 			navigator.SetNextmenu(requestWeaponMenu);
         
         Sounds.gameMenu.PlaySound("click_button");

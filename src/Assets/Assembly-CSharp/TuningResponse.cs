@@ -1,0 +1,5 @@
+// The answer code of a tuning purchase.
+public enum TuningResponse
+{
+	OK
+}
