@@ -62,6 +62,8 @@ public static class Program
 		Add<FlurryPlugin>("FlurryPlugin");
 		Add<SAAndroidBilling>("SAAndroidBilling");
 		Add<LogCallback>("LogCallback");
+		GA ga = Add<GA>("GA");
+		ga.googleAnalytics = ga.gameObject.AddComponent<GoogleAnalyticsV3>();
 
 		DialogCamera dialogCamera = Add<DialogCamera>("DialogCamera");
 		dialogCamera.tag = "DialogCamera";

@@ -147,7 +147,8 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static string inputString { get { return ""; } }
+		// Host/test side settable: the text typed since the last frame.
+		public static string inputString { get; set; } = "";
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static Touch GetTouch(int index) { return touches[index]; }

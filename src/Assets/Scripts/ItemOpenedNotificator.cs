@@ -29,7 +29,7 @@ public class ItemOpenedNotificator : MonoBehaviour
 	{
 		foreach(Weapon w in Weapons.weapons)
 		{
-			if(w != null && w.rankpoints_required >= Rankpoints.Value && w.rankpoints_required < m_oldRankPointValue)
+			if(w != null && w.rankpoints_required <= Rankpoints.Value && w.rankpoints_required > m_oldRankPointValue)
 			{
 				string key = ITEM_OPEN_KEY + w.DefaultName;
 				if(PlayerPrefs.GetInt(key, 0) == 0)
@@ -47,7 +47,7 @@ public class ItemOpenedNotificator : MonoBehaviour
 	{
 		foreach(Helmet h in Helmets.helmets)
 		{
-			if(h != null && h.rankpoints_required >= Rankpoints.Value && h.rankpoints_required < m_oldRankPointValue)
+			if(h != null && h.rankpoints_required <= Rankpoints.Value && h.rankpoints_required > m_oldRankPointValue)
 			{
 				string key = ITEM_OPEN_KEY + h.DefaultName;
 				if(PlayerPrefs.GetInt(key, 0) == 0)
@@ -65,7 +65,7 @@ public class ItemOpenedNotificator : MonoBehaviour
 	{
 		foreach(Tunings.Tuning t in Tunings.tunings)
 		{
-			if(t != null && t.rankpoints_required >= Rankpoints.Value && t.rankpoints_required < m_oldRankPointValue)
+			if(t != null && t.rankpoints_required <= Rankpoints.Value && t.rankpoints_required > m_oldRankPointValue)
 			{
 				string key = ITEM_OPEN_KEY + t.tuningType;
 				if(PlayerPrefs.GetInt(key, 0) == 0)
