@@ -130,7 +130,7 @@ public class BottomScroll : MonoBehaviour
 
 			if (SniperArena.inputType == SniperArena.InputType.mouse)
 				clickPosition = Input.mousePosition;
-			if (SniperArena.inputType == SniperArena.InputType.touch)
+			if (SniperArena.inputType == SniperArena.InputType.mobile)
 				clickPosition = new Vector3(scrollTouch.position.x, scrollTouch.position.y, 0);
 
 			clickPosition = guicamera.camera.ScreenToWorldPoint(clickPosition);
@@ -490,7 +490,7 @@ public class BottomScroll : MonoBehaviour
 					if (tk2dUIManager.Instance.InputEnabled)
 						inputMovementX = Input.GetAxis("Mouse X") * sensitivity.x;
 				}
-				else if (SniperArena.inputType == SniperArena.InputType.touch)
+				else if (SniperArena.inputType == SniperArena.InputType.mobile)
 				{
 					if (scrollFingerId != -1)
 					{
@@ -532,7 +532,7 @@ public class BottomScroll : MonoBehaviour
 						if (Mathf.Abs(inputMovementX) > 0.2f)
 							state = States.touching;
 					}
-					if (SniperArena.inputType == SniperArena.InputType.touch)
+					if (SniperArena.inputType == SniperArena.InputType.mobile)
 					{
 						if (scrollTouchUnity.phase == TouchPhase.Moved)
 							state = States.touching;

@@ -43,7 +43,7 @@ public class MenuWeaponCamouflages : MenuCamouflages
 	private void Start()
 	{
 		this.bottomNavigator.OnPoseChange += new BottomScroll.OnPoseChangeDelegate(this.OnBottomItemSelect);
-		if (this.item == Item.weapons)
+		if (this.item == SniperArena.Items.weapon)
 		{
 			if (this.activeWeapon.camo_type != 0)
 			{
@@ -54,7 +54,7 @@ public class MenuWeaponCamouflages : MenuCamouflages
 				this.bottomNavigator.GoToCamoElement(1);
 			}
 		}
-		if (this.item == Item.weapons)
+		if (this.item == SniperArena.Items.weapon)
 		{
 			this.SetStats(this.activeWeapon.attributes.damage, this.activeWeapon.attributes.speed, this.activeWeapon.attributes.zoom, this.activeWeapon.attributes.stability, this.activeWeapon.attributes.amount, this.activeWeapon.type, this.activeWeapon.handling_type, true, false);
 		}
@@ -70,11 +70,11 @@ public class MenuWeaponCamouflages : MenuCamouflages
 	private void OnEnable()
 	{
 		this.bottomNavigator.UnLockScroll();
-		if (this.item == Item.weapons)
+		if (this.item == SniperArena.Items.weapon)
 		{
 			this.activeWeapon = Weapons.GetActiveWeapon();
 			this.activeWeapon.RecaculateAttributes();
-			if (this.item == Item.weapons)
+			if (this.item == SniperArena.Items.weapon)
 			{
 				this.SetStats(this.activeWeapon.attributes.damage, this.activeWeapon.attributes.speed, this.activeWeapon.attributes.zoom, this.activeWeapon.attributes.stability, this.activeWeapon.attributes.amount, this.activeWeapon.type, this.activeWeapon.handling_type, true, false);
 			}
@@ -187,7 +187,7 @@ public class MenuWeaponCamouflages : MenuCamouflages
 			return;
 		}
 		this.lastselectedtransform = t;
-		if (this.item == Item.weapons)
+		if (this.item == SniperArena.Items.weapon)
 		{
 			this.lights.SetLightsOne();
 			this.selectedelement = t.GetComponent<MenuWeaponCamoBtn>();
@@ -261,7 +261,7 @@ public class MenuWeaponCamouflages : MenuCamouflages
 
 	private void CalculateStats()
 	{
-		if (this.item == Item.weapons)
+		if (this.item == SniperArena.Items.weapon)
 		{
 			if (this.activeWeapon.camo_type == this.selectedcamo.tuningType)
 			{
@@ -294,7 +294,7 @@ public class MenuWeaponCamouflages : MenuCamouflages
 
 	public override void ApplyStats()
 	{
-		if (this.item == Item.weapons)
+		if (this.item == SniperArena.Items.weapon)
 		{
 			Weapons.RecaculateAttributes(this.GetCurrentWeapon());
 			this.SetStats(this.activeWeapon.attributes.damage, this.activeWeapon.attributes.speed, this.activeWeapon.attributes.zoom, this.activeWeapon.attributes.stability, this.activeWeapon.attributes.amount, this.activeWeapon.type, this.activeWeapon.handling_type, false, true);
@@ -504,7 +504,7 @@ public class MenuWeaponCamouflages : MenuCamouflages
 				float y2 = localPosition5.y;
 				Vector3 localPosition6 = this.model.transform.localPosition;
 				transform3.localPosition = new Vector3(x, y2, localPosition6.z);
-				if (this.item == Item.weapons)
+				if (this.item == SniperArena.Items.weapon)
 				{
 					string name = this.activeWeapon.name;
 					foreach (Transform transform4 in this.model)

@@ -47,12 +47,12 @@ public class MenuWeaponService : MonoBehaviour {
     void Start() {
         this.bottomNavigator.OnPoseChange += new BottomScroll.OnPoseChangeDelegate( this.OnBottomItemSelect);
         this.bottomNavigator.Init();
-        if (this.item == SniperArena.Items.Weapon) {
+        if (this.item == SniperArena.Items.weapon) {
             if (this.activeWeapon.handling_type != 0) this.bottomNavigator.GoToElement(this.activeWeapon.handling_type - 1); //index 0 skip
             else this.bottomNavigator.GoToElement(0);
         }
 
-        if (this.item == SniperArena.Items.Weapon) SetStats(this.activeWeapon.attributes.damage, this.activeWeapon.attributes.speed, this.activeWeapon.attributes.zoom, this.activeWeapon.attributes.stability, this.activeWeapon.attributes.amount, this.activeWeapon.type, this.activeWeapon.handling_type, true, false);
+        if (this.item == SniperArena.Items.weapon) SetStats(this.activeWeapon.attributes.damage, this.activeWeapon.attributes.speed, this.activeWeapon.attributes.zoom, this.activeWeapon.attributes.stability, this.activeWeapon.attributes.amount, this.activeWeapon.type, this.activeWeapon.handling_type, true, false);
         this.weaponLoadingBundle.OnDownloadError += new LoadingBundle.OnDownloadDgt(this.OnDownloadError);
     }
 
@@ -64,14 +64,14 @@ public class MenuWeaponService : MonoBehaviour {
     void OnEnable() {
         this.menuWeaponLoaded.AddBundleDelegates();
         this.bottomNavigator.UnLockScroll();
-        if (this.item == SniperArena.Items.Weapon) {
+        if (this.item == SniperArena.Items.weapon) {
             this.activeWeapon       = Weapons.GetActiveWeapon();
             this.selectedcamobundle = Tunings.GetTuningBundle(Tunings.TuningGroups.WeaponCamo, this.activeWeapon.type);
             this.selectedcamo       = Tunings.GetCamouflage(this.activeWeapon.type, this.activeWeapon.camo_type);
             this.selectedHandle     = Tunings.GetTuning(Tunings.TuningGroups.WeaponHandling, this.activeWeapon.type, this.activeWeapon.handling_type);
             
-            if (this.item == SniperArena.Items.Weapon) SetStats(this.activeWeapon.attributes.damage, this.activeWeapon.attributes.speed, this.activeWeapon.attributes.zoom, this.activeWeapon.attributes.stability, this.activeWeapon.attributes.amount, this.activeWeapon.type, this.activeWeapon.handling_type, true, false);
-            if (this.item == SniperArena.Items.Weapon) {
+            if (this.item == SniperArena.Items.weapon) SetStats(this.activeWeapon.attributes.damage, this.activeWeapon.attributes.speed, this.activeWeapon.attributes.zoom, this.activeWeapon.attributes.stability, this.activeWeapon.attributes.amount, this.activeWeapon.type, this.activeWeapon.handling_type, true, false);
+            if (this.item == SniperArena.Items.weapon) {
                 if (this.activeWeapon.handling_type != 0) this.bottomNavigator.GoToElement(this.activeWeapon.handling_type - 1); //index 0 skip
                 else this.bottomNavigator.GoToElement(0);
             }
@@ -115,7 +115,7 @@ public class MenuWeaponService : MonoBehaviour {
     void OnDisable() {
         this.menuWeaponLoaded.RemoveBundleDelegates();
 
-        if (SniperArena.currentItem == SniperArena.Items.Weapon) {
+        if (SniperArena.currentItem == SniperArena.Items.weapon) {
             menuWeaponLoaded.OnLoaded -= OnDownloadedWeapon;
             camoweaponLoadingBundle.OnDownloadedTex2D -= OnDownloadedCamo;
             camoweaponLoadingBundle.OnStartDownload -= OnStartCamoDownload;
@@ -182,7 +182,7 @@ public class MenuWeaponService : MonoBehaviour {
         
         this.lastselectedtransform = t;
         if (this.loader != null) this.loader.SetActive(false);
-        if (this.item == SniperArena.Items.Weapon) {
+        if (this.item == SniperArena.Items.weapon) {
             this.lights.SetLightsOne();
             this.selectedelement = t.GetComponent<MenuWeaponServiceBtn>();
             if(selectedelement == null || activeWeapon == null){
@@ -235,7 +235,7 @@ public class MenuWeaponService : MonoBehaviour {
 
     private void CalculateStats()
     {
-        if (this.item == SniperArena.Items.Weapon) {
+        if (this.item == SniperArena.Items.weapon) {
 
             if (this.activeWeapon.handling_type == this.selectedHandle.tuningType)
             {
@@ -268,7 +268,7 @@ public class MenuWeaponService : MonoBehaviour {
     }
 
     public void ApplyStats() {
-        if (this.item == SniperArena.Items.Weapon) {
+        if (this.item == SniperArena.Items.weapon) {
 
             Weapons.RecaculateAttributes(GetCurrentWeapon());
             SetStats(this.activeWeapon.attributes.damage, this.activeWeapon.attributes.speed, this.activeWeapon.attributes.zoom, this.activeWeapon.attributes.stability, this.activeWeapon.attributes.amount, this.activeWeapon.type, this.activeWeapon.handling_type, false, true);
@@ -476,7 +476,7 @@ public class MenuWeaponService : MonoBehaviour {
             if (this.model.localPosition.x >= 149f )
             {
                 this.model.localPosition = new Vector3(-150f, this.model.localPosition.y, this.model.localPosition.z);
-                if(this.item == SniperArena.Items.Weapon) {
+                if(this.item == SniperArena.Items.weapon) {
                     string modelname = this.GetCurrentWeapon().name;
                     
                     foreach (Transform child in this.model)

@@ -3,11 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using SniperArena;
+using static SniperArena;
 
 public class MenuUpgrade : MonoBehaviour
 {
-	public Items item = Items.weapons;
+	public Items item = Items.weapon;
 	
 	public MenuUpgradeButtons buttons; //display buttons which confirm your upgrade/new pursaches/new deliveries
 	public MenuUpgradeStages stages; //scroller which displays upgrades avaible on each part
@@ -70,12 +70,12 @@ public class MenuUpgrade : MonoBehaviour
 	void OnEnable()
 	{
 
-		if (item == Items.weapons)
+		if (item == Items.weapon)
 			weapon = Weapons.GetActiveWeapon();
 		if (item == Items.helmet)
 			helmet = Helmets.GetActiveHelmet();
 		partNavigator.UnLockScroll();
-		if (item == Items.weapons)
+		if (item == Items.weapon)
 		{
             SetStats(weapon.attributes.damage, weapon.attributes.speed, weapon.attributes.zoom,
                      weapon.attributes.stability, weapon.attributes.amount,
@@ -180,7 +180,7 @@ public class MenuUpgrade : MonoBehaviour
 	{
 		partNavigator.OnPoseChange += OnItemSelected;
 		stages.OnStageChange += OnStageChange;
-		if (item == Items.weapons)
+		if (item == Items.weapon)
 			model.gameObject.GetComponent<MenuWeaponLoaded>().OnLoaded += OnLoadedWeapon;
 		if (item == Items.helmet)
 			helmetsLoaded.OnLoaded += OnLoadedHelmet;
@@ -189,7 +189,7 @@ public class MenuUpgrade : MonoBehaviour
 	
 	void OnStageChange(int stge)
 	{
-		if (item == Items.weapons)
+		if (item == Items.weapon)
 		{
 			currentStage = Weapons.GetStageInPart(part,stge);
 			if (currentStage.purchasingOptions.owned && currentStage.purchasingOptions.delivered &&!currentStage.purchasingOptions.active)
@@ -223,7 +223,7 @@ public class MenuUpgrade : MonoBehaviour
 	
 	void OnItemSelected(Transform obj)
 	{
-		if (item == Items.weapons)
+		if (item == Items.weapon)
 		{
 			foreach (Transform f in model)
 			{
@@ -299,7 +299,7 @@ public class MenuUpgrade : MonoBehaviour
 			MenuUpdHelmetButton b = obj.GetComponent<MenuUpdHelmetButton>() as MenuUpdHelmetButton;
 			
 			helmetpart = Helmets.GetPart(helmet,b.helmetPart);
-			if (b.helmetPart == HelmetPart.HelmetPartType.helmet)
+			if (b.helmetPart == HelmetPart.HelmetPartType.armor)
 				Sounds.menu.PlaySound("upgrade_helmet");
 			if (b.helmetPart == HelmetPart.HelmetPartType.battery)
 				Sounds.menu.PlaySound("upgrade_battery");
@@ -356,7 +356,7 @@ public class MenuUpgrade : MonoBehaviour
 	IEnumerator SetChangedStats()
 	{
 		yield return 0;
-		if (item == Items.weapons)
+		if (item == Items.weapon)
 		{
 			WeaponAttributes atr = new WeaponAttributes();
 			atr = weapon.baseAttributes;
@@ -461,7 +461,7 @@ public class MenuUpgrade : MonoBehaviour
 	}
 	
 	public void ApplyStats() {
-		if (item == Items.weapons)
+		if (item == Items.weapon)
 		{
             SetStats(weapon.attributes.damage, weapon.attributes.speed, weapon.attributes.zoom,
                      weapon.attributes.stability, weapon.attributes.amount, weapon.attributesMax.damage,
@@ -526,7 +526,7 @@ public class MenuUpgrade : MonoBehaviour
 	
 	void Update()
 	{
-		if (item == Items.weapons)
+		if (item == Items.weapon)
 			GA.LogScreen("Upgrade Weapon");
 		if (item == Items.helmet)
 			GA.LogScreen("Upgrade Helmet");

@@ -105,7 +105,7 @@ public class Menu3DElementInputRotate : MonoBehaviour {
 				}
 			}
 			
-			if(SniperArena.inputType == SniperArena.InputType.touch)
+			if(SniperArena.inputType == SniperArena.InputType.mobile)
 			{
 				if(Input.touchCount == 1) 
 				{

@@ -98,7 +98,7 @@ public class MenuArmoryButtons : MonoBehaviour {
 		}
 	}
 
-	public void ShowButton(MenuArmoryButton btn, int rankpoints_required, int cup_required = 0) {
+	public void ShowButton(MenuArmoryButton btn, int rankpoints_required = 0, int cup_required = 0) {
 		try {
 			if(menuArmory == null) {
 				menuArmory = transform.parent.GetComponent<MenuArmory>();

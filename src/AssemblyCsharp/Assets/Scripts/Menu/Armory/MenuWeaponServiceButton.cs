@@ -60,7 +60,7 @@ public class MenuWeaponServiceButton : MonoBehaviour
 		{
 			this.menuCamBtns = base.transform.parent.GetComponent<MenuWeaponServiceButtons>();
 		}
-		if (this.buttonType == MenuWeaponServiceButton.ButtonType.upgrade && this.menuCamBtns.menu.item == MenuWeaponService.Item.Weapon)
+		if (this.buttonType == MenuWeaponServiceButton.ButtonType.upgrade && this.menuCamBtns.menu.item == SniperArena.Items.weapon)
 		{
 			if (this.menuCamBtns.menu.GetCurrentHandle().moneytype == Money.MoneyTypes.Dollars)
 			{
@@ -126,7 +126,7 @@ public class MenuWeaponServiceButton : MonoBehaviour
 
 	private void OnClick()
 	{
-        if (this.buttonType == MenuWeaponServiceButton.ButtonType.upgrade && this.menuCamBtns.menu.item == MenuWeaponService.Item.Weapon)
+        if (this.buttonType == MenuWeaponServiceButton.ButtonType.upgrade && this.menuCamBtns.menu.item == SniperArena.Items.weapon)
         {
             Weapon currentWeapon = menuCamBtns.menu.GetCurrentWeapon();
             if (currentWeapon != null)
@@ -194,7 +194,7 @@ public class MenuWeaponServiceButton : MonoBehaviour
 	{
 		if (this.buttonType == MenuWeaponServiceButton.ButtonType.upgrade)
 		{
-			if (this.menuCamBtns.menu.item == MenuWeaponService.Item.Weapon)
+			if (this.menuCamBtns.menu.item == SniperArena.Items.weapon)
 			{
 				SocketServerLink.GetServer().OnTuningBuyed += this.OnWeaponHandleBuyed;
 			}
@@ -210,7 +210,7 @@ public class MenuWeaponServiceButton : MonoBehaviour
 	{
 		if (this.buttonType == MenuWeaponServiceButton.ButtonType.upgrade && SocketServerLink.GetServer() != null)
 		{
-			if (this.menuCamBtns.menu.item == MenuWeaponService.Item.Weapon)
+			if (this.menuCamBtns.menu.item == SniperArena.Items.weapon)
 			{
 				SocketServerLink.GetServer().OnTuningBuyed -= this.OnWeaponHandleBuyed;
 			}

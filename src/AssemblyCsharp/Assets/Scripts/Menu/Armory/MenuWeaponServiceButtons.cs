@@ -87,13 +87,13 @@ public class MenuWeaponServiceButtons : MonoBehaviour
         switch (btn.buttonType)
         {
             case MenuWeaponServiceButton.ButtonType.upgrade:
-                if (this.menu.item == MenuWeaponService.Item.Weapon)
+                if (this.menu.item == SniperArena.Items.weapon)
                 {
                     this.upgrade.SetCost(this.menu.GetCurrentHandle().price);
                 }
                 break;
             case MenuWeaponServiceButton.ButtonType.required:
-                if (this.menu.item == MenuWeaponService.Item.Weapon)
+                if (this.menu.item == SniperArena.Items.weapon)
                 {
 
                     this.required.SetRequired(this.menu.GetCurrentHandle().rankpoints_required, requiredbtntext);
@@ -103,7 +103,7 @@ public class MenuWeaponServiceButtons : MonoBehaviour
                 this.requiredTuning.SetRequiredTuning(this.menu.GetCurrentHandle().tuning_required);
                 break;
             case MenuWeaponServiceButton.ButtonType.installed:
-                if (this.menu.item == MenuWeaponService.Item.Weapon)
+                if (this.menu.item == SniperArena.Items.weapon)
                 {
                     this.installed.SetRemains(requiredbtntext);
                 }
@@ -122,13 +122,13 @@ public class MenuWeaponServiceButtons : MonoBehaviour
         switch (btn.buttonType)
         {
             case MenuWeaponServiceButton.ButtonType.upgrade:
-                if (this.menu.item == MenuWeaponService.Item.Weapon)
+                if (this.menu.item == SniperArena.Items.weapon)
                 {
                     this.upgrade.SetCost(this.menu.GetCurrentHandle().price);
                 }
                 break;
             case MenuWeaponServiceButton.ButtonType.required:
-                if (this.menu.item == MenuWeaponService.Item.Weapon)
+                if (this.menu.item == SniperArena.Items.weapon)
                 {
                     this.required.SetRequired(this.menu.GetCurrentHandle().rankpoints_required, requiredbtntext);
                 }
@@ -137,7 +137,7 @@ public class MenuWeaponServiceButtons : MonoBehaviour
                 this.requiredTuning.SetRequiredTuning(this.menu.GetCurrentHandle().tuning_required);
                 break;
             case MenuWeaponServiceButton.ButtonType.installed:
-                if (this.menu.item == MenuWeaponService.Item.Weapon)
+                if (this.menu.item == SniperArena.Items.weapon)
                 {
                     this.installed.SetRemains(requiredbtntext);
                 }

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MenuWeaponCamoBtn : MonoBehaviour {
+
+    public int             camotype;
+}

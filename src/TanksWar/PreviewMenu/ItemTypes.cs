@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ItemTypes : MonoBehaviour {
+
+	public SniperArena.Items item;
+}
