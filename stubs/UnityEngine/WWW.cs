@@ -24,11 +24,21 @@ namespace UnityEngine
 			this.url = url;
 			if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
 			{
-				try { data = File.ReadAllBytes(new Uri(url).LocalPath); }
+				try { data = File.ReadAllBytes(LocalFile(new Uri(url))); }
 				catch (Exception e) { err = e.Message; }
 				done = true;
 			}
 			else busy.Add(Task.Run(() => Fetch(form)));
+		}
+
+		// A file server in a folder: "action?platform=..&key=value" reads the file "action", or "action/value" when "action" is a folder.
+		static string LocalFile(Uri uri)
+		{
+			string path = uri.LocalPath;
+			if (!Directory.Exists(path)) return path;
+			foreach (string pair in uri.Query.TrimStart('?').Split('&'))
+				if (!pair.StartsWith("platform=")) return Path.Combine(path, Uri.UnescapeDataString(pair.Substring(pair.IndexOf('=') + 1)));
+			return path;
 		}
 
 		// Called at each frame start: a request made in one frame is done by the next (repeatable runs).
