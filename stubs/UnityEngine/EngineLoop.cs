@@ -80,6 +80,7 @@ namespace UnityEngine
 			Application.logCallback = null;
 			Application.platform = RuntimePlatform.WindowsPlayer;
 			Random.rng = new System.Random(Random.Seed);
+			Input.ResetInput();
 		}
 	}
 }

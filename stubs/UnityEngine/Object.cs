@@ -178,10 +178,16 @@ namespace UnityEngine
 			foreach (var f in fields)
 			{
 				var v = f.GetValue(c);
-				if (v is Object o) { if (map.TryGetValue(o, out var n)) f.SetValue(c, n); }
+				if (v is Object o) { if (!Serialized(f)) f.SetValue(c, null); else if (map.TryGetValue(o, out var n)) f.SetValue(c, n); }
 				else if (v is Delegate) f.SetValue(c, null);
 				else if (v is Array || v is IList && v.GetType().IsGenericType) f.SetValue(c, CopyList((IList)v, map));
 			}
+		}
+
+		// As Unity copies only serialized fields, the game's private ones without [SerializeField] start unset in a copy.
+		static bool Serialized(FieldInfo f)
+		{
+			return f.IsPublic && !f.IsNotSerialized || f.DeclaringType.Assembly == typeof(Object).Assembly || f.IsDefined(typeof(SerializeField), true);
 		}
 
 		static IList CopyList(IList l, Dictionary<Object, Object> map)

@@ -143,16 +143,20 @@ namespace UnityEngine
 		public TouchPhase phase;
 	}
 
-	// No keyboard, mouse or touches.
+	// No keyboard, mouse or touches, unless the host sets them.
 	public static class Input
 	{
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+		// Host/test side settable: the mouse position, the touches of this frame and the axes ("Mouse X"...).
+		public static Vector3 mousePosition { get; set; }
+		public static Touch[] touches { get; set; } = new Touch[0];
+		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
+		internal static void ResetInput() { mousePosition = Vector3.zero; touches = new Touch[0]; axes.Clear(); inputString = ""; }
 		// Host/test side settable: the text typed since the last frame.
 		public static string inputString { get; set; } = "";
-		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
+		public static int touchCount { get { return touches.Length; } }
 		public static Touch GetTouch(int index) { return touches[index]; }
-		public static float GetAxis(string axisName) { return 0; }
+		public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out var v) ? v : 0; }
 		public static bool GetKey(KeyCode key) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }

@@ -15,11 +15,11 @@ public class tk2dUIItem : MonoBehaviour
 	public event Action<tk2dUIItem> OnDownUIItem, OnUpUIItem, OnClickUIItem;
 	public tk2dUITouch Touch;
 
-	// The host's touch: a press and release on this item (finger 0 at the mouse position).
+	// The host's touch: a press and release on this item (finger 0 at the mouse position); a disabled collider takes no touch.
 	public void SimulateClick()
 	{
 		tk2dUIManager m = tk2dUIManager.Instance;
-		if (!enabled || !gameObject.activeInHierarchy || m != null && !m.InputEnabled)
+		if (!enabled || !gameObject.activeInHierarchy || m != null && !m.InputEnabled || collider != null && !collider.enabled)
 			return;
 		Vector3 p = Input.mousePosition;
 		Touch = new tk2dUITouch { fingerId = 0, position = new Vector2(p.x, p.y) };

@@ -117,7 +117,7 @@ public class MenuCamouflageButtons : MonoBehaviour
 					requiredMaxPart.SetRequiredMaxPart(menuCamo.GetCurrentHelmet());
                 break;
             case MenuCamouflageButton.ButtonType.requiredTuning:
-                requiredMaxPart.SetRequiredTuning(menuCamo.GetCurrentCamo().tuning_required);
+                requiredTuning.SetRequiredTuning(menuCamo.GetCurrentCamo().tuning_required);
                 break;
             case MenuCamouflageButton.ButtonType.requiredVeteran:
                 break;
@@ -153,7 +153,7 @@ public class MenuCamouflageButtons : MonoBehaviour
 					requiredMaxPart.SetRequiredMaxPart(menuCamo.GetCurrentHelmet());
                 break;
             case MenuCamouflageButton.ButtonType.requiredTuning:
-                requiredMaxPart.SetRequiredTuning(menuCamo.GetCurrentCamo().tuning_required);
+                requiredTuning.SetRequiredTuning(menuCamo.GetCurrentCamo().tuning_required);
                 break;
             case MenuCamouflageButton.ButtonType.requiredVeteran:
                 break;

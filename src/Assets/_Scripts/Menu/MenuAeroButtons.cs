@@ -101,7 +101,7 @@ public class MenuAeroButtons : MonoBehaviour
 			}
 			break;
 		case MenuAeroButton.ButtonType.requiredTuning:					
-			requiredMaxPart.SetRequiredTuning(menuCamo.GetCurrentCamo().tuning_required);
+			requiredTuning.SetRequiredTuning(menuCamo.GetCurrentCamo().tuning_required);
 			break;
 		case MenuAeroButton.ButtonType.installed:
 			installed.SetRemains(requiredbtntext);
@@ -134,7 +134,7 @@ public class MenuAeroButtons : MonoBehaviour
 			}
 			break;
 		case MenuAeroButton.ButtonType.requiredTuning:					
-			requiredMaxPart.SetRequiredTuning(menuCamo.GetCurrentCamo().tuning_required);
+			requiredTuning.SetRequiredTuning(menuCamo.GetCurrentCamo().tuning_required);
 			break;
 		case MenuAeroButton.ButtonType.installed:
 			installed.SetRemains(requiredbtntext);
