@@ -207,7 +207,7 @@ public static class Sounds
             PlaySound(clips[clipId]);
         }
 
-        public void PlaySoundPitch(AudioClip sound, float pitch, float waitTime)
+        public void PlaySoundPitch(AudioClip sound, float pitch, float waitTime = 0)
         {
             GameObject g = new GameObject("Audio: " + sound.name);
             AudioSource aud = g.AddComponent<AudioSource>();

@@ -55,7 +55,7 @@ public class GameBoosters : MonoBehaviour {
     private void OnClick(){
         if(SAUser.boosters[(int)type] > 0){ //use booster
             if(!SAUser.booster_pending){
-                if(type != SniperArena.BoosterTypes.energy){
+                if(type != SniperArena.BoosterTypes.health){
                     if(SAUser.GetBoosterState(type)){ //off booster
                         if(SAUser.GetBoosterPermanentState(type))
                             SocketServerLink.Instance.OffBooster((int)type);
@@ -99,7 +99,7 @@ public class GameBoosters : MonoBehaviour {
     }
 
     void Update () {
-        if(Input.GetKeyDown(KeyCode.Alpha1) && type == SniperArena.BoosterTypes.energy || Input.GetKeyDown(KeyCode.Alpha2) && type == SniperArena.BoosterTypes.bullet ||
+        if(Input.GetKeyDown(KeyCode.Alpha1) && type == SniperArena.BoosterTypes.health || Input.GetKeyDown(KeyCode.Alpha2) && type == SniperArena.BoosterTypes.bullet ||
             Input.GetKeyDown(KeyCode.Alpha3) && type == SniperArena.BoosterTypes.location){
             if(btn.gameObject.activeSelf)
                 btn.SimulateClick();

@@ -285,7 +285,7 @@ public class MenuMapsScroll : MonoBehaviour
 				CreateMapImage(e, map_order[i]);
 				e.requiredStamina = ServerData.GetStaminaCost(map_order[i]);
 				e.requiredLevel = ServerData.GetMinLevel(map_order[i]);
-                if (type != SniperArena.BattleMode.SinglePlayer) {
+                if (type != SniperArena.BattleMode.DeathMatch) {
                     e.requiredLevel = Math.Max(e.requiredLevel, ServerData.TEAM_MIN_USER_LEVEL);
                 }
 			}
@@ -322,7 +322,7 @@ public class MenuMapsScroll : MonoBehaviour
 
 		state = States.idle;
 
-		if (type == SniperArena.BattleMode.SinglePlayer) {
+		if (type == SniperArena.BattleMode.DeathMatch) {
 			SetDailyQuests();
 		} else if (type == SniperArena.BattleMode.SquadWar) {
 			SetWarBid();
@@ -436,7 +436,7 @@ public class MenuMapsScroll : MonoBehaviour
 				positionTouchOnScreen = mousePos;
 			}
 			else
-				if (SniperArena.inputType == SniperArena.InputType.touch)
+				if (SniperArena.inputType == SniperArena.InputType.mobile)
 			{
 				foreach (Touch touch in Input.touches)
 				{
@@ -506,7 +506,7 @@ public class MenuMapsScroll : MonoBehaviour
 			elements[0] = tempobject;
 		}
 
-		if (type == SniperArena.BattleMode.SinglePlayer) {
+		if (type == SniperArena.BattleMode.DeathMatch) {
 			SetDailyQuests();
 		} else if (type == SniperArena.BattleMode.SquadWar) {
 			SetWarBid();

@@ -19,7 +19,7 @@ public class FriendsSearchDialog : DialogBasic {
     {
         base.Update();
 
-        if (SniperArena.inputType == SniperArena.InputType.touches)
+        if (SniperArena.inputType == SniperArena.InputType.mobile)
         {
     	    if (UserInput.IsFocus)
     		    this.dialog.transform.localPosition = startPosition + focusPosition;

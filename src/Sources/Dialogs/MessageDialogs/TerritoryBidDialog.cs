@@ -22,7 +22,7 @@ public class TerritoryBidDialog : DialogBasic {
     {
         base.Update();
 
-        if (SniperArena.inputType == SniperArena.InputType.touches)
+        if (SniperArena.inputType == SniperArena.InputType.mobile)
         {
             if (crystalsInput.IsFocus)
     		    this.dialog.transform.localPosition = startPosition + focusPosition;

@@ -23,7 +23,7 @@ public class TransferGiftDialog : DialogBasic {
     {
         base.Update();
 
-        if (SniperArena.inputType == SniperArena.InputType.touches)
+        if (SniperArena.inputType == SniperArena.InputType.mobile)
         {
     	    if (dollarsInput.IsFocus || crystalsInput.IsFocus)
     		    this.dialog.transform.localPosition = startPosition + focusPosition;

@@ -30,7 +30,7 @@ public class GameScopeControl : MonoBehaviour
 
 	public Limits zoomFOVLimits = new Limits();
 	public Limits zoomTextLimits = new Limits();
-	public float FOVSpeed;
+	public double FOVSpeed;
 
 	private bool inScope;
 	private float zoom;

@@ -93,7 +93,7 @@ public class GameShoot : MonoBehaviour
 	void Start() {
 		scopeControl = GetComponent<GameScopeControl>();
 		scopeControl.OnScopeSwitch += OnScopeSwitch;
-		if (SniperArena.inputType == SniperArena.InputType.touch)
+		if (SniperArena.inputType == SniperArena.InputType.mobile)
 			scopeControl.actionButtons.shootButton.OnDown += Shoot;
 		bulletCount = bulletCage;
 		UpdateBulletsMesh();
@@ -205,7 +205,7 @@ public class GameShoot : MonoBehaviour
 		else
 			yield return new WaitForSeconds(0.2f);
 
-		Sounds.weapon.PlaySoundPitch(weaponAnimation.reloadSound, weaponAnimation.reloadSoundSpeed);
+		Sounds.weapon.PlaySoundPitch(weaponAnimation.reloadSound, (float)weaponAnimation.reloadSoundSpeed);
 		StartCoroutine(DestroySound(weaponAnimation.reloadSound.name, weaponAnimation.reloadSound.length));
 
 		string[] shell_drop_sound = { "shell_drop_4", "shell_drop_5", "shell_drop_7", "shell_drop_8" };
@@ -245,7 +245,7 @@ public class GameShoot : MonoBehaviour
             pitch_v = 1.5f;
         }
 
-		Sounds.weapon.PlaySoundPitch(weaponAnimation.reloadMagazineSound, weaponAnimation.reloadMagazineSoundSpeed, pitch_v);
+		Sounds.weapon.PlaySoundPitch(weaponAnimation.reloadMagazineSound, (float)weaponAnimation.reloadMagazineSoundSpeed, pitch_v);
 		StartCoroutine(DestroySound(weaponAnimation.reloadMagazineSound.name, weaponAnimation.reloadMagazineSound.length));
 
 		if (OnReloadStart != null)

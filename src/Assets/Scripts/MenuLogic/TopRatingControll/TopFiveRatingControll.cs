@@ -128,7 +128,7 @@ public class TopFiveRatingControll : MonoBehaviour
 				}
 				
 				
-				if(SniperArena.inputType == SniperArena.InputType.touchscreen){
+				if(SniperArena.inputType == SniperArena.InputType.mobile){
 						if(Input.touchCount == 1){
 						foreach(Touch touch in Input.touches)
 						{
