@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 public class GameScopeControl : MonoBehaviour
@@ -27,10 +28,12 @@ public class GameScopeControl : MonoBehaviour
 	public Camera gunCamera;
 	public GameActionButtons actionButtons;
 	public tk2dTextMesh zoomValueMesh;
+	public GameScope scope;
 
 	public Limits zoomFOVLimits = new Limits();
 	public Limits zoomTextLimits = new Limits();
 	public double FOVSpeed;
+	public GameLooking.NoiseParams noiseParams = new GameLooking.NoiseParams();
 
 	private bool inScope;
 	private float zoom;
@@ -64,6 +67,7 @@ public class GameScopeControl : MonoBehaviour
 			return;
 		}
 		inScope = true;
+		ShowScope(true);
 		SetZoom(zoomTextLimits.min);
 		if (OnScopeSwitch != null)
 		{
@@ -78,10 +82,41 @@ public class GameScopeControl : MonoBehaviour
 			return;
 		}
 		inScope = false;
+		ShowScope(false);
 		if (OnScopeSwitch != null)
 		{
 			OnScopeSwitch(false);
 		}
+	}
+
+	// The shot's kick: the view is pushed up (stun) for stunInSpeed seconds, then eased back over stunOutSpeed.
+	public void DoShootEffect(ShootEffect effect)
+	{
+		StopCoroutine("ShootEffectCoroutine");
+		StartCoroutine("ShootEffectCoroutine", effect);
+	}
+
+	IEnumerator ShootEffectCoroutine(ShootEffect effect)
+	{
+		for (float t = 0f; t < effect.stunInSpeed; t += Time.deltaTime)
+		{
+			scope.gameLooking.SetStun(Mathf.Lerp(0f, effect.stun, t / effect.stunInSpeed));
+			yield return null;
+		}
+		for (float t = 0f; t < effect.stunOutSpeed; t += Time.deltaTime)
+		{
+			scope.gameLooking.SetStun(Mathf.Lerp(effect.stun, 0f, t / effect.stunOutSpeed));
+			yield return null;
+		}
+		scope.gameLooking.SetStun(0f);
+	}
+
+	// In the scope the view shows and sways with the rifle's noise (a zero speed would make GameLooking's step infinite); out of it, no sway.
+	private void ShowScope(bool on)
+	{
+		scope.view.SetActive(on);
+		bool sway = on && noiseParams.speed > 0f && noiseParams.rotateSpeed > 0f;
+		scope.gameLooking.SetNoise(sway, sway ? noiseParams : new GameLooking.NoiseParams());
 	}
 
 	void OnScrollWheelChange(float change)

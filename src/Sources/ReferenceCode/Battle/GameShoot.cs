@@ -255,7 +255,7 @@ public class GameShoot : MonoBehaviour
 	IEnumerator WaitForScopeBtn(float waitTime) {
 		yield return new WaitForSeconds(waitTime);
 		
-		if ((autoScope) && (scopeControl.InScope()) && (weaponAnimation.currentRifle.type == Weapons.WEAPON_TYPE.RIFLE)) {
+		if ((autoScope) && (scopeControl.InScope()) && (weaponAnimation.currentRifle.type == Rifle.Type.bolt)) {
 			Zoom();
 			scopeControl.scope.OffNextShootIndicator();
 		}
