@@ -1045,7 +1045,7 @@ public class Game : MonoBehaviour
 				else
 				{
 					Debug.Log("Heal " + nick);
-					GameEnemy enemy = spawnPoints.GetEnemyViaName(nick);
+					GameEnemy enemy = spawnPoints.GetEnemyViaName(shooter);
 					if(enemy != null)
 					{
 						enemy.Heal();

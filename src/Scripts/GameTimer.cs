@@ -19,9 +19,10 @@ public class GameTimer : MonoBehaviour
 	{
 		if (!started)
 			return;
-		if (time > 0 && Time.time >= nextTick)
+		if (Time.time >= nextTick)
 		{
-			time--;
+			if (time > 0)
+				time--;
 			nextTick += 1f;
 		}
 		timeMesh.text = string.Format("{0:00}:{1:00}", time / 60, time % 60);

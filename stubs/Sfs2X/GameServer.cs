@@ -28,6 +28,16 @@ public static class GameServer
 			Answer(c, cmd, data, null);
 	}
 
+	// The server puts the connected clients into a room (as after findgame/creategame): a game room when isGame.
+	public static void Join(string roomName, bool isGame)
+	{
+		foreach (SmartFox c in clients)
+		{
+			c.LastJoinedRoom = new Room(roomName, isGame);
+			c.Queue(SFSEvent.ROOM_JOIN, Args("room", c.LastJoinedRoom));
+		}
+	}
+
 	public static void DropConnections()
 	{
 		foreach (SmartFox c in clients.ToArray())

@@ -43,13 +43,15 @@ namespace UnityEngine
 		// This object and its self-active descendants became active (on) or inactive in the hierarchy.
 		internal void Cascade(bool on)
 		{
+			// kids switched by this object's own OnEnable/OnDisable have had their cascade already
+			var kids = transform._kids.Where(k => k._go._self).ToArray();
 			foreach (var c in comps.ToArray())
 				if (c is MonoBehaviour m && !m._dead)
 				{
 					if (on) m.Activate();
 					else m.Deactivate();
 				}
-			foreach (var k in transform._kids.ToArray()) if (k._go._self) k._go.Cascade(on);
+			foreach (var k in kids) if (k._go._self) k._go.Cascade(on);
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)Add(typeof(T)); }

@@ -97,6 +97,9 @@ namespace UnityEngine
 
 	public class SkinnedMeshRenderer : Renderer { }
 
+	// A camera's lens flare layer: a built-in component the game finds by name (GetComponent("FlareLayer")).
+	public class FlareLayer : Behaviour { }
+
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
@@ -127,7 +130,38 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask = -5) { hitInfo = default(RaycastHit); return false; }
+		// Box colliders only, axis-aligned (world bounds from the transform's position and scale); a box holding the ray's origin is not hit, as in Unity.
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask = -5)
+		{
+			hitInfo = default(RaycastHit);
+			float best = distance;
+			float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
+			foreach (var g in EngineLoop.all.ToArray())
+			{
+				if (!g.activeInHierarchy || (layerMask & (1 << g.layer)) == 0) continue;
+				foreach (var comp in g.comps.ToArray())
+				{
+					if (!(comp is BoxCollider box) || !box.enabled) continue;
+					Vector3 c = g.transform.Point(box.center), s = Vector3.Scale(g.transform.Lossy, box.size);
+					float[] lo = { c.x - Math.Abs(s.x) / 2, c.y - Math.Abs(s.y) / 2, c.z - Math.Abs(s.z) / 2 };
+					float[] hi = { c.x + Math.Abs(s.x) / 2, c.y + Math.Abs(s.y) / 2, c.z + Math.Abs(s.z) / 2 };
+					float near = 0, far = best;
+					bool inside = true;
+					for (int i = 0; i < 3; i++)
+					{
+						inside &= o[i] >= lo[i] && o[i] <= hi[i];
+						if (Math.Abs(d[i]) < 1e-9f) { if (o[i] < lo[i] || o[i] > hi[i]) near = far + 1; continue; }
+						float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
+						near = Math.Max(near, Math.Min(t1, t2));
+						far = Math.Min(far, Math.Max(t1, t2));
+					}
+					if (inside || near > far) continue;
+					best = near;
+					hitInfo = new RaycastHit { collider = box, point = ray.origin + ray.direction * near };
+				}
+			}
+			return hitInfo.collider != null;
+		}
 		public static void IgnoreCollision(Collider collider1, Collider collider2) { }
 	}
 

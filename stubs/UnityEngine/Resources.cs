@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine (Unity 4.x engine): Resources (TextAssets from the Resources folder), TextAsset, AssetBundle, AsyncOperation.
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -10,9 +11,13 @@ namespace UnityEngine
 
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
-		// Only text: <program folder>/Resources/<path>.xml|.txt|.json|.bytes|.csv; anything else is null.
+		// The project's Resources prefabs (no asset files here): the host puts them in by path, as the editor holds them.
+		public static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
+
+		// Text: <program folder>/Resources/<path>.xml|.txt|.json|.bytes|.csv; else a live prefab put in by the host; else null.
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			if (prefabs.TryGetValue(path, out var prefab) && prefab != null && systemTypeInstance.IsInstanceOfType(prefab)) return prefab;
 			if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
 			foreach (var ext in new[] { ".xml", ".txt", ".json", ".bytes", ".csv" })
 			{

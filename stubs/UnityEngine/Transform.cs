@@ -32,7 +32,7 @@ namespace UnityEngine
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
-		Vector3 Lossy { get { return _parent == null ? ls : Vector3.Scale(_parent.Lossy, ls); } }
+		internal Vector3 Lossy { get { return _parent == null ? ls : Vector3.Scale(_parent.Lossy, ls); } }
 
 		internal Vector3 Point(Vector3 p)
 		{

@@ -25,7 +25,7 @@ public class GameBattleLogKillElement : MonoBehaviour {
         pos_x += targetFlagSprt.GetBounds().size.x + flagoffset;
         targetText.transform.localPosition = new Vector3(pos_x, targetText.transform.localPosition.y, targetText.transform.localPosition.z);
 
-        pos_x += targetText.GetEstimatedMeshBoundsForString(actionText.text).size.x;
+        pos_x += targetText.GetEstimatedMeshBoundsForString(targetText.text).size.x;
         pos_x += leftaddoffset;
         pos_x += shooterText.text.Length * leftaddoncharacteroffset + 
                 actionText.text.Length * leftaddoncharacteroffset +

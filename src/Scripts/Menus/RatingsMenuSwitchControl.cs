@@ -106,7 +106,7 @@ public class RatingsMenuSwitchControl : MonoBehaviour {
 				break;
 			}
 			leftSprite.color = new Color(leftSprite.color.r,  leftSprite.color.g,  leftSprite.color.b, Mathf.SmoothDamp(leftSprite.color.a, 1, ref velo[0], fadeTime - f));
-			rightSprite.color = new Color(rightSprite.color.r,  rightSprite.color.g,  rightSprite.color.b, Mathf.SmoothDamp(leftSprite.color.a, 1, ref velo[1], fadeTime - f));		
+			rightSprite.color = new Color(rightSprite.color.r,  rightSprite.color.g,  rightSprite.color.b, Mathf.SmoothDamp(rightSprite.color.a, 1, ref velo[1], fadeTime - f));		
 			leftBtn.transform.localPosition = Vector3.SmoothDamp(leftBtn.transform.localPosition, startPositions[0], ref veloV3[0], fadeTime - f);
 			rightBtn.transform.localPosition= Vector3.SmoothDamp(rightBtn.transform.localPosition, startPositions[1], ref veloV3[1], fadeTime - f); 
 			yield return 0;

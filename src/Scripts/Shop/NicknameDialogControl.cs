@@ -22,11 +22,15 @@ public class NicknameDialogControl : MonoBehaviour
 	{
 		if(dialog != null)
 			return;
-		// the first nickname (tutorial) can't be dismissed; later changes can
+		// the first nickname (tutorial) can't be dismissed and is free; later changes cost crystals
 		if(SAUser.IsTutorial())
 			dialog = DialogCamera.Instance.CreateDailog<NicknameDialog>();
 		else
-			dialog = DialogCamera.Instance.CreateDailog<ChangeNicknameDialog>();
+		{
+			ChangeNicknameDialog change = DialogCamera.Instance.CreateDailog<ChangeNicknameDialog>();
+			change.SetCrystallsCount(ServerData.CHANGE_NAME_FLAG_COST);
+			dialog = change;
+		}
 		dialog.button.OnClick += OnNicknameOk;
 		dialog.Show();
 	}
@@ -36,8 +40,14 @@ public class NicknameDialogControl : MonoBehaviour
 		string nick = dialog.nameinput.Text.ToUpper();
 		if(nick.Length == 0 || nick.Length > 11 || nick.IndexOf(' ') != nick.LastIndexOf(' '))
 			return;
+		bool change = dialog is ChangeNicknameDialog;
+		if(change && Money.Cry < ServerData.CHANGE_NAME_FLAG_COST)
+			return;
 		dialog.button.OnClick -= OnNicknameOk;
-		SocketServerLink.Instance.ChangeProfileData(nick, SAUser.flag_id, SAUser.avatar_id);
+		if(change)
+			Money.Cry -= ServerData.CHANGE_NAME_FLAG_COST;
+		SocketServerLink.Instance.SetupNicknameAndFlag(nick, SAUser.flag_id, !change);
+		SAUser.PLAYER_NAME = nick;
 		dialog.Hide();
 	}
 

@@ -119,7 +119,7 @@ public class MapSelectMenuSwitchControl : MonoBehaviour
                 break;
             }
             leftSprite.color = new Color(leftSprite.color.r, leftSprite.color.g, leftSprite.color.b, Mathf.SmoothDamp(leftSprite.color.a, 1f, ref velo[0], (fadeTime - time)));
-            rightSprite.color = new Color(rightSprite.color.r, rightSprite.color.g, rightSprite.color.b, Mathf.SmoothDamp(leftSprite.color.a, 1f, ref velo[1], (fadeTime - time)));
+            rightSprite.color = new Color(rightSprite.color.r, rightSprite.color.g, rightSprite.color.b, Mathf.SmoothDamp(rightSprite.color.a, 1f, ref velo[1], (fadeTime - time)));
 
             leftBtn.transform.localPosition = Vector3.SmoothDamp(leftBtn.transform.localPosition, startPositions[0], ref veloV3[0], (fadeTime - time));
             rightBtn.transform.localPosition = Vector3.SmoothDamp(rightBtn.transform.localPosition, startPositions[1], ref veloV3[1], (fadeTime - time));

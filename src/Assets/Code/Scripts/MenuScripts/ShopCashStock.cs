@@ -41,7 +41,7 @@ public class ShopCashStock : MonoBehaviour
 		{
 			fill.dimensions = new Vector2(x, fill.dimensions.y);
 			left.localPosition = new Vector3((x - 3f) / 2f * -1f, left.localPosition.y, left.localPosition.z);
-			right.localPosition = new Vector3((x - 3f) / 2f, left.localPosition.y, left.localPosition.z);
+			right.localPosition = new Vector3((x - 3f) / 2f, right.localPosition.y, right.localPosition.z);
 		}
 	}
 

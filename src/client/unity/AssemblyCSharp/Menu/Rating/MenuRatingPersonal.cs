@@ -359,7 +359,7 @@ public class MenuRatingPersonal : MonoBehaviour
 				rater.cup1.gameObject.SetActive(true);
 				rater.cup1Value.text = "x" + Mathf.Abs(cups[0]);
 			}
-			if (cups.Length > 0 && cups[1] > 0)
+			if (cups.Length > 1 && cups[1] > 0)
 			{
 				rater.cup2.gameObject.SetActive(true);
 				rater.cup2Value.text = "x" + Mathf.Abs(cups[1]);
@@ -382,7 +382,7 @@ public class MenuRatingPersonal : MonoBehaviour
 					myratingcup.cup1.gameObject.SetActive(true);
 					myratingcup.cup1Value.text = "x" + Mathf.Abs(cups[0]);
 				}
-				if (cups.Length > 0 && cups[1] > 0)
+				if (cups.Length > 1 && cups[1] > 0)
 				{
 					myratingcup.cup2.gameObject.SetActive(true);
 					myratingcup.cup2Value.text = "x" + Mathf.Abs(cups[1]);
@@ -518,7 +518,7 @@ public class MenuRatingPersonal : MonoBehaviour
 				rater.ismyself = true;
 			}
 
-			if (i == 100 || i == count-1) Destroy(newrow);
+			if (i == 100 || i == count-1 && myrateobj != null) Destroy(newrow);
 
 			if (rater != null) rater.Setup();
 		}
