@@ -172,7 +172,9 @@ public class ProfileTests
 		foreach (Component s in sections)
 			s.gameObject.SetActive(false);
 		Fill(b).squadInviteBtn.SetActive(false);
-		Fill(Child<ProfileMenuElement>(t, "Header"));
+		ProfileMenuElement h = Fill(Child<ProfileMenuElement>(t, "Header"));
+		h.friendInviteButton.AddComponent<tk2dUIItem>();
+		h.friendDeleteButton.AddComponent<tk2dUIItem>();
 		return b;
 	}
 
@@ -381,14 +383,13 @@ public class ProfileTests
 		ProfileMenuElement h = b.GetComponentInChildren<ProfileMenuElement>();
 		Assert.Equal((2002, "HUNTER"), (Sent("get_player_profile").GetInt("user_id"), h.name.text));
 
-		// the profile's friend buttons (no game class sends these: the server link is called as they would)
 		GameServer.Reply("friend_add", "friend_add_ok", Json("{'friends':[2002]}"));
 		GameServer.Reply("friend_remove", "friend_remove_ok", Json("{'friends':[]}"));
-		SocketServerLink.Instance.FriendAdd(PlayerProfile.user_id);
+		h.friendInviteButton.GetComponent<tk2dUIItem>().SimulateClick();
 		EngineLoop.Run(10);
 		Assert.Equal(2002, Sent("friend_add").GetInt("id"));
 		Assert.True(h.friendDeleteButton.activeSelf && !h.friendInviteButton.activeSelf);
-		SocketServerLink.Instance.FriendRemove(PlayerProfile.user_id);
+		h.friendDeleteButton.GetComponent<tk2dUIItem>().SimulateClick();
 		EngineLoop.Run(10);
 		Assert.Equal(2002, Sent("friend_remove").GetInt("id"));
 		Assert.True(h.friendInviteButton.activeSelf && !h.friendDeleteButton.activeSelf);

@@ -134,6 +134,8 @@ public class ShopTests : IDisposable
 
 		profile = Fill(Scene.Add<ProfileMenuElement>("ProfileMenuElement"));
 		profile.transferGift.AddComponent<tk2dUIItem>();
+		profile.friendInviteButton.AddComponent<tk2dUIItem>();
+		profile.friendDeleteButton.AddComponent<tk2dUIItem>();
 		profile.transferGift.AddComponent<TransferGift>().prefab = Fill(Node(null, "Gift", false).AddComponent<TransferGiftDialog>()).gameObject;
 
 		select = Scene.Add<MenuShopSelect>("ShopSelect");

@@ -58,7 +58,8 @@ public class ProfileMenuElement : MonoBehaviour
     public GameObject userId;
     void Awake()
     {
-        
+        friendInviteButton.GetComponent<tk2dUIItem>().OnClick += () => SocketServerLink.Instance.FriendAdd((int)player);
+        friendDeleteButton.GetComponent<tk2dUIItem>().OnClick += () => SocketServerLink.Instance.FriendRemove((int)player);
     }
     void OnEnable()
     {
