@@ -1,11 +1,10 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // The armory: the button the selected weapon or helmet gets, buying it, its delivery (waited out or sped up
 // with crystals) and installing it.
@@ -16,10 +15,7 @@ public class ArmoryBuyTests : IDisposable
 
 	public ArmoryBuyTests()
 	{
-		Scene.Reset();
-		// the engine reset ends objects without OnDestroy: drop the money displays of earlier tests
-		Money.OnDollarsChange = null;
-		Money.OnCryChange = null;
+		Scene.Reset(true);
 		SetTime(Now);
 	}
 
@@ -36,45 +32,8 @@ public class ArmoryBuyTests : IDisposable
 	// Logs in, reaches the Menu level and builds the Menu scene's GUI camera, input manager, dialog layer and money listener.
 	static void ToMenu()
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
-		SceneNameControl sceneName = Scene.Add<SceneNameControl>("SceneNameControl");
-		sceneName.sceneName = SniperArena.SceneNames.Menu;
-		DialogCamera dialogCamera = Scene.Add<DialogCamera>("DialogCamera");
-		dialogCamera.tag = "DialogCamera";
-		dialogCamera.centerPosition = Node(dialogCamera.transform, "CenterPosition").transform;
-		foreach (Component c in new Component[] { sceneName, dialogCamera, Scene.Add<MenuMoney>("MenuMoney"), Scene.Add<tk2dUIManager>("tk2dUIManager"), Scene.Add<tk2dCamera>("GUICamera") })
-			c.gameObject.SetActive(true);
-	}
-
-	static GameObject Node(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component
-	{
-		return Node(parent, name).AddComponent<T>();
-	}
-
-	static int Sent(string cmd)
-	{
-		return GameServer.Requests.Count(r => r.Cmd == cmd);
-	}
-
-	static ISFSObject LastParams(string cmd)
-	{
-		return GameServer.Requests.Last(r => r.Cmd == cmd).Params;
-	}
-
-	static ISFSObject Obj(params (string key, int value)[] fields)
-	{
-		ISFSObject o = new SFSObject();
-		foreach (var f in fields)
-			o.PutInt(f.key, f.value);
-		return o;
+		LogIn();
+		Activate(MenuName(), DialogLayer(), Add<MenuMoney>("MenuMoney"), Add<tk2dUIManager>("tk2dUIManager"), Add<tk2dCamera>("GUICamera"));
 	}
 
 	// What the server sends when an item has arrived: its type and its tuning.
@@ -86,7 +45,7 @@ public class ArmoryBuyTests : IDisposable
 	// The bottom scroll of the armory: five buttons (the items, then empty places), the selector turning it around.
 	static BottomScroll Scroll(bool weapons, params (string name, int type)[] items)
 	{
-		BottomScroll scroll = Scene.Add<BottomScroll>(weapons ? "ArmoryWeaponsScroll" : "ArmoryHelmetsScroll");
+		BottomScroll scroll = Add<BottomScroll>(weapons ? "ArmoryWeaponsScroll" : "ArmoryHelmetsScroll");
 		scroll.useSelector = true;
 		scroll.switchSpeed = 0.1f;
 		scroll.separator = Node(scroll.transform, "Separator");
@@ -112,8 +71,7 @@ public class ArmoryBuyTests : IDisposable
 	// One of the armory's action buttons: inactive until the armory shows it.
 	static MenuArmoryButton Button(Transform parent, MenuArmoryButton.ButtonType type)
 	{
-		GameObject go = Node(parent, type.ToString());
-		go.SetActive(false);
+		GameObject go = Node(parent, type.ToString(), false);
 		MenuArmoryButton b = go.AddComponent<MenuArmoryButton>();
 		b.buttonType = type;
 		b.button = go.AddComponent<tk2dUIItem>();
@@ -129,20 +87,6 @@ public class ArmoryBuyTests : IDisposable
 		return b;
 	}
 
-	// The girl's "another delivery is on its way" message: an inactive prefab outliving the level.
-	static GameObject MessagePrefab()
-	{
-		GameObject go = new GameObject("MessageGirl01Dialog");
-		go.SetActive(false);
-		UnityEngine.Object.DontDestroyOnLoad(go);
-		MessageGirl01Dialog d = go.AddComponent<MessageGirl01Dialog>();
-		d.dialog = Node(go.transform, "Window");
-		d.header = Child<tk2dTextMesh>(d.dialog.transform, "Header");
-		d.message = Child<tk2dTextMesh>(d.dialog.transform, "Message");
-		d.okbutton = Child<tk2dUIItem>(d.dialog.transform, "OkButton");
-		return go;
-	}
-
 	static GameObject Stat(Transform parent, string name)
 	{
 		return Child<MenuUpgradeStat>(parent, name).gameObject;
@@ -156,13 +100,12 @@ public class ArmoryBuyTests : IDisposable
 		BottomScroll scroll = weapons
 			? Scroll(true, ("ORSIS", 1), ("SR25", 2), ("DSR50", 3), ("EmptyBtn1", -1), ("EmptyBtn2", -1))
 			: Scroll(false, ("EmptyBtn1", -1), ("EmptyBtn2", -1), ("RECON", 1), ("none", 0), ("EmptyBtn3", -1));
-		MenuArmory armory = Scene.Add<MenuArmory>(weapons ? "ArmoryWeapon" : "ArmoryHelmets");
+		MenuArmory armory = Add<MenuArmory>(weapons ? "ArmoryWeapon" : "ArmoryHelmets");
 		Transform t = armory.transform;
 		armory.item = item;
 		armory.bottomNavigator = scroll;
 		armory.description = Child<tk2dTextMesh>(t, "Description");
-		armory.girlRequired = Node(t, "GirlRequired");
-		armory.girlRequired.SetActive(false);
+		armory.girlRequired = Node(t, "GirlRequired", false);
 		armory.girlRequiredText = Child<tk2dTextMesh>(armory.girlRequired.transform, "Text");
 		Transform stats = Node(t, "Stats").transform;
 		armory.stats = new MenuUpgradeStats
@@ -194,7 +137,7 @@ public class ArmoryBuyTests : IDisposable
 			armory.model = loaded.transform;
 		}
 		MenuArmoryButtons buttons = armory.buttons = Child<MenuArmoryButtons>(t, "Buttons");
-		buttons.messagedialogprefab = MessagePrefab();
+		buttons.messagedialogprefab = MessagePrefab<MessageGirl01Dialog>().gameObject;
 		buttons.delivery = Button(buttons.transform, MenuArmoryButton.ButtonType.delivery);
 		buttons.install = Button(buttons.transform, MenuArmoryButton.ButtonType.install);
 		buttons.installed = Button(buttons.transform, MenuArmoryButton.ButtonType.installed);
@@ -244,7 +187,7 @@ public class ArmoryBuyTests : IDisposable
 
 	static MenuElements Page(string name, params GameObject[] elements)
 	{
-		MenuElements page = Scene.Add<MenuElements>(name);
+		MenuElements page = Add<MenuElements>(name);
 		page.background = Node(page.transform, "Background").transform;
 		page.elements = elements.Select(e => e.transform).ToArray();
 		return page;
@@ -253,41 +196,14 @@ public class ArmoryBuyTests : IDisposable
 	// The navigator standing on the weapons armory page, with the shop page (cash and crystals tabs) to go to.
 	static MenuNavigator Navigator(MenuArmory armory, out MenuShopBase shop)
 	{
-		MenuShopBase shopBase = shop = Scene.Add<MenuShopBase>("ShopBaseMenuElements");
-		shop.tabs = Child<MenuTabsControl>(shop.transform, "Tabs");
-		foreach (string part in new[] { "Separator", "Border", "Selector" })
-			Scene.Set(shop.tabs, part.ToLower(), Child<tk2dSlicedSprite>(shop.tabs.transform, part));
-		shop.tabs.mask = Child<tk2dUIMask>(shop.tabs.transform, "Mask");
-		shop.tabs.buttons = new[] { "CashTab", "CrystalsTab" }.Select(n =>
-		{
-			tk2dUIItem b = Child<tk2dUIItem>(shopBase.tabs.transform, n);
-			b.gameObject.AddComponent<BoxCollider>();
-			Child<tk2dSlicedSprite>(b.transform, "Back");
-			Child<tk2dTextMesh>(b.transform, "Label");
-			return b;
-		}).ToArray();
-		shop.sections = new[]
-		{
-			new MenuShopBase.Section { type = MenuShopBase.Sections.cash, obj = Node(shop.transform, "Cash") },
-			new MenuShopBase.Section { type = MenuShopBase.Sections.diamons, obj = Node(shop.transform, "Crystals") },
-		};
+		shop = Shop();
 		MenuElements armoryPage = Page("ArmoryWeaponMenu", armory.gameObject);
 		MenuPreview3dObjects preview = armoryPage.gameObject.AddComponent<MenuPreview3dObjects>();
 		preview.elements = new[] { new MenuPreview3dObjects.PreviewElement3D { obj = armory.model } };
 		MenuElements shopPage = Page("ShopBaseMenu", shop.gameObject);
 		armoryPage.gameObject.SetActive(true);
 		shopPage.gameObject.SetActive(true);
-
-		MenuNavigator nav = Scene.Add<MenuNavigator>("MenuNavigator");
-		nav.history = new List<MenuElements> { armoryPage };
-		nav.speed = 10;
-		nav.topMenu = Node(nav.transform, "TopMenu").transform;
-		nav.backBtn = Child<tk2dUIItem>(nav.transform, "BackBtn");
-		nav.backgroundClassic = Node(nav.transform, "Background").transform;
-		nav.mask = Child<tk2dUIMask>(nav.transform, "Mask");
-		nav.mask.transform.localPosition = new Vector3(-1550, 0, 0);
-		nav.gameObject.SetActive(true);
-		return nav;
+		return Scene.Navigator(armoryPage);
 	}
 
 	static Weapon W(int type)
@@ -351,7 +267,7 @@ public class ArmoryBuyTests : IDisposable
 		b.upgrade.button.SimulateClick();
 		Assert.Equal(15000 - 12000, Money.Dollars);
 		Assert.Equal(1, Sent("buyweapon"));
-		Assert.Equal(2, LastParams("buyweapon").GetInt("weapontype"));
+		Assert.Equal(2, Last("buyweapon").GetInt("weapontype"));
 		Assert.False(b.upgrade.button.collider.enabled);
 		Assert.True(ScrollLocked(armory));
 
@@ -388,7 +304,7 @@ public class ArmoryBuyTests : IDisposable
 		b.delivery.button.SimulateClick();
 		Assert.Equal(120 - 8, Money.Cry);
 		Assert.Equal(1, Sent("forceweapondelivery"));
-		Assert.Equal(2, LastParams("forceweapondelivery").GetInt("weapontype"));
+		Assert.Equal(2, Last("forceweapondelivery").GetInt("weapontype"));
 		Assert.True(ScrollLocked(armory));
 
 		Shows(armory, b.install);
@@ -415,7 +331,7 @@ public class ArmoryBuyTests : IDisposable
 		SetTime(Now + 1);
 		EngineLoop.Run(60);
 		Assert.Equal(1, Sent("checkweapondelivery"));
-		Assert.Equal(2, LastParams("checkweapondelivery").GetInt("weapontype"));
+		Assert.Equal(2, Last("checkweapondelivery").GetInt("weapontype"));
 		Assert.Equal("^Cffb400FF0:00:00", b.delivery.timeText.text);
 		Shows(armory, b.install);
 		Assert.True(W(2).purchasingOptions.delivered);
@@ -438,7 +354,7 @@ public class ArmoryBuyTests : IDisposable
 
 		b.install.button.SimulateClick();
 		Assert.Equal(1, Sent("installweapon"));
-		Assert.Equal(2, LastParams("installweapon").GetInt("weapontype"));
+		Assert.Equal(2, Last("installweapon").GetInt("weapontype"));
 		Assert.False(b.install.button.collider.enabled);
 
 		Shows(armory, b.installed);
@@ -466,18 +382,18 @@ public class ArmoryBuyTests : IDisposable
 		Assert.Equal("8 000", b.upgrade.costText[0].text);
 		b.upgrade.button.SimulateClick();
 		Assert.Equal(15000 - 8000, Money.Dollars);
-		Assert.Equal(1, LastParams("buyhelmet").GetInt("helmettype"));
+		Assert.Equal(1, Last("buyhelmet").GetInt("helmettype"));
 
 		Shows(armory, b.delivery);
 		Assert.Equal("^Cffb400FF1:00:00", b.delivery.timeText.text);
 		Assert.Equal("20", b.delivery.costText[0].text);
 		b.delivery.button.SimulateClick();
 		Assert.Equal(120 - 20, Money.Cry);
-		Assert.Equal(1, LastParams("forcehelmetdelivery").GetInt("helmettype"));
+		Assert.Equal(1, Last("forcehelmetdelivery").GetInt("helmettype"));
 
 		Shows(armory, b.install);
 		b.install.button.SimulateClick();
-		Assert.Equal(1, LastParams("installhelmet").GetInt("helmettype"));
+		Assert.Equal(1, Last("installhelmet").GetInt("helmettype"));
 		Shows(armory, b.installed);
 		Assert.Equal("RECON", Helmets.GetActiveHelmet().name);
 		Assert.False(Helmets.GetHelmetViaType(0).purchasingOptions.active);
@@ -554,7 +470,7 @@ public class ArmoryBuyTests : IDisposable
 		W(2).purchasingOptions.delivered = true;
 		b.upgrade.button.SimulateClick();
 		Assert.Equal(500 - 250, Money.Cry);
-		Assert.Equal(3, LastParams("buyweapon").GetInt("weapontype"));
+		Assert.Equal(3, Last("buyweapon").GetInt("weapontype"));
 		Assert.Empty(DialogCamera.Instance.dialogs);
 	}
 }

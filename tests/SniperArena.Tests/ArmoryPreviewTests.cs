@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // Browsing the armory in 3D: the bottom item list, the weapon/helmet preview blocks with their arrows and full screen,
 // the models loaded from the file server behind a loader, their rotation by drag, and the lock on the helmet buttons.
@@ -29,31 +28,18 @@ public class ArmoryPreviewTests : IDisposable
 
 	static void LogIn()
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
+		Scene.LogIn();
 		SniperArena.inputType = SniperArena.InputType.mouse;
 	}
 
 	// The GUI camera (tk2d's camera maps one unit to a pixel: the engine stand-in's camera gets that by its scale) and the UI manager.
 	static void GuiCamera()
 	{
-		Scene.Add<tk2dUIManager>("UIManager").gameObject.SetActive(true);
-		tk2dCamera camera = Scene.Add<tk2dCamera>("GUICamera");
+		Add<tk2dUIManager>("UIManager").gameObject.SetActive(true);
+		tk2dCamera camera = Add<tk2dCamera>("GUICamera");
 		camera.gameObject.AddComponent<Camera>();
 		camera.transform.localScale = new Vector3(Screen.height, Screen.height, 1);
 		camera.gameObject.SetActive(true);
-	}
-
-	static GameObject Node(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component
-	{
-		return Node(parent, name).AddComponent<T>();
 	}
 
 	// The host's finger held on an item: tk2d raises the item's down events now and the up events at Release
@@ -72,13 +58,6 @@ public class ArmoryPreviewTests : IDisposable
 		Raise(item, "OnUpUIItem", item);
 	}
 
-	static void Raise(tk2dUIItem item, string name, params object[] args)
-	{
-		Delegate handlers = (Delegate)typeof(tk2dUIItem).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
-		if (handlers != null)
-			handlers.DynamicInvoke(args);
-	}
-
 	static void Touch(float x, TouchPhase phase)
 	{
 		Input.touches = new[] { new Touch { fingerId = 0, position = new Vector2(x, 60), phase = phase } };
@@ -91,7 +70,7 @@ public class ArmoryPreviewTests : IDisposable
 	static BottomScroll WeaponList(List<string> selected)
 	{
 		GuiCamera();
-		BottomScroll list = Scene.Add<BottomScroll>("BottomNavigator");
+		BottomScroll list = Add<BottomScroll>("BottomNavigator");
 		list.useSelector = true;
 		list.switchSpeed = 5;
 		list.border = Child<tk2dSlicedSprite>(list.transform, "Border");
@@ -206,10 +185,9 @@ public class ArmoryPreviewTests : IDisposable
 	// its loader and the loader's control.
 	static MenuWeaponLoaded WeaponModel(Transform parent)
 	{
-		MenuWeaponLoaded loaded = Scene.Add<MenuWeaponLoaded>("WeaponLoaded", parent);
+		MenuWeaponLoaded loaded = Add<MenuWeaponLoaded>("WeaponLoaded", parent);
 		loaded.loadingBundle = Child<LoadingBundle>(loaded.transform.parent, "WeaponLoadingBundle");
-		loaded.loader = Node(loaded.transform.parent, "Loader");
-		loaded.loader.SetActive(false);
+		loaded.loader = Node(loaded.transform.parent, "Loader", false);
 		MenuArmoryPosCorrection position = loaded.gameObject.AddComponent<MenuArmoryPosCorrection>();
 		position.menuWeaponLoaded = loaded;
 		position.scaleWeapons = new[] { new MenuArmoryPosCorrection.ScaleWeapons { weaponType = 1, localPosition = new Vector3(-4, 1, 0) } };
@@ -224,7 +202,7 @@ public class ArmoryPreviewTests : IDisposable
 	// The helmet's 3D place: MenuHelmetsLoaded and its HelmetController.
 	static MenuHelmetsLoaded HelmetModel(Transform parent)
 	{
-		MenuHelmetsLoaded loaded = Scene.Add<MenuHelmetsLoaded>("HelmetsLoaded", parent);
+		MenuHelmetsLoaded loaded = Add<MenuHelmetsLoaded>("HelmetsLoaded", parent);
 		loaded.loadingBundle = Child<LoadingBundle>(loaded.transform.parent, "HelmetLoadingBundle");
 		loaded.loader = Node(loaded.transform.parent, "HelmetLoader");
 		loaded.helmetcontroller = Child<HelmetController>(loaded.transform, "HelmetController");
@@ -300,9 +278,8 @@ public class ArmoryPreviewTests : IDisposable
 	{
 		GuiCamera();
 		model = new GameObject("Model").transform;
-		loader = new GameObject("Loader");
-		loader.SetActive(false);
-		Menu3DElementInputRotate rotate = Scene.Add<Menu3DElementInputRotate>("ModelTouchArea");
+		loader = Node(null, "Loader", false);
+		Menu3DElementInputRotate rotate = Add<Menu3DElementInputRotate>("ModelTouchArea");
 		rotate.gameObject.AddComponent<BoxCollider>();
 		rotate.gameObject.AddComponent<tk2dUIItem>();
 		rotate.element = model;
@@ -402,8 +379,7 @@ public class ArmoryPreviewTests : IDisposable
 	// the model), fill, full screen button, and the 3D model's place (ModelBlock/Element3D/<loaded>).
 	static GameObject Block(Transform preview, string name, SniperArena.Items item, Preview p)
 	{
-		GameObject block = Node(preview, name);
-		block.SetActive(false);
+		GameObject block = Node(preview, name, false);
 		block.AddComponent<ItemTypes>().item = item;
 		tk2dTextMesh header = Child<tk2dTextMesh>(block.transform, "Header");
 		header.gameObject.AddComponent<PreviewMenuHeader>();
@@ -430,7 +406,7 @@ public class ArmoryPreviewTests : IDisposable
 		fullscreen.topMenuControl = p.top;
 		fullscreen.bottomMenuControl = p.bottom;
 		fullscreen.header = header.gameObject;
-		Scene.Set(fullscreen, "m_Description", description.gameObject);
+		Set(fullscreen, "m_Description", description.gameObject);
 		fullscreen.elementBorder = border;
 		fullscreen.fadeTime = 0.3f;
 		fullscreen.fullScreenTime = 10;
@@ -452,7 +428,7 @@ public class ArmoryPreviewTests : IDisposable
 			links.posCorrection.presets = new[] { new MenuPreviewWeaponPosCorrection.Preset { weaponType = 1, position = new Vector3(-3, 1, 0) } };
 			links.posScale = links.weaponLoaded.gameObject.AddComponent<MenuPreviewWeaponSizeCorrection>();
 			links.posScale.presets = new[] { new MenuPreviewWeaponSizeCorrection.Preset { weaponType = 1, localScale = new Vector3(0.8f, 0.8f, 0.8f) } };
-			Scene.Set(links, "m_WeaponDescription", description);
+			Set(links, "m_WeaponDescription", description);
 		}
 		else
 		{
@@ -462,7 +438,7 @@ public class ArmoryPreviewTests : IDisposable
 			links.helmetsLoaded.loadingBundle = links.helmetsLoading;
 			links.helmetsLoaded.loader = rotate.loader;
 			links.helmetsLoaded.helmetcontroller = Child<HelmetController>(links.helmetsLoaded.transform, "HelmetController");
-			Scene.Set(links, "m_HelmetDescription", description);
+			Set(links, "m_HelmetDescription", description);
 		}
 		block.SetActive(true);
 		return block;
@@ -483,10 +459,10 @@ public class ArmoryPreviewTests : IDisposable
 	static Preview PreviewMenu()
 	{
 		GuiCamera();
-		Scene.Add<DeliveryNotificator>("DeliveryNotificator").gameObject.SetActive(true);
+		Add<DeliveryNotificator>("DeliveryNotificator").gameObject.SetActive(true);
 		Preview p = new Preview { top = new GameObject("TopMenu").transform, bottom = new GameObject("BottomMenu").transform };
 		p.bottom.localPosition = new Vector3(0, -300, 0);
-		p.elements = Scene.Add<PreviewMenuElements>("Preview");
+		p.elements = Add<PreviewMenuElements>("Preview");
 		p.elements.gameObject.AddComponent<MenuPrevewSwitchControl>();
 		p.elements.switchSpeed = 10;
 		p.helmet = Block(p.elements.transform, "HelmetBlock", SniperArena.Items.helmet, p);
@@ -500,7 +476,7 @@ public class ArmoryPreviewTests : IDisposable
 		p.elements.loadingweaponcamobundle = Child<LoadingBundle>(p.elements.transform.parent, "WeaponCamoLoading");
 		p.elements.control3Dobjects = Child<MenuPreview3dObjects>(p.elements.transform.parent, "Preview3DObjects");
 		p.elements.control3Dobjects.elements = new[] { new MenuPreview3dObjects.PreviewElement3D() };
-		p.arrows = Scene.Add<PreviewMenuSwitch>("SwitchBtns", p.elements.transform);
+		p.arrows = Add<PreviewMenuSwitch>("SwitchBtns", p.elements.transform);
 		p.arrows.leftBtn = Arrow(p.arrows.transform, "LeftBtn");
 		p.arrows.rightBtn = Arrow(p.arrows.transform, "RightBtn");
 		p.arrows.fadeTime = 0.3f;
@@ -670,8 +646,7 @@ public class ArmoryPreviewTests : IDisposable
 	// The lock overlay prefab (an asset: kept under an inactive holder, so it is active itself as a prefab is).
 	static GameObject LockPrefab()
 	{
-		GameObject assets = new GameObject("Assets");
-		assets.SetActive(false);
+		GameObject assets = Node(null, "Assets", false);
 		MenuBottomLockBtn lockBtn = Child<MenuBottomLockBtn>(assets.transform, "LockBtn");
 		lockBtn.textColor = lockBtn.iconColor = Color.red;
 		lockBtn.normaltextColor = lockBtn.normaliconColor = Color.white;
@@ -682,7 +657,7 @@ public class ArmoryPreviewTests : IDisposable
 	// A bottom menu button (upgrade or paint) with its icon, label and fill, and LockBtnForHelmetNone.
 	static LockBtnForHelmetNone BottomButton(string name, GameObject lockPrefab, bool paint)
 	{
-		LockBtnForHelmetNone button = Scene.Add<LockBtnForHelmetNone>(name);
+		LockBtnForHelmetNone button = Add<LockBtnForHelmetNone>(name);
 		button.gameObject.AddComponent<tk2dUIItem>();
 		button.gameObject.AddComponent<BoxCollider>().center = new Vector3(60, 20, 0);
 		button.lockBtn = lockPrefab;

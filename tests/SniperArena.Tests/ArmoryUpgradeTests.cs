@@ -1,11 +1,10 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // Upgrading a part of the weapon or the helmet: the upgrade menu's parts bar, its stages, the stats preview and the
 // buttons that buy, speed up, check and install a stage as the server answers.
@@ -13,56 +12,15 @@ public class ArmoryUpgradeTests
 {
 	public ArmoryUpgradeTests()
 	{
-		Scene.Reset();
-		// the engine reset ends objects without OnDestroy: drop the money displays of earlier tests
-		Money.OnDollarsChange = null;
-		Money.OnCryChange = null;
+		Scene.Reset(true);
 		SniperArena.currentItem = SniperArena.Items.weapon;
 	}
 
 	// Logs in, reaches the Menu level and builds the Menu scene's dialog layer, UI manager and GUI camera.
 	static void ToMenu()
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
-		SceneNameControl sceneName = Scene.Add<SceneNameControl>("SceneNameControl");
-		sceneName.sceneName = SniperArena.SceneNames.Menu;
-		DialogCamera dialogCamera = Scene.Add<DialogCamera>("DialogCamera");
-		dialogCamera.tag = "DialogCamera";
-		dialogCamera.centerPosition = Node(dialogCamera.transform, "CenterPosition").transform;
-		dialogCamera.dialogPrefabs.Add(MessagePrefab<MessageGirl02Dialog>().gameObject);
-		foreach (Component c in new Component[] { sceneName, dialogCamera, Scene.Add<tk2dUIManager>("tk2dUIManager"), Scene.Add<tk2dCamera>("GUICamera") })
-			c.gameObject.SetActive(true);
-	}
-
-	static GameObject Node(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component
-	{
-		return Node(parent, name).AddComponent<T>();
-	}
-
-	static List<GameObject> Dialogs()
-	{
-		return DialogCamera.Instance.dialogs;
-	}
-
-	static int Sent(string cmd)
-	{
-		return GameServer.Requests.Count(r => r.Cmd == cmd);
-	}
-
-	static ISFSObject Obj(params (string key, int value)[] fields)
-	{
-		ISFSObject o = new SFSObject();
-		foreach (var f in fields)
-			o.PutInt(f.key, f.value);
-		return o;
+		LogIn();
+		Activate(MenuName(), DialogLayer(MessagePrefab<MessageGirl02Dialog>().gameObject), Add<tk2dUIManager>("tk2dUIManager"), Add<tk2dCamera>("GUICamera"));
 	}
 
 	// The server's answer about a weapon's (or helmet's) part stage.
@@ -71,31 +29,12 @@ public class ArmoryUpgradeTests
 		return Obj((item + "type", type), (item + "parttype", part), (item + "partstage", stage));
 	}
 
-	static int Now()
-	{
-		return Util.GetUTCUnixTimeSecsLikeInt();
-	}
-
 	// A translation of the current language for a word the server's localizations don't hold.
 	static string Word(string key, string text)
 	{
 		Localization.SetupWord(key);
 		Localization.AddTranslate(key, text, Localization.currentLanguage);
 		return text;
-	}
-
-	// A message dialog prefab as an asset: inactive, outliving the level, its window with the texts and the OK button.
-	static T MessagePrefab<T>() where T : MessageGirl01Dialog
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		UnityEngine.Object.DontDestroyOnLoad(go);
-		T dialog = go.AddComponent<T>();
-		dialog.dialog = Node(go.transform, "Window");
-		dialog.header = Child<tk2dTextMesh>(dialog.dialog.transform, "Header");
-		dialog.message = Child<tk2dTextMesh>(dialog.dialog.transform, "Message");
-		dialog.okbutton = Child<tk2dUIItem>(dialog.dialog.transform, "OkButton");
-		return dialog;
 	}
 
 	// One of the buy / speed up / install / installed buttons: its collider, the price and the time left.
@@ -156,7 +95,7 @@ public class ArmoryUpgradeTests
 			else
 				btn.AddComponent<MenuUpdHelmetButton>().helmetPart = (HelmetPart.HelmetPartType)Enum.Parse(typeof(HelmetPart.HelmetPartType), part);
 			DeliveryInUpgradesLabel label = Child<DeliveryInUpgradesLabel>(btn.transform, "DeliveryLabel");
-			Scene.Set(label, "m_Sprite", label.gameObject.AddComponent<tk2dSprite>());
+			Set(label, "m_Sprite", label.gameObject.AddComponent<tk2dSprite>());
 		}
 		return bar;
 	}
@@ -164,7 +103,7 @@ public class ArmoryUpgradeTests
 	// The upgrade menu of the weapon or the helmet as the Menu scene holds it, opened (activated).
 	static MenuUpgrade UpgradeMenu(SniperArena.Items item)
 	{
-		MenuUpgrade menu = Scene.Add<MenuUpgrade>(item == SniperArena.Items.weapon ? "UpgradeWeapon" : "UpgradeHelmet");
+		MenuUpgrade menu = Add<MenuUpgrade>(item == SniperArena.Items.weapon ? "UpgradeWeapon" : "UpgradeHelmet");
 		menu.item = item;
 		Transform t = menu.transform;
 
@@ -256,53 +195,6 @@ public class ArmoryUpgradeTests
 	static bool Selector(MenuUpgrade menu)
 	{
 		return menu.partNavigator.selector.GetComponent<tk2dUIItem>().enabled;
-	}
-
-	// The navigator with the main menu and the shop (its cash and crystals tabs), on the main menu.
-	static MenuNavigator Navigator(out MenuShopBase shop)
-	{
-		MenuShopBase shopBase = shop = Scene.Add<MenuShopBase>("ShopBaseMenuElements");
-		shop.tabs = Child<MenuTabsControl>(shop.transform, "Tabs");
-		foreach (string part in new[] { "Separator", "Border", "Selector" })
-			Scene.Set(shop.tabs, part.ToLower(), Child<tk2dSlicedSprite>(shop.tabs.transform, part));
-		shop.tabs.mask = Child<tk2dUIMask>(shop.tabs.transform, "Mask");
-		shop.tabs.buttons = new[] { "CashTab", "CrystalsTab" }.Select(n =>
-		{
-			tk2dUIItem b = Child<tk2dUIItem>(shopBase.tabs.transform, n);
-			b.gameObject.AddComponent<BoxCollider>();
-			Child<tk2dSlicedSprite>(b.transform, "Back");
-			Child<tk2dTextMesh>(b.transform, "Label");
-			return b;
-		}).ToArray();
-		shop.sections = new[]
-		{
-			new MenuShopBase.Section { type = MenuShopBase.Sections.cash, obj = Node(shop.transform, "Cash") },
-			new MenuShopBase.Section { type = MenuShopBase.Sections.diamons, obj = Node(shop.transform, "Crystals") },
-		};
-		MenuElements main = MenuPage("MainMenu", Node(null, "MainPanel"));
-		MenuPage("ShopBaseMenu", shop.gameObject);
-		shop.gameObject.SetActive(false);
-
-		MenuNavigator nav = Scene.Add<MenuNavigator>("MenuNavigator");
-		nav.history = new List<MenuElements> { main };
-		nav.pose = 0;
-		nav.speed = 10;
-		nav.topMenu = Node(nav.transform, "TopMenu").transform;
-		nav.backBtn = Child<tk2dUIItem>(nav.transform, "BackBtn");
-		nav.backgroundClassic = Node(nav.transform, "Background").transform;
-		nav.mask = Child<tk2dUIMask>(nav.transform, "Mask");
-		nav.mask.transform.localPosition = new Vector3(-1550, 0, 0);
-		nav.gameObject.SetActive(true);
-		return nav;
-	}
-
-	static MenuElements MenuPage(string name, params GameObject[] elements)
-	{
-		MenuElements menu = Scene.Add<MenuElements>(name);
-		menu.background = Node(menu.transform, "Background").transform;
-		menu.elements = elements.Select(e => e.transform).ToArray();
-		menu.gameObject.SetActive(true);
-		return menu;
 	}
 
 	// The player's helmet becomes the RECON (the login's helmet, "none", has no parts).

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Sfs2X;
@@ -8,6 +7,7 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // Battle jobs 3-4 in a minimal Game scene: damage, death and respawn; boosters, the IR device, map bonuses.
 public class BattleDamageTests
@@ -58,11 +58,6 @@ public class BattleDamageTests
 		Push("kill", "{'shooter':'Enemy','target':'@me','target_deaths':" + deaths + "}");
 	}
 
-	static List<ExtensionRequest> Sent(string cmd)
-	{
-		return GameServer.Requests.Where(r => r.Cmd == cmd).ToList();
-	}
-
 	static void Click(Component c)
 	{
 		c.GetComponent<tk2dUIItem>().SimulateClick();
@@ -95,7 +90,7 @@ public class BattleDamageTests
 		foreach (string f in fields)
 		{
 			GameObject go = Node(f, owner.transform);
-			Scene.Set(owner, f, owner.GetType().GetField(f).FieldType == typeof(Transform) ? go.transform : go);
+			Set(owner, f, owner.GetType().GetField(f).FieldType == typeof(Transform) ? go.transform : go);
 		}
 	}
 
@@ -106,7 +101,7 @@ public class BattleDamageTests
 			T part = Add<T>(f, owner.transform);
 			if (part is tk2dUIItem)
 				part.gameObject.AddComponent<BoxCollider>();
-			Scene.Set(owner, f, part);
+			Set(owner, f, part);
 		}
 	}
 
@@ -152,8 +147,7 @@ public class BattleDamageTests
 	// Logged in, in the game room, the Game scene built (the helmet's IR battery given) and the battle on.
 	void Battle(double battery = 0)
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
+		LogIn();
 		SniperArena.gametoload = SniperArena.GameNames.Map01;
 		SniperArena.battle_mode = 0;
 		ServerData.vars["RESPAWN_TIME"] = ServerData.vars["RESPAWN_COST_TYPE1"] = 5;
@@ -226,7 +220,7 @@ public class BattleDamageTests
 
 		spawns = Root("SpawnPoints").AddComponent<GameSpawnPoints>();
 		MapBonusSpawner bonuses = Root("Bonuses").AddComponent<MapBonusSpawner>();
-		Scene.Set(bonuses, "m_BonusPrefabs", new[] { MapBonus.MapBonusType.Battery, MapBonus.MapBonusType.Health }.Select(t =>
+		Set(bonuses, "m_BonusPrefabs", new[] { MapBonus.MapBonusType.Battery, MapBonus.MapBonusType.Health }.Select(t =>
 		{
 			MapBonus b = Add<MapBonus>(t.ToString(), assets, "MapBonus");
 			b.BonusType = t;
@@ -301,9 +295,9 @@ public class BattleDamageTests
 		Assert.True(Eyes.enabled && blood.highSplatter.color.a > 0.8f);
 		EngineLoop.Run(75);
 		Assert.True(stats.statisticMeshes.activeSelf);
-		Assert.Empty(Sent("checkrespawn"));
+		Assert.Empty(Requests("checkrespawn"));
 		Assert.True(EngineLoop.RunUntil(() => buttons.gameObject.activeSelf, 300));
-		Assert.Single(Sent("checkrespawn"));
+		Assert.Single(Requests("checkrespawn"));
 		Assert.False(stats.respawnblock.activeSelf || stats.statisticMeshes.activeSelf || Eyes.enabled);
 		EngineLoop.Run(60);
 		Assert.Equal(1f, health.normalbar.Value, 2);
@@ -347,7 +341,7 @@ public class BattleDamageTests
 		EngineLoop.Run(60);
 		Click(stats.forcerespawnbuttonUnactive);
 		Push("respawn", MeBack);
-		Assert.Empty(Sent("forcerespawn"));
+		Assert.Empty(Requests("forcerespawn"));
 		Assert.Equal(3, Money.Cry);
 
 		Money.Cry = 20;
@@ -355,11 +349,11 @@ public class BattleDamageTests
 		EngineLoop.Run(60);
 		GameServer.Reply("forcerespawn", "respawn", Json(MeBack));
 		Click(stats.forcerespawnbutton);
-		Assert.Single(Sent("forcerespawn"));
+		Assert.Single(Requests("forcerespawn"));
 		Assert.Equal(15, Money.Cry);
 		Assert.True(buttons.gameObject.activeSelf);
 		EngineLoop.Run(250);
-		Assert.Empty(Sent("checkrespawn"));
+		Assert.Empty(Requests("checkrespawn"));
 	}
 
 	[Fact]
@@ -370,7 +364,7 @@ public class BattleDamageTests
 		GameBooster heal = Boosters("health").GetComponent<GameBooster>();
 		Assert.Equal("2", heal.valueMesh.text);
 		Click(heal);
-		ExtensionRequest use = Assert.Single(Sent("use_booster"));
+		ExtensionRequest use = Assert.Single(Requests("use_booster"));
 		Assert.Equal(0, use.Params.GetInt("type") + use.Params.GetInt("permanent"));
 		Push("booster_on", "{'name':'@me','type':0,'amount':1}");
 		Assert.Equal("1", heal.valueMesh.text);
@@ -388,15 +382,15 @@ public class BattleDamageTests
 		Click(bullet);
 		Push("booster_rejected", "{'type':1,'amount':3}");
 		Click(bullet);
-		Assert.Equal(2, Sent("use_booster").Count);
+		Assert.Equal(2, Requests("use_booster").Count);
 		Push("booster_on", "{'name':'@me','type':1,'amount':2}");
 		Assert.Equal(Color.red, bullet.scope.color);
 		Click(bullet);
-		Assert.Equal(1, Sent("use_booster").Last().Params.GetInt("permanent"));
+		Assert.Equal(1, Requests("use_booster").Last().Params.GetInt("permanent"));
 		Push("booster_permanent", "{'type':1}");
 		Assert.Equal(Color.red, bullet.valueMesh.color);
 		Click(bullet);
-		Assert.Equal(1, Assert.Single(Sent("off_booster")).Params.GetInt("type"));
+		Assert.Equal(1, Assert.Single(Requests("off_booster")).Params.GetInt("type"));
 		Push("booster_off", "{'name':'@me','type':1,'permanent':1}");
 		Assert.Equal(new Color(1, 0.7058824f, 0, 1), bullet.valueMesh.color);
 		Push("booster_off", "{'name':'@me','type':1,'permanent':0}");
@@ -413,7 +407,7 @@ public class BattleDamageTests
 		Click(heal);
 		Assert.Equal("BtnUnactive", background.CurrentSprite.name);
 		Click(heal.buybutton);
-		Assert.Empty(Sent("buy_booster_in_battle"));
+		Assert.Empty(Requests("buy_booster_in_battle"));
 		Assert.True(heal.confirm.activeSelf);
 		EngineLoop.Run(40);
 		Click(heal);
@@ -423,7 +417,7 @@ public class BattleDamageTests
 		Click(heal);
 		Assert.Equal("BtnBlue", background.CurrentSprite.name);
 		Click(heal.buybutton);
-		Assert.Equal(4, Assert.Single(Sent("buy_booster_in_battle")).Params.GetInt("id"));
+		Assert.Equal(4, Assert.Single(Requests("buy_booster_in_battle")).Params.GetInt("id"));
 		Assert.Equal(90, Money.Cry);
 		Assert.False(heal.confirm.activeSelf);
 		Push("shop_buy_ok", "{'group':3,'id':4}");
@@ -444,7 +438,7 @@ public class BattleDamageTests
 		Assert.True(EngineLoop.RunUntil(() => device.state == GameSpecialDevice.States.on, 60));
 		Assert.Equal(BlackScreen.States.hided, black.state);
 		EngineLoop.Run(175);
-		Assert.Equal(1, Sent("ir_work_time")[0].Params.GetInt("time"));
+		Assert.Equal(1, Requests("ir_work_time")[0].Params.GetInt("time"));
 		Assert.Equal("5", device.counterMesh.text);
 		Assert.True(buttons.hideButton.GetComponent<SpecialButton>().mask.size.y > 30);
 		Assert.True(EngineLoop.RunUntil(() => device.state == GameSpecialDevice.States.off, 500));
@@ -493,7 +487,7 @@ public class BattleDamageTests
 		// the player's bullet lands on the battery: GameShoot raises OnTargetHit with what it hit
 		((Action<GameObject>)typeof(GameShoot).GetField("OnTargetHitHandler", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))(battery.gameObject);
 		EngineLoop.Run(2);
-		Assert.Equal(2, Assert.Single(Sent("bonuscheckhit")).Params.GetInt("spawnid"));
+		Assert.Equal(2, Assert.Single(Requests("bonuscheckhit")).Params.GetInt("spawnid"));
 		Assert.Single(Bonuses());
 		Push("bonushit", "{'shooter':'@me','bonustype':5,'reward':10,'spawnid':2}");
 		Assert.Equal("18", device.counterMesh.text);

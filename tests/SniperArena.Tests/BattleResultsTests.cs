@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // The battle's log and scoreboard (vote for replay, energy, exit) and the battle results in the menu.
 public class BattleResultsTests : IDisposable
@@ -29,24 +29,12 @@ public class BattleResultsTests : IDisposable
 		ForcedNavigator.showscreen = ForcedNavigator.ForcedScreens.None;
 		Scene.Reset();
 	}
-
-	static ISFSObject Json(string json) => SFSObject.NewFromJsonData(json.Replace('\'', '"'));
 	static string Me => SAUser.DEVICE_ID;
 	// The socket processes the server's messages ten times a second.
 	static void Arrive() => EngineLoop.Run(6);
 	static bool Sent(string cmd) => GameServer.Requests.Any(r => r.Cmd == cmd);
 
 	static string[] Texts(params tk2dTextMesh[] meshes) => meshes.Select(m => m.text).ToArray();
-
-	static GameObject Node(string name, Transform parent, bool active = true)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		go.SetActive(active);
-		return go;
-	}
-
-	static T Add<T>(string name, Transform parent) where T : Component => Node(name, parent).AddComponent<T>();
 
 	static Component Part(GameObject go, Type t)
 	{
@@ -62,7 +50,7 @@ public class BattleResultsTests : IDisposable
 	static T Parts<T>(T owner, Transform parent = null, params string[] skip) where T : class
 	{
 		if (owner is DialogBasic d && d.dialog == null)
-			d.dialog = Node("dialog", d.transform);
+			d.dialog = Node(d.transform, "dialog");
 		parent = parent ?? (owner is DialogBasic dialog ? dialog.dialog.transform : ((Component)(object)owner).transform);
 		foreach (FieldInfo f in owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 		{
@@ -75,35 +63,29 @@ public class BattleResultsTests : IDisposable
 			else if (t.IsClass && t.IsSerializable && t.Namespace == null && !typeof(Delegate).IsAssignableFrom(t))
 			{
 				f.SetValue(owner, v = v ?? Activator.CreateInstance(t));
-				Parts(v, Node(f.Name, parent).transform);
+				Parts(v, Node(parent, f.Name).transform);
 			}
 			else if (v == null && t == typeof(GameObject))
-				f.SetValue(owner, Node(f.Name, parent));
+				f.SetValue(owner, Node(parent, f.Name));
 			else if (v == null && t == typeof(Transform))
-				f.SetValue(owner, Node(f.Name, parent).transform);
+				f.SetValue(owner, Node(parent, f.Name).transform);
 			else if (v == null && typeof(Component).IsAssignableFrom(t))
-				f.SetValue(owner, Part(Node(f.Name, parent), t));
+				f.SetValue(owner, Part(Node(parent, f.Name), t));
 		}
 		return owner;
 	}
 
 	// A prefab (an asset): its root active under the inactive asset holder.
-	static GameObject Prefab<T>(Transform assets) where T : Component => Parts(Add<T>(typeof(T).Name, assets)).gameObject;
+	static GameObject Prefab<T>(Transform assets) where T : Component => Parts(Child<T>(assets, typeof(T).Name)).gameObject;
 
 	static Transform DialogLayer(Transform root, Transform assets)
 	{
-		DialogCamera camera = Add<DialogCamera>("DialogCamera", root);
+		DialogCamera camera = Child<DialogCamera>(root, "DialogCamera");
 		camera.tag = "DialogCamera";
-		camera.centerPosition = Node("CenterPosition", camera.transform).transform;
+		camera.centerPosition = Node(camera.transform, "CenterPosition").transform;
 		camera.dialogPrefabs.Add(Prefab<YesNoDialog>(assets));
 		camera.dialogPrefabs.Add(Prefab<MessageGirl02Dialog>(assets));
 		return camera.centerPosition;
-	}
-
-	static void LogIn()
-	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
 	}
 
 	// The Game scene for Map01 in the server's game room: the Game and its timer, the black screen, the series words, the log, the
@@ -119,33 +101,33 @@ public class BattleResultsTests : IDisposable
 		GameServer.Push("user_team", Json("{'playername':'" + Me + "','team':" + mode + "}"));
 		GameServer.Reply("userloadgame", "userLoadGameResponse", Json("{'playername':'" + Me + "','adddata':{'seekpower':2.5}}"));
 		Application.LoadLevel("Game");
-		Transform assets = Node("Assets", null, false).transform, root = Node("Scene", null, false).transform;
+		Transform assets = Node(null, "Assets", false).transform, root = Node(null, "Scene", false).transform;
 		GameObject row = Prefab<BS_Row>(assets);
 		row.GetComponent<BS_Row>().acceptIcon.SetActive(false);
-		foreach (GameObject prefab in new[] { row, Prefab<BS_HeaderSingle>(assets), Prefab<BS_HeaderTeam>(assets), Node("BS_Paints", assets) })
+		foreach (GameObject prefab in new[] { row, Prefab<BS_HeaderSingle>(assets), Prefab<BS_HeaderTeam>(assets), Node(assets, "BS_Paints") })
 			Resources.prefabs["Prefabs/" + prefab.name] = prefab;
-		Add<tk2dUIManager>("UIManager", root);
-		Add<SceneNameControl>("SceneName", root).sceneName = SniperArena.SceneNames.Game;
+		Child<tk2dUIManager>(root, "UIManager");
+		Child<SceneNameControl>(root, "SceneName").sceneName = SniperArena.SceneNames.Game;
 		dialogs = DialogLayer(root, assets);
-		GameObject player = Node("Player", root, false);
-		game = Add<Game>("Game", root);
-		game.gameObject.AddComponent<GameTimer>().timeMesh = Add<tk2dTextMesh>("Time", root);
+		GameObject player = Node(root, "Player", false);
+		game = Child<Game>(root, "Game");
+		game.gameObject.AddComponent<GameTimer>().timeMesh = Child<tk2dTextMesh>(root, "Time");
 		game.weaponAnimationControl = player.AddComponent<WeaponAnimationControl>();
 		game.enemyFinder = player.AddComponent<GameEnemyFinder>();
 		game.gameShoot = player.AddComponent<GameShoot>();
 		game.specialDevice = player.AddComponent<GameSpecialDevice>();
 		game.spawnPoints = player.AddComponent<GameSpawnPoints>();
-		game.blackScreen = Parts(Add<BlackScreen>("BlackScreen", root));
-		game.serialMessages = serial = Parts(Add<SerialMessages>("SerialMessages", root));
-		game.battleLog = log = Add<GameBattleLog>("BattleLog", root);
-		GameBattleLogKillElement kill = Add<GameBattleLogKillElement>("KillElement", assets);
+		game.blackScreen = Parts(Child<BlackScreen>(root, "BlackScreen"));
+		game.serialMessages = serial = Parts(Child<SerialMessages>(root, "SerialMessages"));
+		game.battleLog = log = Child<GameBattleLog>(root, "BattleLog");
+		GameBattleLogKillElement kill = Child<GameBattleLogKillElement>(assets, "KillElement");
 		kill.leftaddoncharacteroffset = 0;
 		log.killElementPrefab = Parts(kill).gameObject;
-		GamebattleLogBonusElement bonus = Add<GamebattleLogBonusElement>("BonusElement", assets);
-		bonus.bonusIcons = Enumerable.Range(0, 9).Select(i => Node("Icon" + (MapBonus.MapBonusType)i, bonus.transform)).ToArray();
+		GamebattleLogBonusElement bonus = Child<GamebattleLogBonusElement>(assets, "BonusElement");
+		bonus.bonusIcons = Enumerable.Range(0, 9).Select(i => Node(bonus.transform, "Icon" + (MapBonus.MapBonusType)i)).ToArray();
 		log.bonusElementPrefab = Parts(bonus).gameObject;
 		Parts(log);
-		game.battleStatistic = stats = Add<GameStatisticBattle>("Statistic", root);
+		game.battleStatistic = stats = Child<GameStatisticBattle>(root, "Statistic");
 		stats.scopecontrol = player.GetComponent<GameScopeControl>();
 		stats.energyDialogPrefab = Prefab<EnergyDialog>(assets);
 		stats.confirmDialogPrefab = Prefab<ConfirmDialog>(assets);
@@ -304,18 +286,18 @@ public class BattleResultsTests : IDisposable
 		GameServer.Push("gamebattleresults", Json(results));
 		Arrive();
 		Assert.Equal(ForcedNavigator.ForcedScreens.MenuBattleResults, ForcedNavigator.showscreen);
-		Transform assets = Node("Assets", null, false).transform, root = Node("Menu", null, false).transform;
+		Transform assets = Node(null, "Assets", false).transform, root = Node(null, "Menu", false).transform;
 		dialogs = DialogLayer(root, assets);
-		Add<tk2dUIItem>("BackButton", root).gameObject.AddComponent<BoxCollider>().gameObject.AddComponent<MenuBackButton>();
+		Child<tk2dUIItem>(root, "BackButton").gameObject.AddComponent<BoxCollider>().gameObject.AddComponent<MenuBackButton>();
 		GameObject bonus = Prefab<BonusDialog>(assets);
-		Parts(Add<MenuLevel>("Level", root), null, "menuStamina", "bonusDialogPrefab").bonusDialogPrefab = bonus;
-		Parts(Add<MenuRankpoints>("Rankpoints", root), null, "bonusDialogPrefab").bonusDialogPrefab = bonus;
-		MenuBattleResults menu = Parts(Add<MenuBattleResults>("BattleResultsMenu", root), null, "menuStamina");
+		Parts(Child<MenuLevel>(root, "Level"), null, "menuStamina", "bonusDialogPrefab").bonusDialogPrefab = bonus;
+		Parts(Child<MenuRankpoints>(root, "Rankpoints"), null, "bonusDialogPrefab").bonusDialogPrefab = bonus;
+		MenuBattleResults menu = Parts(Child<MenuBattleResults>(root, "BattleResultsMenu"), null, "menuStamina");
 		menu.winSettings.winColor = new Color(0, 1, 0, 1);
 		menu.winSettings.defeatColor = new Color(1, 0, 0, 1);
 		foreach (SpritesAlphaControl badge in new[] { menu.blitzkriegOnState, menu.coldbloodOnState, menu.bestOnState })
 		{
-			badge.sprites = new tk2dBaseSprite[] { Add<tk2dSprite>("Badge", badge.transform) };
+			badge.sprites = new tk2dBaseSprite[] { Child<tk2dSprite>(badge.transform, "Badge") };
 			badge.gameObject.SetActive(false);
 		}
 		root.gameObject.SetActive(true);

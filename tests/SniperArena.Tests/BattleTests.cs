@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // The battle (Game scene): the start, the round timer, enemies spawned by the server, the end; aiming, zoom, shots and reloads.
 public class BattleTests : IDisposable
@@ -42,11 +41,6 @@ public class BattleTests : IDisposable
 		public GameObject map, hitMarker;
 	}
 
-	static ISFSObject Json(string json)
-	{
-		return SFSObject.NewFromJsonData(json.Replace('\'', '"'));
-	}
-
 	// A child of a GameObject or a component's object.
 	static GameObject Node(string name, UnityEngine.Object parent = null, string tag = "Untagged")
 	{
@@ -69,8 +63,7 @@ public class BattleTests : IDisposable
 
 	static void LogIn(SniperArena.InputType input = SniperArena.InputType.mouse)
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
+		Scene.LogIn();
 		SniperArena.inputType = input;
 	}
 
@@ -297,13 +290,6 @@ public class BattleTests : IDisposable
 		Assert.Equal(0, weapon.camo_type);
 		Assert.Null(GameEnvironment.environmentGame.mapPrefab);
 		Assert.Null(Hands.hands.model);
-	}
-
-	static void Raise(object target, string name, params object[] args)
-	{
-		Delegate handlers = (Delegate)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-		if (handlers != null)
-			handlers.DynamicInvoke(args);
 	}
 
 	static string Me(string json)

@@ -1,11 +1,11 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 using S = ChatMenuElements.Sections;
 
 // The chat: the menu's rooms (entering, messages, sending free or paid, ban, profiles), the keyboard chat and the battle's quick chat.
@@ -25,34 +25,16 @@ public class ChatTests
 
 	static void ToMenu()
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
-		SceneNameControl scene = Scene.Add<SceneNameControl>("SceneNameControl");
-		scene.sceneName = SniperArena.SceneNames.Menu;
-		foreach (Component c in new Component[] { scene, Scene.Add<tk2dCamera>("GuiCamera"), Scene.Add<tk2dUIManager>("tk2dUIManager") })
-			c.gameObject.SetActive(true);
-		prefabs = new GameObject("Prefabs");
-		prefabs.SetActive(false);
+		LogIn();
+		Activate(MenuName(), Add<tk2dCamera>("GuiCamera"), Add<tk2dUIManager>("tk2dUIManager"));
+		prefabs = Node(null, "Prefabs", false);
 	}
-
-	static ISFSObject Json(string json) => SFSObject.NewFromJsonData(json.Replace('\'', '"'));
-
-	static ISFSObject Sent(string cmd) => GameServer.Requests.LastOrDefault(r => r.Cmd == cmd)?.Params;
 
 	static void Push(string cmd, string json)
 	{
 		GameServer.Push(cmd, Json(json));
 		EngineLoop.Run(6);
 	}
-
-	static GameObject Node(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component => Node(parent, name).AddComponent<T>();
 
 	// Every unset GameObject, Transform or plain UI field gets a child named after it, as the editor links the scene.
 	static T Fill<T>(T c) where T : Component
@@ -72,7 +54,7 @@ public class ChatTests
 
 	static MenuElements Page(string name, Transform element = null)
 	{
-		MenuElements page = Scene.Add<MenuElements>(name);
+		MenuElements page = Add<MenuElements>(name);
 		(page.background, page.elements) = (Node(page.transform, "Background").transform, new[] { element ?? Node(null, name + "Element").transform });
 		page.gameObject.SetActive(true);
 		return page;
@@ -81,23 +63,20 @@ public class ChatTests
 	// The chat page (the navigator's current one; the profile and shop pages beside it): three tabs, a room (ChatElements) a tab.
 	static ChatMenuElements ChatMenu(out MenuNavigator nav)
 	{
-		ChatMenuElements m = Scene.Add<ChatMenuElements>("ChatMenuElements");
+		ChatMenuElements m = Add<ChatMenuElements>("ChatMenuElements");
 		m.tabs = Fill(Child<MenuTabsControl>(m.transform, "Tabs"));
 		(m.tabs.playSounds, m.tabs.buttons) = (false, new tk2dUIItem[3]);
 		GameObject row = Fill(Child<ChatElement>(prefabs.transform, "ChatRow")).gameObject;
 		m.sections = Enumerable.Range(0, 3).Select(i =>
 		{
-			tk2dUIItem tab = m.tabs.buttons[i] = Child<tk2dUIItem>(m.tabs.transform, "Tab" + i);
-			tab.gameObject.AddComponent<BoxCollider>();
-			Child<tk2dSlicedSprite>(tab.transform, "Back");
-			Child<tk2dTextMesh>(tab.transform, "Label");
+			m.tabs.buttons[i] = Tab(m.tabs.transform, "Tab" + i);
 			ChatElements room = Child<ChatElements>(m.transform, ((S)i).ToString());
 			(room.currentSection, room.chatprefab) = ((S)i, row);
 			Fill(room).free_message.gameObject.AddComponent<GUIAnchorAlignPoint>().enabled = false;
 			room.gameObject.SetActive(false);
 			return new ChatMenuElements.Section { type = (S)i, obj = room.gameObject };
 		}).ToArray();
-		nav = Fill(Scene.Add<MenuNavigator>("MenuNavigator"));
+		nav = Fill(Add<MenuNavigator>("MenuNavigator"));
 		(nav.history, nav.speed) = (new[] { Page("ChatMenu", m.transform) }.ToList(), 10);
 		Page("ProfileMenu").gameObject.AddComponent<MenuPreview3dObjects>().elements = new MenuPreview3dObjects.PreviewElement3D[0];
 		Page("ShopBaseMenu");
@@ -117,7 +96,7 @@ public class ChatTests
 		m.gameObject.SetActive(true);
 		EngineLoop.Run(3);
 		Assert.True(Room(m, S.region).loadinggo.activeSelf);
-		Assert.Equal(0, Sent("chat_enter").GetInt("room_type"));
+		Assert.Equal(0, Last("chat_enter").GetInt("room_type"));
 		Push("chat_enter_ok", "{'messages':[" + messages + "]}");
 		return Room(m, S.region);
 	}
@@ -136,10 +115,10 @@ public class ChatTests
 		Assert.Equal(("[WOLVES] HUNTER: ", time, "FLAG_US", "AVATAR_2"), (rows[1].name.text, rows[1].time_message.text, rows[1].flagicon.CurrentSprite.name, rows[1].avatar.CurrentSprite.name));
 
 		m.tabs.buttons[1].SimulateClick();
-		Assert.True(EngineLoop.RunUntil(() => Sent("chat_leave") != null, 200));
-		Assert.Equal((0, 1), (Sent("chat_leave").GetInt("room_type"), GameServer.Requests.Count(r => r.Cmd == "chat_enter")));
+		Assert.True(EngineLoop.RunUntil(() => Last("chat_leave") != null, 200));
+		Assert.Equal((0, 1), (Last("chat_leave").GetInt("room_type"), GameServer.Requests.Count(r => r.Cmd == "chat_enter")));
 		Push("chat_leave_ok", "{}");
-		Assert.Equal(1, Sent("chat_enter").GetInt("room_type"));
+		Assert.Equal(1, Last("chat_enter").GetInt("room_type"));
 		Push("chat_enter_ok", "{'messages':[" + Hunter + "]}");
 		Assert.Equal(new[] { "squad" }, m.sections.Where(s => s.obj.activeSelf).Select(s => s.obj.name));
 		Assert.Equal("HUNTER: ", Rows(Room(m, S.squad)).Single().name.text);
@@ -155,7 +134,7 @@ public class ChatTests
 		Assert.StartsWith("(5)", room.free_message.text);
 		room.textMessage.Text = "hello";
 		room.sendButton.SimulateClick();
-		ISFSObject sent = Sent("chat_send_msg");
+		ISFSObject sent = Last("chat_send_msg");
 		Assert.Equal(("HELLO", 0, ""), (sent.GetUtfString("message"), sent.GetInt("room_type"), room.textMessage.Text));
 		EngineLoop.Run(6);
 		Assert.Equal(new[] { "[WOLVES] Sniper: ", "[WOLVES] HUNTER: " }, Rows(room).Select(r => r.name.text));
@@ -186,12 +165,12 @@ public class ChatTests
 		Assert.Equal("1", room.cost_message.text);
 		room.textMessage.Text = "hi";
 		room.sendCashButton.SimulateClick();
-		Assert.Equal(("HI", 14999), (Sent("chat_send_msg").GetUtfString("message"), Money.Dollars));
+		Assert.Equal(("HI", 14999), (Last("chat_send_msg").GetUtfString("message"), Money.Dollars));
 
 		Money.Dollars = 0;
 		room.textMessage.Text = "again";
 		room.sendCashButton.SimulateClick();
-		Assert.Equal(("HI", 0), (Sent("chat_send_msg").GetUtfString("message"), Money.Dollars));
+		Assert.Equal(("HI", 0), (Last("chat_send_msg").GetUtfString("message"), Money.Dollars));
 		Assert.True(EngineLoop.RunUntil(() => nav.GetCurrentMenu().name == "ShopBaseMenu", 500));
 	}
 
@@ -206,29 +185,22 @@ public class ChatTests
 		room.textMessage.Text = "hi";
 		room.sendButton.SimulateClick();
 		room.sendCashButton.SimulateClick();
-		Assert.Equal((null, 15000), (Sent("chat_send_msg"), Money.Dollars));
-	}
-
-	static void Type(string keys)
-	{
-		Input.inputString = keys;
-		EngineLoop.Step();
-		Input.inputString = "";
+		Assert.Equal((null, 15000), (Last("chat_send_msg"), Money.Dollars));
 	}
 
 	[Fact]
 	public void TheKeyboardEntersTheRoomSendsTheTypedLineAndLeaves()
 	{
 		ToMenu();
-		Scene.Add<CheatCodes>("CheatCodes").gameObject.SetActive(true);
-		Type("~\n");
-		Assert.Equal(0, Sent("chat_enter").GetInt("room_type"));
-		Type("#hx\bi");
-		Assert.Null(Sent("chat_send_msg"));
-		Type("\n");
-		Assert.Equal("hi", Sent("chat_send_msg").GetUtfString("message"));
-		Type("@\r");
-		Assert.Equal((0, -1), (Sent("chat_leave").GetInt("room_type"), ChatRoom.GetCurrentRoom()));
+		Add<CheatCodes>("CheatCodes").gameObject.SetActive(true);
+		Keys("~\n");
+		Assert.Equal(0, Last("chat_enter").GetInt("room_type"));
+		Keys("#hx\bi");
+		Assert.Null(Last("chat_send_msg"));
+		Keys("\n");
+		Assert.Equal("hi", Last("chat_send_msg").GetUtfString("message"));
+		Keys("@\r");
+		Assert.Equal((0, -1), (Last("chat_leave").GetInt("room_type"), ChatRoom.GetCurrentRoom()));
 	}
 
 	// The battle's quick chat (words behind its button) held by the Game, in the server's game room; booster words installed.
@@ -239,7 +211,7 @@ public class ChatTests
 		SniperArena.gametoload = SniperArena.GameNames.Map01;
 		for (int i = 1003; i < 1006; i++)
 			GameChat.words.Add(new GameChat.Word { id = i, key = "GAMECHAT_BOOSTER_1", translation = "HEALED" });
-		Game game = Scene.Add<Game>("Game");
+		Game game = Add<Game>("Game");
 		game.gameObject.AddComponent<GameTimer>().timeMesh = Child<tk2dTextMesh>(game.transform, "Time");
 		Transform off = prefabs.transform; // battle parts the chat doesn't run
 		(game.weaponAnimationControl, game.enemyFinder, game.gameShoot, game.battleStatistic) = (Child<WeaponAnimationControl>(off, "Weapon"),
@@ -272,7 +244,7 @@ public class ChatTests
 		Assert.Equal(new[] { "ПРИВЕТ!", "ОТЛИЧНЫЙ ВЫСТРЕЛ!" }, words.Select(w => w.mesh.text));
 		EngineLoop.Step();
 		words[1].GetComponent<tk2dUIItem>().SimulateClick();
-		Assert.Equal(2, Sent("gamechat").GetInt("wordid"));
+		Assert.Equal(2, Last("gamechat").GetInt("wordid"));
 		Assert.True(GameServer.Requests.Last().Room.IsGame);
 		Assert.True(chat.controls.chatlog.activeSelf && !chat.controls.chatwords.activeSelf);
 		Assert.True(EngineLoop.RunUntil(() => Log(chat).Length > 0, 50));

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 using Mode = SniperArena.BattleMode;
 using Maps = SniperArena.GameNames;
 
@@ -18,49 +18,29 @@ public class MapTests
 
 	public MapTests()
 	{
-		Scene.Reset();
-		(Money.OnDollarsChange, Money.OnCryChange) = (null, null);
+		Scene.Reset(true);
 		SniperArena.battle_mode = Tournament.registration = Tournament.instance_id = 0;
 	}
 
 	// Logs in; the Menu's UI manager, camera, dialogs, energy bar; the maps beyond the login's two.
 	static MenuStamina ToMenu()
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
-		var sn = Scene.Add<SceneNameControl>("SceneNameControl");
-		var dc = Scene.Add<DialogCamera>("DialogCamera");
-		(sn.sceneName, dc.tag, dc.centerPosition) = (SniperArena.SceneNames.Menu, "DialogCamera", N(dc.transform, "Center").transform);
-		dc.dialogPrefabs.Add(Fill(Scene.Add<TerritoryBidDialog>("BidDialog")).gameObject);
-		var st = Scene.Add<MenuStamina>("MenuStamina");
-		(st.staminaBar, st.energydialogPrefab) = (C<StaminaBar>(st.transform, "Bar"), Fill(Scene.Add<EnergyDialog>("EnergyDialog")).gameObject);
-		foreach (Component c in new Component[] { Scene.Add<tk2dUIManager>("UI"), Scene.Add<tk2dCamera>("Camera"), dc, Fill(st), sn })
-			c.gameObject.SetActive(true);
+		LogIn();
+		var sn = MenuName();
+		var dc = DialogLayer(Fill(Add<TerritoryBidDialog>("BidDialog")).gameObject);
+		var st = Add<MenuStamina>("MenuStamina");
+		(st.staminaBar, st.energydialogPrefab) = (Child<StaminaBar>(st.transform, "Bar"), Fill(Add<EnergyDialog>("EnergyDialog")).gameObject);
+		Activate(Add<tk2dUIManager>("UI"), Add<tk2dCamera>("Camera"), dc, Fill(st), sn);
 		foreach (var (map, cost, level) in new[] { ("Map03", 6, 5), ("Map04", 2, 1), ("Map05", 4, 2), ("Map08", 3, 1) })
-			ServerData.mapInfo[map] = Obj($"{{'stamina_cost':{cost},'min_level':{level}}}");
+			ServerData.mapInfo[map] = Json($"{{'stamina_cost':{cost},'min_level':{level}}}");
 		return st;
 	}
-
-	static GameObject N(Transform parent, string name)
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
-	}
-
-	static T C<T>(Transform parent, string name) where T : Component => N(parent, name).AddComponent<T>();
-
-	static ISFSObject Obj(string json) => SFSObject.NewFromJsonData(json.Replace('\'', '"'));
 
 	static bool On(Component c) => c.gameObject.activeSelf;
 
 	static void Until(Func<bool> done, int frames = 20) => Assert.True(EngineLoop.RunUntil(done, frames));
 
 	static bool InLevel(string level, int frames = 100) => EngineLoop.RunUntil(() => Application.loadedLevelName == level, frames);
-
-	static int Sent(string cmd) => GameServer.Requests.Count(r => r.Cmd == cmd);
-
-	static ISFSObject Last(string cmd) => GameServer.Requests.Last(r => r.Cmd == cmd).Params;
 
 	// What the scene sets: a child for each empty serialized object or tk2d/loader reference; buttons clickable.
 	static T Fill<T>(T c) where T : Component
@@ -72,7 +52,7 @@ public class MapTests
 				bool part = typeof(Component).IsAssignableFrom(ft) && (ft.Name.StartsWith("tk2d") || ft.Name.StartsWith("Loading"));
 				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(c) != null || !(part || ft == typeof(GameObject) || ft == typeof(Transform)))
 					continue;
-				GameObject go = N(c.transform, f.Name);
+				GameObject go = Node(c.transform, f.Name);
 				if (ft == typeof(tk2dUIItem) || ft == typeof(GameObject) && (f.Name.Contains("Button") || f.Name.Contains("Btn")))
 					go.AddComponent<BoxCollider>().gameObject.AddComponent<tk2dUIItem>();
 				if (ft == typeof(tk2dTextMesh))
@@ -86,16 +66,16 @@ public class MapTests
 	// A mode's map scroll, opened: its maps (a play button each), the quest's rewards.
 	static MenuMapsScroll Scroll(Mode type, int count, MenuStamina st)
 	{
-		var s = Fill(Scene.Add<MenuMapsScroll>("Maps"));
+		var s = Fill(Add<MenuMapsScroll>("Maps"));
 		(s.type, s.maps) = (type, new List<Transform>());
 		s.gameObject.AddComponent<tk2dUIItem>();
-		var rewards = new[] { "Dollars", "Crystals" }.Select(r => C<RewardPair>(s.questRewardGroup, r)).ToArray();
+		var rewards = new[] { "Dollars", "Crystals" }.Select(r => Child<RewardPair>(s.questRewardGroup, r)).ToArray();
 		foreach (RewardPair r in rewards)
-			(r.valueLbl, r.otherRewardPairs) = (C<tk2dTextMesh>(r.transform, "Value"), rewards.Where(o => o != r).Select(o => o.gameObject).ToArray());
+			(r.valueLbl, r.otherRewardPairs) = (Child<tk2dTextMesh>(r.transform, "Value"), rewards.Where(o => o != r).Select(o => o.gameObject).ToArray());
 		for (int i = 0; i < count; i++)
 		{
 			string map = type == Mode.DeathMatch ? Order[i] : "Map08";
-			var e = Fill(C<MenuMapElement>(s.mapsParent, type == Mode.DeathMatch ? map : "Map" + i));
+			var e = Fill(Child<MenuMapElement>(s.mapsParent, type == Mode.DeathMatch ? map : "Map" + i));
 			(e.transform.localPosition, e.tournamentMatch) = (new Vector3(0, -200 * i, 0), type == Mode.SquadTournament);
 			var b = e.playButton.gameObject.AddComponent<LoadGameButton>();
 			(b.type, b.menuStamina, b.map) = (type, st, Enum.Parse<Maps>(map));
@@ -111,11 +91,11 @@ public class MapTests
 	// The Matchmaking scene: texts, progress bar, energy spent, the bundle loaders with their file-server actions.
 	static Matchmaking Matchmaking()
 	{
-		var m = Fill(Scene.Add<Matchmaking>("Matchmaking"));
+		var m = Fill(Add<Matchmaking>("Matchmaking"));
 		foreach (var (b, a) in new[] { (m.weaponsLoading, "gameweapon"), (m.handsLoading, "hands"), (m.caseLoading, "case"), (m.enemyLoading, "enemy"), (m.environmentLoading, "gameenvironment"), (m.gameSoundLoading, "sounds"), (m.weaponSoundLoading, "sounds") })
 			(b.zendActionName, b.dontUseMessages) = ("/index/get" + a, true);
 		m.gameSoundLoading.contenttype = m.weaponSoundLoading.contenttype = LoadingBundle.ContentTypes.AC;
-		C<StaminaValueToTextMesh>(m.transform, "Energy").gameObject.AddComponent<tk2dTextMesh>();
+		Child<StaminaValueToTextMesh>(m.transform, "Energy").gameObject.AddComponent<tk2dTextMesh>();
 		// server data the login lacks: bundle versions, the weapon's default camo
 		foreach (string b in new[] { "HANDS", "CASE", "ENEMY", "GAME_SOUNDS", "WEAPON_SOUNDS" })
 			ServerData.vars[b + "_BUNDLE_VERSION"] = 1;
@@ -130,8 +110,8 @@ public class MapTests
 		MenuStamina st = ToMenu();
 		ServerData.GetDailyQuestByID(1).map = "Map04";
 		var s = Scroll(Mode.DeathMatch, 5, st);
-		var panels = Fill(Scene.Add<MapsMenu>("Panels", s.transform));
-		var tunings = Fill(Scene.Add<MenuMapSelectWeaponCamo>("Tunings"));
+		var panels = Fill(Add<MapsMenu>("Panels", s.transform));
+		var tunings = Fill(Add<MenuMapSelectWeaponCamo>("Tunings"));
 		tunings.gameObject.SetActive(panels.dailyQuestsActive = true);
 
 		MenuMapElement map03 = Map(s, "Map03"), map01 = Map(s, "Map01");
@@ -157,17 +137,17 @@ public class MapTests
 	public void ArrowsSwitchTheMode()
 	{
 		ToMenu();
-		var m = Scene.Add<MapSelectMenu>("MapSelectMenu");
+		var m = Add<MapSelectMenu>("MapSelectMenu");
 		(m.switchSpeed, m.allElements) = (5, new List<GameObject>());
 		foreach (string mode in new[] { "DeathMatch", "TeamVsTeam", "SquadWar", "SquadTournament" })
 		{
-			m.allElements.Add(N(m.transform, mode));
-			Fill(C<MapSelectMenuElement>(m.allElements.Last().transform, "Element")).HeaderName.AddComponent<tk2dTextMesh>();
+			m.allElements.Add(Node(m.transform, mode));
+			Fill(Child<MapSelectMenuElement>(m.allElements.Last().transform, "Element")).HeaderName.AddComponent<tk2dTextMesh>();
 		}
-		var arrows = m.switchBtns = Fill(C<MapSelectMenuSwitchControl>(m.transform, "Arrows"));
+		var arrows = m.switchBtns = Fill(Child<MapSelectMenuSwitchControl>(m.transform, "Arrows"));
 		arrows.fadeTime = 0.5f;
 		foreach (tk2dUIItem b in new[] { arrows.leftBtn, arrows.rightBtn })
-			C<tk2dSprite>(b.transform, "Arrow").color = new Color(1, 1, 1, 0);
+			Child<tk2dSprite>(b.transform, "Arrow").color = new Color(1, 1, 1, 0);
 		m.gameObject.SetActive(true);
 		Func<string> shown = () => m.allElements.Single(e => e.GetComponentInChildren<MapSelectMenuElement>().Content.activeSelf).name;
 		EngineLoop.Run(2);
@@ -189,7 +169,7 @@ public class MapTests
 	public void PlayTakesEnergyMatchmakingDownloadsFindsTheGameLoadsTheLevel()
 	{
 		var s = Scroll(Mode.DeathMatch, 5, ToMenu());
-		GameServer.Reply("findgame", "findGameResponse", Obj("{'success':true}"));
+		GameServer.Reply("findgame", "findGameResponse", Json("{'success':true}"));
 		(Stamina.Value, Stamina.lastusingtime) = (8, Util.GetUTCUnixTimeSecsLikeInt());
 		Map(s, "Map05").playButton.SimulateClick();
 		Assert.Equal((4f, false), (Stamina.Value, tk2dUIManager.Instance.InputEnabled));
@@ -201,7 +181,7 @@ public class MapTests
 		Assert.Equal((4, 0, "4"), (Last("findgame").GetInt("map"), Last("findgame").GetInt("battle_mode"), m.GetComponentInChildren<StaminaValueToTextMesh>().GetComponent<tk2dTextMesh>().text));
 		Assert.Equal(("Map05", "Military"), (GameEnvironment.environmentGame5.mapPrefab.name, Hands.hands.model.name));
 		Assert.False(InLevel("Game5", 20));
-		GameServer.Push("joinedtogame", Obj("{'success':true}"));
+		GameServer.Push("joinedtogame", Json("{'success':true}"));
 		Assert.True(InLevel("Game5", 20));
 		Assert.Equal((1f, 0), (m.progressBar.Value, Sent("creategame")));
 	}
@@ -216,13 +196,13 @@ public class MapTests
 		Assert.False(InLevel("Matchmaking", 50));
 		Assert.Equal(3f, Stamina.Value);
 
-		GameServer.Reply("findgame", "findGameResponse", Obj("{'success':false}"));
+		GameServer.Reply("findgame", "findGameResponse", Json("{'success':false}"));
 		SniperArena.gametoload = Maps.Map05;
 		Application.LoadLevel("Matchmaking");
 		Matchmaking();
 		Until(() => Sent("creategame") == 1, 500);
 		Assert.Equal(4, Last("creategame").GetInt("map"));
-		GameServer.Push("joinedtogame", Obj("{'success':false}"));
+		GameServer.Push("joinedtogame", Json("{'success':false}"));
 		Until(() => Sent("findgame") == 2 && Sent("creategame") == 2);
 		Assert.Equal("Matchmaking", Application.loadedLevelName);
 	}
@@ -231,13 +211,13 @@ public class MapTests
 	static void War12()
 	{
 		string ts = string.Join(",", Enumerable.Range(1, 12).Select(i => $"{{'id':{i},'name':'T{i}','income':{10 * i},'prime_time':1200,'min_bid':20,'owner_squad_id':5,'owner_squad_name':'Owners','nodes':[{{'id':1,'map':'Map05','owner':1}}],'connections':[]}}"));
-		War.Setup(Obj("{'territories':[" + ts + "]}"));
+		War.Setup(Json("{'territories':[" + ts + "]}"));
 		SAUser.squad_id = 9;
-		SAUser.squad = new Squad(Obj($"{{'id':9,'members':[{{'user_id':{SAUser.USER_DB_ID},'status':2,'online':true}}]}}"));
+		SAUser.squad = new Squad(Json($"{{'id':9,'members':[{{'user_id':{SAUser.USER_DB_ID},'status':2,'online':true}}]}}"));
 	}
 
 	// Territory 1's bid: the squad holding it, the squad attacking it once the battle began.
-	static ISFSObject Bids(int squad, string name, int attacker = 0) => Obj($"{{'server_time':{Now},'bids':[{{'territory_id':1,'squad_id':{squad},'squad_name':'{name}','bid_up':40,'attacker_id':{attacker},'attacker_name':'Raiders'}}]}}");
+	static ISFSObject Bids(int squad, string name, int attacker = 0) => Json($"{{'server_time':{Now},'bids':[{{'territory_id':1,'squad_id':{squad},'squad_name':'{name}','bid_up':40,'attacker_id':{attacker},'attacker_name':'Raiders'}}]}}");
 
 	static MenuMapsScroll WarMaps(MenuStamina st, ISFSObject bids)
 	{
@@ -296,25 +276,17 @@ public class MapTests
 		Assert.False(s.betMaxButton.activeSelf);
 	}
 
-	static MenuElements Page(string name, GameObject element)
-	{
-		var page = Scene.Add<MenuElements>(name);
-		(page.background, page.elements) = (N(page.transform, "Background").transform, new[] { element.transform });
-		page.gameObject.SetActive(true);
-		return page;
-	}
-
 	[Fact]
 	public void AttackedTerritoryLeadsToNodesNodeAttackLoadsTheBattle()
 	{
 		MenuStamina st = ToMenu();
-		var nodes = Fill(Scene.Add<WarNodesMenu>("WarNodes"));
-		var node = Fill(C<LoadGameNodeButton>(nodes.transform, "Node1"));
+		var nodes = Fill(Add<WarNodesMenu>("WarNodes"));
+		var node = Fill(Child<LoadGameNodeButton>(nodes.transform, "Node1"));
 		var click = node.gameObject.AddComponent<tk2dUIItem>();
 		(node.map, node.node_id, node.menuStamina, node.warNodesMenu) = (Maps.Map05, 1, st, nodes);
 		node.iconCooldown.gameObject.SetActive(false);
 		var s = WarMaps(st, Bids(7, "Wolves", 9));
-		var nav = Fill(Scene.Add<MenuNavigator>("MenuNavigator"));
+		var nav = Fill(Add<MenuNavigator>("MenuNavigator"));
 		(nav.history, nav.speed, nav.mask.transform.localPosition) = (new List<MenuElements> { Page("MapSelectMenu", s.gameObject) }, 10, new Vector3(-1550, 0, 0));
 		Page("WarNodesMenu", nodes.gameObject);
 		nav.gameObject.SetActive(true);
@@ -343,7 +315,7 @@ public class MapTests
 		Assert.Equal(0, Sent("findgame") + Sent("creategame"));
 	}
 
-	static ISFSObject Info(int registration, int instance) => Obj($"{{'server_time':{Now},'mmr':1500,'registration':{registration},'instance_id':{instance},'t_battles':4,'t_wins':3,'season_end':{Now + 3 * 86400000L}}}");
+	static ISFSObject Info(int registration, int instance) => Json($"{{'server_time':{Now},'mmr':1500,'registration':{registration},'instance_id':{instance},'t_battles':4,'t_wins':3,'season_end':{Now + 3 * 86400000L}}}");
 
 	[Fact]
 	public void TournamentShowsInfoAndNextStartRegistersTheSquad()

@@ -1,9 +1,9 @@
 using System;
-using System.IO;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 public class MenuDialogTests
 {
@@ -14,36 +14,19 @@ public class MenuDialogTests
 		SocketServer.IsResetProgress = false;
 	}
 
-	// The game logged in and in the Menu level, as StartTests runs it.
-	static void LogIn()
-	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
-	}
-
-	static T Child<T>(string name, Transform parent) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go.AddComponent<T>();
-	}
-
 	// A dialog prefab as an asset: inactive, outliving the level, its window with the header, the message and the buttons named.
 	static T Prefab<T>(params string[] buttons) where T : DialogBasic
 	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		UnityEngine.Object.DontDestroyOnLoad(go);
-		T dialog = go.AddComponent<T>();
-		dialog.dialog = new GameObject("Window");
-		dialog.dialog.transform.parent = go.transform;
-		Scene.Set(dialog, "header", Child<tk2dTextMesh>("Header", dialog.dialog.transform));
-		Scene.Set(dialog, "message", Child<tk2dTextMesh>("Message", dialog.dialog.transform));
+		T dialog = Add<T>(typeof(T).Name);
+		UnityEngine.Object.DontDestroyOnLoad(dialog.gameObject);
+		dialog.dialog = Node(dialog.transform, "Window");
+		Set(dialog, "header", Child<tk2dTextMesh>(dialog.dialog.transform, "Header"));
+		Set(dialog, "message", Child<tk2dTextMesh>(dialog.dialog.transform, "Message"));
 		for (int i = 0; i < buttons.Length; i++)
 		{
-			tk2dUIItem button = Child<tk2dUIItem>(buttons[i], dialog.dialog.transform);
+			tk2dUIItem button = Child<tk2dUIItem>(dialog.dialog.transform, buttons[i]);
 			button.transform.localPosition = new Vector3(100 * i, -80, 0);
-			Scene.Set(dialog, buttons[i], button);
+			Set(dialog, buttons[i], button);
 		}
 		return dialog;
 	}
@@ -51,24 +34,17 @@ public class MenuDialogTests
 	// The Menu scene's dialog camera with its dialog prefabs (Girl02, a Girl01 too, listed before Girl01).
 	static DialogCamera DialogLayer(bool yesNoForResources = false)
 	{
-		DialogCamera camera = Scene.Add<DialogCamera>("DialogCamera");
-		camera.tag = "DialogCamera";
-		camera.centerPosition = new GameObject("CenterPosition").transform;
-		camera.centerPosition.parent = camera.transform;
-		camera.dialogPrefabs.Add(Prefab<MessageDialog>("okbutton").gameObject);
-		camera.dialogPrefabs.Add(Prefab<MessageGirl02Dialog>("okbutton").gameObject);
-		camera.dialogPrefabs.Add(Prefab<MessageGirl01Dialog>("okbutton").gameObject);
+		DialogCamera camera = Scene.DialogLayer(Prefab<MessageDialog>("okbutton").gameObject, Prefab<MessageGirl02Dialog>("okbutton").gameObject,
+			Prefab<MessageGirl01Dialog>("okbutton").gameObject);
 		YesNoDialog yesNo = Prefab<YesNoDialog>("okbutton", "cancelbutton");
 		yesNo.resources = yesNoForResources;
-		yesNo.messageResources = Child<tk2dTextMesh>("MessageResources", yesNo.dialog.transform);
-		yesNo.crystals = new GameObject("Crystals");
-		yesNo.crystals.transform.parent = yesNo.dialog.transform;
-		yesNo.crystalsValue = Child<tk2dTextMesh>("CrystalsValue", yesNo.crystals.transform);
+		yesNo.messageResources = Child<tk2dTextMesh>(yesNo.dialog.transform, "MessageResources");
+		yesNo.crystals = Node(yesNo.dialog.transform, "Crystals");
+		yesNo.crystalsValue = Child<tk2dTextMesh>(yesNo.crystals.transform, "CrystalsValue");
 		camera.dialogPrefabs.Add(yesNo.gameObject);
 		camera.dialogPrefabs.Add(Prefab<ConfirmDialog>("yesbutton", "nobutton").gameObject);
 		SpinerDialog spiner = Prefab<SpinerDialog>();
-		spiner.spiner = new GameObject("Spiner").transform;
-		spiner.spiner.parent = spiner.dialog.transform;
+		spiner.spiner = Node(spiner.dialog.transform, "Spiner").transform;
 		spiner.angle = -180;
 		camera.dialogPrefabs.Add(spiner.gameObject);
 		camera.gameObject.SetActive(true);
@@ -78,13 +54,6 @@ public class MenuDialogTests
 	static bool Open(DialogBasic dialog)
 	{
 		return dialog != null && dialog.gameObject.activeInHierarchy && dialog.dialog.transform.localScale.x == 1f;
-	}
-
-	static void Type(string text)
-	{
-		Input.inputString = text;
-		EngineLoop.Step();
-		Input.inputString = "";
 	}
 
 	[Fact]
@@ -236,7 +205,7 @@ public class MenuDialogTests
 	{
 		int cleaned = 0;
 		Application.RegisterLogCallback((text, trace, type) => cleaned += text == "Cleaning cache" ? 1 : 0);
-		ResetCacheButton reset = Scene.Add<ResetCacheButton>("ResetCacheButton");
+		ResetCacheButton reset = Add<ResetCacheButton>("ResetCacheButton");
 		tk2dUIItem button = reset.gameObject.AddComponent<tk2dUIItem>();
 		reset.gameObject.SetActive(true);
 		EngineLoop.Step();
@@ -249,7 +218,7 @@ public class MenuDialogTests
 
 	static tk2dUIItem ResetProgressButton(DialogCamera camera)
 	{
-		ResetProgressButton reset = Scene.Add<ResetProgressButton>("ResetProgressButton");
+		ResetProgressButton reset = Add<ResetProgressButton>("ResetProgressButton");
 		tk2dUIItem button = reset.gameObject.AddComponent<tk2dUIItem>();
 		reset.confirmDialogPrefab = camera.dialogPrefabs.Find(p => p.GetComponent<ConfirmDialog>() != null);
 		reset.gameObject.SetActive(true);
@@ -303,14 +272,14 @@ public class MenuDialogTests
 	public void CheatCodesTypedInTheMenuGiveMoneyAndTalkToTheChat()
 	{
 		LogIn();
-		Scene.Add<CheatCodes>("CheatCodes").gameObject.SetActive(true);
+		Add<CheatCodes>("CheatCodes").gameObject.SetActive(true);
 		EngineLoop.Step();
-		Type("givemedollars\n");
+		Keys("givemedollars\n");
 		Assert.Equal(15000 + 1000000, Money.Dollars);
 
-		Type("!\n");
-		Type("#hello squad\n");
-		Type("@\n");
+		Keys("!\n");
+		Keys("#hello squad\n");
+		Keys("@\n");
 		Assert.Equal(new[] { "chat_enter", "chat_send_msg", "chat_leave" }, GameServer.Requests.ConvertAll(r => r.Cmd).FindAll(c => c.StartsWith("chat_")));
 		Assert.Equal((int)GameChat.RoomTypes.CLAN, GameServer.Requests.Find(r => r.Cmd == "chat_enter").Params.GetInt("room_type"));
 		Assert.Equal("hello squad", GameServer.Requests.Find(r => r.Cmd == "chat_send_msg").Params.GetUtfString("message"));
@@ -322,20 +291,20 @@ public class MenuDialogTests
 	{
 		Money.Dollars = 100;
 		Money.Cry = 5;
-		CheatCodes cheats = Scene.Add<CheatCodes>("CheatCodes");
+		CheatCodes cheats = Add<CheatCodes>("CheatCodes");
 		cheats.gameObject.SetActive(true);
 		EngineLoop.Step();
-		Type("givemedollarx");
-		Type("\bs");
+		Keys("givemedollarx");
+		Keys("\bs");
 		Assert.Equal(100, Money.Dollars);
-		Type("\r");
+		Keys("\r");
 		Assert.Equal(1000100, Money.Dollars);
 
-		Type("givemegold\n");
+		Keys("givemegold\n");
 		Assert.Equal(1000100, Money.Dollars);
 		Assert.Equal(5, Money.Cry);
 
-		Type("emptymoney\n");
+		Keys("emptymoney\n");
 		Assert.Equal(0, Money.Dollars);
 		Assert.Equal(0, Money.Cry);
 	}

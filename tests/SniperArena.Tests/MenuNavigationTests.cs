@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // The menu shell's navigation: the navigator's screen stack and the buttons, tabs and menu parts that switch screens.
 public class MenuNavigationTests
@@ -22,25 +22,14 @@ public class MenuNavigationTests
 		"ArmoryWeaponMenu", "ArmoryHelmetsMenu", "CamouflagesWeaponMenu" };
 	static readonly string[] PreviewNames = { "ProfileMenu", "ArmoryWeaponMenu", "ArmoryHelmetsMenu", "CamouflagesWeaponMenu" };
 
-	static void LogIn()
-	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
-	}
-
 	// The Menu scene's navigator under "Menus" beside its menus; MainMenu shown. Each menu: a background (a "Bg" sprite) and one panel.
 	static MenuNavigator MenuScene()
 	{
-		Scene.Add<tk2dUIManager>("UIManager").gameObject.SetActive(true);
-		DialogCamera dialogCamera = Scene.Add<DialogCamera>("DialogCamera");
-		dialogCamera.tag = "DialogCamera";
-		dialogCamera.centerPosition = new GameObject("CenterPosition").transform;
-		dialogCamera.centerPosition.parent = dialogCamera.transform;
-		dialogCamera.dialogPrefabs.Add(MessagePrefab());
-		dialogCamera.gameObject.SetActive(true);
+		Add<tk2dUIManager>("UIManager").gameObject.SetActive(true);
+		DialogLayer(MessagePrefab()).gameObject.SetActive(true);
 
 		Transform menus = new GameObject("Menus").transform;
-		MenuNavigator nav = Scene.Add<MenuNavigator>("MenuNavigator", menus);
+		MenuNavigator nav = Add<MenuNavigator>("MenuNavigator", menus);
 		for (int i = 0; i < MenuNames.Length; i++)
 			Menu(menus, MenuNames[i], i + 1, i == 0);
 		nav.history = new List<MenuElements> { Menu(menus, "MainMenu") };
@@ -65,14 +54,13 @@ public class MenuNavigationTests
 
 	static void Menu(Transform menus, string name, int spriteId, bool shown)
 	{
-		MenuElements menu = Scene.Add<MenuElements>(name, menus);
+		MenuElements menu = Add<MenuElements>(name, menus);
 		menu.background = new GameObject(name + "Background").transform;
 		tk2dSprite bg = new GameObject("Bg").AddComponent<tk2dSprite>();
 		bg.spriteId = spriteId;
 		bg.transform.parent = menu.background;
 		menu.background.gameObject.SetActive(shown);
-		GameObject panel = new GameObject(name + "Panel");
-		panel.SetActive(shown);
+		GameObject panel = Node(null, name + "Panel", shown);
 		menu.elements = new[] { panel.transform };
 		if (name == "WarNodesMenu")
 			panel.AddComponent<WarNodesMenu>().territory_name = new GameObject("TerritoryName").AddComponent<tk2dTextMesh>();
@@ -111,7 +99,7 @@ public class MenuNavigationTests
 	// A button of the scene: an inactive object with a tk2dUIItem and the component T, activated once its fields are set.
 	static T Button<T>(string name) where T : Component
 	{
-		T button = Scene.Add<T>(name);
+		T button = Add<T>(name);
 		button.gameObject.AddComponent<tk2dUIItem>();
 		return button;
 	}
@@ -126,13 +114,12 @@ public class MenuNavigationTests
 	// Prefabs (assets): inactive roots holding the dialog and the children its fields point at.
 	static GameObject ConfirmPrefab()
 	{
-		ConfirmDialog dialog = Scene.Add<ConfirmDialog>("ConfirmDialog");
-		dialog.dialog = new GameObject("Dialog");
-		dialog.dialog.transform.parent = dialog.transform;
-		dialog.header = Scene.Add<tk2dTextMesh>("Header", dialog.dialog.transform);
-		dialog.message = Scene.Add<tk2dTextMesh>("Message", dialog.dialog.transform);
-		dialog.yesbutton = Scene.Add<tk2dUIItem>("Yes", dialog.dialog.transform);
-		dialog.nobutton = Scene.Add<tk2dUIItem>("No", dialog.dialog.transform);
+		ConfirmDialog dialog = Add<ConfirmDialog>("ConfirmDialog");
+		dialog.dialog = Node(dialog.transform, "Dialog");
+		dialog.header = Add<tk2dTextMesh>("Header", dialog.dialog.transform);
+		dialog.message = Add<tk2dTextMesh>("Message", dialog.dialog.transform);
+		dialog.yesbutton = Add<tk2dUIItem>("Yes", dialog.dialog.transform);
+		dialog.nobutton = Add<tk2dUIItem>("No", dialog.dialog.transform);
 		foreach (Transform t in dialog.dialog.transform)
 			t.gameObject.SetActive(true);
 		return dialog.gameObject;
@@ -140,9 +127,8 @@ public class MenuNavigationTests
 
 	static GameObject MessagePrefab()
 	{
-		MessageGirl02Dialog dialog = Scene.Add<MessageGirl02Dialog>("MessageGirl02Dialog");
-		dialog.dialog = new GameObject("Dialog");
-		dialog.dialog.transform.parent = dialog.transform;
+		MessageGirl02Dialog dialog = Add<MessageGirl02Dialog>("MessageGirl02Dialog");
+		dialog.dialog = Node(dialog.transform, "Dialog");
 		dialog.header = new GameObject("Header").AddComponent<tk2dTextMesh>();
 		dialog.message = new GameObject("Message").AddComponent<tk2dTextMesh>();
 		dialog.okbutton = new GameObject("Ok").AddComponent<tk2dUIItem>();
@@ -359,20 +345,20 @@ public class MenuNavigationTests
 	// A tabs bar as the scene holds it: a border, a selector, a separator and buttons each with a sprite, a label and a collider.
 	static MenuTabsControl Tabs(int count)
 	{
-		Scene.Add<tk2dCamera>("GUICamera").gameObject.SetActive(true);
-		MenuTabsControl tabs = Scene.Add<MenuTabsControl>("Tabs");
-		tabs.border = Scene.Add<tk2dSlicedSprite>("Border", tabs.transform);
-		tabs.selector = Scene.Add<tk2dSlicedSprite>("Selector", tabs.transform);
-		tabs.separator = Scene.Add<tk2dSlicedSprite>("Separator", tabs.transform);
-		tabs.mask = Scene.Add<tk2dUIMask>("Mask", tabs.transform);
+		Add<tk2dCamera>("GUICamera").gameObject.SetActive(true);
+		MenuTabsControl tabs = Add<MenuTabsControl>("Tabs");
+		tabs.border = Add<tk2dSlicedSprite>("Border", tabs.transform);
+		tabs.selector = Add<tk2dSlicedSprite>("Selector", tabs.transform);
+		tabs.separator = Add<tk2dSlicedSprite>("Separator", tabs.transform);
+		tabs.mask = Add<tk2dUIMask>("Mask", tabs.transform);
 		tabs.diableColor = Color.red;
 		tabs.buttons = new tk2dUIItem[count];
 		for (int i = 0; i < count; i++)
 		{
-			tabs.buttons[i] = Scene.Add<tk2dUIItem>("Tab" + i, tabs.transform);
+			tabs.buttons[i] = Add<tk2dUIItem>("Tab" + i, tabs.transform);
 			tabs.buttons[i].gameObject.AddComponent<BoxCollider>();
-			Scene.Add<tk2dSlicedSprite>("Sprite", tabs.buttons[i].transform).gameObject.SetActive(true);
-			Scene.Add<tk2dTextMesh>("Label", tabs.buttons[i].transform).gameObject.SetActive(true);
+			Add<tk2dSlicedSprite>("Sprite", tabs.buttons[i].transform).gameObject.SetActive(true);
+			Add<tk2dTextMesh>("Label", tabs.buttons[i].transform).gameObject.SetActive(true);
 		}
 		foreach (Transform t in tabs.transform)
 			t.gameObject.SetActive(true);
@@ -450,7 +436,7 @@ public class MenuNavigationTests
 	[Fact]
 	public void MenuElementsDisableHidesAScreensPartsAndTheyFollowTheirScreen()
 	{
-		MenuElements menu = Scene.Add<MenuElements>("ShopBaseMenu");
+		MenuElements menu = Add<MenuElements>("ShopBaseMenu");
 		menu.background = new GameObject("Background").transform;
 		menu.background.position = new Vector3(0, 10, 0);
 		menu.elements = new[] { new GameObject("Panel").transform };
@@ -472,7 +458,7 @@ public class MenuNavigationTests
 	[Fact]
 	public void PoseControlCarriesItsElementsAndDisableHidesThem()
 	{
-		MenuPoseControl pose = Scene.Add<MenuPoseControl>("ArmoryPose");
+		MenuPoseControl pose = Add<MenuPoseControl>("ArmoryPose");
 		pose.elements = new[] { new GameObject("Weapon").transform, new GameObject("Stats").transform };
 		pose.elements[1].position = new Vector3(0, -50, 0);
 		pose.gameObject.AddComponent<MenuElementsDisable>();
@@ -501,10 +487,10 @@ public class MenuNavigationTests
 		WeaponPartStage scheduled = part.stages[0], unscheduled = part.stages[1];
 		string key = weapon.GetKey(part.part, scheduled.stage);
 		PlayerPrefs.SetInt(key, DeliveryNotificator.DELIVERY_SCHEDULED);
-		Scene.Add<DeliveryNotificator>("DeliveryNotificator").gameObject.SetActive(true);
+		Add<DeliveryNotificator>("DeliveryNotificator").gameObject.SetActive(true);
 		EngineLoop.Step();
 
-		Scene.Add<MainMenuElements>("MainMenuElements").gameObject.SetActive(true);
+		Add<MainMenuElements>("MainMenuElements").gameObject.SetActive(true);
 		EngineLoop.Run(40);
 		Assert.Empty(OpenDialogs<MessageGirl02Dialog>());
 		EngineLoop.Run(20);
@@ -528,8 +514,8 @@ public class MenuNavigationTests
 	static MenuCampaignButton CampaignButton()
 	{
 		MenuCampaignButton button = Button<MenuCampaignButton>("CampaignButton");
-		button.value = Scene.Add<tk2dTextMesh>("Value", button.transform);
-		button.valueTime = Scene.Add<tk2dTextMesh>("ValueTime", button.transform);
+		button.value = Add<tk2dTextMesh>("Value", button.transform);
+		button.valueTime = Add<tk2dTextMesh>("ValueTime", button.transform);
 		button.value.gameObject.SetActive(true);
 		button.valueTime.gameObject.SetActive(true);
 		button.gameObject.SetActive(true);
@@ -591,7 +577,7 @@ public class MenuNavigationTests
 		Assert.Equal(350, BattleResults.dollars);
 
 		MenuNavigator nav = MenuScene();
-		Scene.Add<ForcedNavigator>("ForcedNavigator").gameObject.SetActive(true);
+		Add<ForcedNavigator>("ForcedNavigator").gameObject.SetActive(true);
 		EngineLoop.Step();
 		Settle(nav);
 		Assert.Equal("BattleResultsMenu", Current(nav).name);
@@ -602,7 +588,7 @@ public class MenuNavigationTests
 		Application.LoadLevel("Menu");
 		EngineLoop.Step();
 		nav = MenuScene();
-		Scene.Add<ForcedNavigator>("ForcedNavigator").gameObject.SetActive(true);
+		Add<ForcedNavigator>("ForcedNavigator").gameObject.SetActive(true);
 		EngineLoop.Step();
 		Settle(nav);
 		Assert.Equal("MainMenu", Current(nav).name);

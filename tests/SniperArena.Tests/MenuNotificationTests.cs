@@ -1,10 +1,10 @@
 using System;
-using System.IO;
 using System.Linq;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // Rewards and notifications of the Menu scene: the reward/league/maintenance/promotion dialogs that Menu opens from
 // server pushes, the delivered dialog of DeliveryNotificator, the unlock dialogs of ItemOpenedNotificator, the
@@ -22,8 +22,7 @@ public class MenuNotificationTests
 		pong.PutLong("clientTime", 1);
 		pong.PutLong("serverTime", Now * 1000L);
 		GameServer.Reply("ping", "pong", pong);
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
+		LogIn();
 		Assert.True(EngineLoop.RunUntil(() => SniperArena.servertime == Now * 1000L, 200));
 	}
 
@@ -49,74 +48,57 @@ public class MenuNotificationTests
 		return data;
 	}
 
-	static T Child<T>(string name, Transform parent) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go.AddComponent<T>();
-	}
-
-	static GameObject Child(string name, Transform parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
-	}
-
 	// The dialog prefab the delivery, unlock, league and maintenance messages use (an inactive asset).
 	static GameObject MessagePrefab()
 	{
-		MessageGirl02Dialog d = Scene.Add<MessageGirl02Dialog>("MessageGirl02Dialog");
-		d.dialog = Child("Dialog", d.transform);
-		d.header = Child<tk2dTextMesh>("Header", d.dialog.transform);
-		d.message = Child<tk2dTextMesh>("Message", d.dialog.transform);
-		d.okbutton = Child<tk2dUIItem>("OkButton", d.dialog.transform);
+		MessageGirl02Dialog d = Add<MessageGirl02Dialog>("MessageGirl02Dialog");
+		d.dialog = Node(d.transform, "Dialog");
+		d.header = Child<tk2dTextMesh>(d.dialog.transform, "Header");
+		d.message = Child<tk2dTextMesh>(d.dialog.transform, "Message");
+		d.okbutton = Child<tk2dUIItem>(d.dialog.transform, "OkButton");
 		return d.gameObject;
 	}
 
 	// The bonus dialog prefab: its buttons sit under the dialog's scaled child (Menu finds the dialog as the button's grandparent).
 	static GameObject BonusPrefab()
 	{
-		BonusDialog b = Scene.Add<BonusDialog>("BonusDialog");
-		b.dialog = Child("Dialog", b.transform);
+		BonusDialog b = Add<BonusDialog>("BonusDialog");
+		b.dialog = Node(b.transform, "Dialog");
 		Transform t = b.dialog.transform;
-		b.header = Child<tk2dTextMesh>("Header", t);
-		b.subheader = Child<tk2dTextMesh>("SubHeader", t);
-		b.dollars = Child("Dollars", t);
-		b.dollarsValue = Child<tk2dTextMesh>("Value", b.dollars.transform);
-		b.crystals = Child("Crystals", t);
-		b.crystalsValue = Child<tk2dTextMesh>("Value", b.crystals.transform);
-		b.rankPoints = Child("Rankpoints", t);
-		b.rankPointsValue = Child<tk2dTextMesh>("Value", b.rankPoints.transform);
-		b.experience = Child("Experience", t);
-		b.experienceValue = Child<tk2dTextMesh>("Value", b.experience.transform);
-		b.Boosters = Child("Boosters", t);
-		b.BoosterHealth = Child<tk2dTextMesh>("Health", b.Boosters.transform);
-		b.BoosterBullet = Child<tk2dTextMesh>("Bullet", b.Boosters.transform);
-		b.BoosterLocation = Child<tk2dTextMesh>("Location", b.Boosters.transform);
-		b.getButton = Child<tk2dUIItem>("GetButton", t);
-		b.getButtonLabel = Child<tk2dTextMesh>("Label", b.getButton.transform);
-		b.facebookButton = Child<tk2dUIItem>("FacebookButton", t);
-		b.facebookButtonLabel = Child<tk2dTextMesh>("Label", b.facebookButton.transform);
+		b.header = Child<tk2dTextMesh>(t, "Header");
+		b.subheader = Child<tk2dTextMesh>(t, "SubHeader");
+		b.dollars = Node(t, "Dollars");
+		b.dollarsValue = Child<tk2dTextMesh>(b.dollars.transform, "Value");
+		b.crystals = Node(t, "Crystals");
+		b.crystalsValue = Child<tk2dTextMesh>(b.crystals.transform, "Value");
+		b.rankPoints = Node(t, "Rankpoints");
+		b.rankPointsValue = Child<tk2dTextMesh>(b.rankPoints.transform, "Value");
+		b.experience = Node(t, "Experience");
+		b.experienceValue = Child<tk2dTextMesh>(b.experience.transform, "Value");
+		b.Boosters = Node(t, "Boosters");
+		b.BoosterHealth = Child<tk2dTextMesh>(b.Boosters.transform, "Health");
+		b.BoosterBullet = Child<tk2dTextMesh>(b.Boosters.transform, "Bullet");
+		b.BoosterLocation = Child<tk2dTextMesh>(b.Boosters.transform, "Location");
+		b.getButton = Child<tk2dUIItem>(t, "GetButton");
+		b.getButtonLabel = Child<tk2dTextMesh>(b.getButton.transform, "Label");
+		b.facebookButton = Child<tk2dUIItem>(t, "FacebookButton");
+		b.facebookButtonLabel = Child<tk2dTextMesh>(b.facebookButton.transform, "Label");
 		return b.gameObject;
 	}
 
 	// The Menu scene's dialog layer, money display and server link.
 	static DialogCamera MenuScene()
 	{
-		Scene.Add<SocketServerLink>("SocketServerLink").gameObject.SetActive(true);
-		DialogCamera dialogCamera = Scene.Add<DialogCamera>("DialogCamera");
-		dialogCamera.tag = "DialogCamera";
-		dialogCamera.centerPosition = Child("CenterPosition", dialogCamera.transform).transform;
-		dialogCamera.dialogPrefabs.Add(MessagePrefab());
+		Add<SocketServerLink>("SocketServerLink").gameObject.SetActive(true);
+		DialogCamera dialogCamera = DialogLayer(MessagePrefab());
 		dialogCamera.gameObject.SetActive(true);
-		Scene.Add<MenuMoney>("MenuMoney").gameObject.SetActive(true);
+		Add<MenuMoney>("MenuMoney").gameObject.SetActive(true);
 		return dialogCamera;
 	}
 
 	static Menu AddMenu()
 	{
-		Menu menu = Scene.Add<Menu>("Menu");
+		Menu menu = Add<Menu>("Menu");
 		menu.bonusDialogPrefab = BonusPrefab();
 		menu.gameObject.SetActive(true);
 		return menu;
@@ -129,8 +111,8 @@ public class MenuNotificationTests
 
 	static T Badge<T>(Action<T> fields = null) where T : DeliveryLabel
 	{
-		T label = Scene.Add<T>(typeof(T).Name);
-		Scene.Set(label, "m_Sprite", Child<tk2dSprite>("Icon", label.transform));
+		T label = Add<T>(typeof(T).Name);
+		Set(label, "m_Sprite", Child<tk2dSprite>(label.transform, "Icon"));
 		fields?.Invoke(label);
 		label.gameObject.SetActive(true);
 		return label;
@@ -153,8 +135,8 @@ public class MenuNotificationTests
 
 	static void AddDeliveryScene()
 	{
-		Scene.Add<DeliveryNotificator>("DeliveryNotificator").gameObject.SetActive(true);
-		Scene.Add<MainMenuElements>("MainMenuElements").gameObject.SetActive(true);
+		Add<DeliveryNotificator>("DeliveryNotificator").gameObject.SetActive(true);
+		Add<MainMenuElements>("MainMenuElements").gameObject.SetActive(true);
 	}
 
 	[Fact]
@@ -306,7 +288,7 @@ public class MenuNotificationTests
 	public void RankpointsCrossingARequirementShowTheUnlockDialogs()
 	{
 		DialogCamera camera = MenuScene();
-		Scene.Add<ItemOpenedNotificator>("ItemOpenedNotificator").gameObject.SetActive(true);
+		Add<ItemOpenedNotificator>("ItemOpenedNotificator").gameObject.SetActive(true);
 		EngineLoop.Run(10);
 		Assert.Equal(350, Rankpoints.Value);
 
@@ -323,7 +305,7 @@ public class MenuNotificationTests
 	public void RankpointsCrossingNothingOrAnAnnouncedItemShowNoUnlockDialog()
 	{
 		DialogCamera camera = MenuScene();
-		Scene.Add<ItemOpenedNotificator>("ItemOpenedNotificator").gameObject.SetActive(true);
+		Add<ItemOpenedNotificator>("ItemOpenedNotificator").gameObject.SetActive(true);
 		EngineLoop.Run(10);
 		GameServer.Push("money_exp_update", Data("dollars", 15000, "crystals", 120, "experience", 0, "rankpoints", 899));
 		GameServer.Push("rankpointsuped", Data("moneytype", (int)Money.MoneyTypes.Rankpoints, "value", 549));
@@ -368,7 +350,7 @@ public class MenuNotificationTests
 	public void UpgradeBadgeGoesOnceThePartIsInstalled_ScrollBadgeFollowsTheChosenItem()
 	{
 		MenuScene();
-		Scene.Add<DeliveryNotificator>("DeliveryNotificator").gameObject.SetActive(true);
+		Add<DeliveryNotificator>("DeliveryNotificator").gameObject.SetActive(true);
 		BoughtButtstock(0);
 		DeliveryUpgradeLabel upgrade = Badge<DeliveryUpgradeLabel>();
 		Assert.True(Shown(upgrade));
@@ -384,7 +366,7 @@ public class MenuNotificationTests
 		recon.purchasingOptions.owned = true;
 		recon.parts[0].stages[0].purchasingOptions.owned = true;
 		recon.parts[0].stages[0].purchasingOptions.delivered = true;
-		DeliveryOnScrollLabel scroll = Badge<DeliveryOnScrollLabel>(l => Scene.Set(l, "m_Item", SniperArena.Items.weapon));
+		DeliveryOnScrollLabel scroll = Badge<DeliveryOnScrollLabel>(l => Set(l, "m_Item", SniperArena.Items.weapon));
 		Assert.True(Shown(scroll));
 		SniperArena.currentItem = SniperArena.Items.helmet;
 		Assert.False(Shown(scroll));

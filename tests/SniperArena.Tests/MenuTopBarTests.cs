@@ -1,83 +1,31 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Sfs2X;
-using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // The menu's top bar: money, crystals, level, rank points and energy, with the dialogs they open.
 public class MenuTopBarTests
 {
 	public MenuTopBarTests()
 	{
-		Scene.Reset();
-		// the engine reset ends objects without OnDestroy: drop the money displays of earlier tests
-		Money.OnDollarsChange = null;
-		Money.OnCryChange = null;
+		Scene.Reset(true);
 	}
 
 	// Logs in, reaches the Menu level and builds the Menu scene's dialog layer and money listener.
 	static void ToMenu()
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
-		SceneNameControl sceneName = Scene.Add<SceneNameControl>("SceneNameControl");
-		sceneName.sceneName = SniperArena.SceneNames.Menu;
-		DialogCamera dialogCamera = Scene.Add<DialogCamera>("DialogCamera");
-		dialogCamera.tag = "DialogCamera";
-		dialogCamera.centerPosition = Node(dialogCamera.transform, "CenterPosition").transform;
-		foreach (Component c in new Component[] { sceneName, dialogCamera, Scene.Add<MenuMoney>("MenuMoney"), Scene.Add<tk2dUIManager>("tk2dUIManager"), Scene.Add<tk2dCamera>("GUICamera") })
-			c.gameObject.SetActive(true);
-	}
-
-	static GameObject Node(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component
-	{
-		return Node(parent, name).AddComponent<T>();
-	}
-
-	static List<GameObject> Dialogs()
-	{
-		return DialogCamera.Instance.dialogs;
-	}
-
-	static int Sent(string cmd)
-	{
-		return GameServer.Requests.Count(r => r.Cmd == cmd);
-	}
-
-	static int Now()
-	{
-		return Util.GetUTCUnixTimeSecsLikeInt();
-	}
-
-	static ISFSObject Obj(params (string key, object value)[] fields)
-	{
-		ISFSObject o = new SFSObject();
-		foreach (var f in fields)
-		{
-			if (f.value is float v)
-				o.PutDouble(f.key, v);
-			else
-				o.PutInt(f.key, (int)f.value);
-		}
-		return o;
+		LogIn();
+		Activate(MenuName(), DialogLayer(), Add<MenuMoney>("MenuMoney"), Add<tk2dUIManager>("tk2dUIManager"), Add<tk2dCamera>("GUICamera"));
 	}
 
 	// MenuDollars / MenuCry: a text mesh beside the display, the particle and the icon it flies from.
 	static tk2dTextMesh MoneyText<T>(string name) where T : MonoBehaviour
 	{
-		T display = Scene.Add<T>(name);
-		Scene.Set(display, "particle", Child<ParticleSystem>(display.transform, "Particle"));
-		Scene.Set(display, "icon", Node(display.transform, "Icon").transform);
+		T display = Add<T>(name);
+		Set(display, "particle", Child<ParticleSystem>(display.transform, "Particle"));
+		Set(display, "icon", Node(display.transform, "Icon").transform);
 		tk2dTextMesh text = display.gameObject.AddComponent<tk2dTextMesh>();
 		display.gameObject.SetActive(true);
 		return text;
@@ -85,7 +33,7 @@ public class MenuTopBarTests
 
 	static GameObject EnergyDialogPrefab()
 	{
-		EnergyDialog d = Scene.Add<EnergyDialog>("EnergyDialog");
+		EnergyDialog d = Add<EnergyDialog>("EnergyDialog");
 		d.dialog = Node(d.transform, "Dialog");
 		d.waitBtn = Child<tk2dUIItem>(d.dialog.transform, "WaitBtn");
 		d.closeBtn = Child<tk2dUIItem>(d.dialog.transform, "CloseBtn");
@@ -98,7 +46,7 @@ public class MenuTopBarTests
 	// The reward dialog: its buttons sit under the dialog's frame (the click handlers read parent.parent).
 	static GameObject BonusDialogPrefab()
 	{
-		BonusDialog d = Scene.Add<BonusDialog>("BonusDialog");
+		BonusDialog d = Add<BonusDialog>("BonusDialog");
 		Transform frame = (d.dialog = Node(d.transform, "Dialog")).transform;
 		d.dollars = Node(frame, "Dollars");
 		d.dollarsValue = Child<tk2dTextMesh>(d.dollars.transform, "Value");
@@ -119,7 +67,7 @@ public class MenuTopBarTests
 	// The energy button with its ten-cell bar and the "+" icon.
 	static MenuStamina TopStamina()
 	{
-		MenuStamina stamina = Scene.Add<MenuStamina>("MenuStamina");
+		MenuStamina stamina = Add<MenuStamina>("MenuStamina");
 		stamina.staminaBar = Child<StaminaBar>(stamina.transform, "StaminaBar");
 		for (int i = 0; i < 10; i++)
 		{
@@ -136,7 +84,7 @@ public class MenuTopBarTests
 	// The level number and its progress bar (100 wide when full).
 	static MenuLevel TopLevel(MenuStamina stamina)
 	{
-		MenuLevel level = Scene.Add<MenuLevel>("MenuLevel");
+		MenuLevel level = Add<MenuLevel>("MenuLevel");
 		level.levelMesh = Child<tk2dTextMesh>(level.transform, "Level");
 		level.levelBar = Child<tk2dUIProgressBar>(level.transform, "Bar");
 		level.levelBar.slicedSpriteBar = Child<tk2dSlicedSprite>(level.levelBar.transform, "Fill");
@@ -150,55 +98,6 @@ public class MenuTopBarTests
 	static int BarsShown(MenuStamina stamina)
 	{
 		return stamina.staminaBar.fillBars.Count(t => t.renderer.enabled);
-	}
-
-	static MenuElements MenuPage(string name, params GameObject[] elements)
-	{
-		MenuElements menu = Scene.Add<MenuElements>(name);
-		menu.background = Node(menu.transform, "Background").transform;
-		menu.elements = elements.Select(e => e.transform).ToArray();
-		menu.gameObject.SetActive(true);
-		return menu;
-	}
-
-	// The navigator with the main menu and the shop (its cash and crystals tabs); inShop: the shop is already open.
-	static MenuNavigator Navigator(bool inShop, out MenuShopBase shop)
-	{
-		MenuShopBase shopBase = shop = Scene.Add<MenuShopBase>("ShopBaseMenuElements");
-		shop.tabs = Child<MenuTabsControl>(shop.transform, "Tabs");
-		foreach (string part in new[] { "Separator", "Border", "Selector" })
-			Scene.Set(shop.tabs, part.ToLower(), Child<tk2dSlicedSprite>(shop.tabs.transform, part));
-		shop.tabs.mask = Child<tk2dUIMask>(shop.tabs.transform, "Mask");
-		shop.tabs.buttons = new[] { "CashTab", "CrystalsTab" }.Select(n =>
-		{
-			tk2dUIItem b = Child<tk2dUIItem>(shopBase.tabs.transform, n);
-			b.gameObject.AddComponent<BoxCollider>();
-			Child<tk2dSlicedSprite>(b.transform, "Back");
-			Child<tk2dTextMesh>(b.transform, "Label");
-			return b;
-		}).ToArray();
-		shop.sections = new[]
-		{
-			new MenuShopBase.Section { type = MenuShopBase.Sections.cash, obj = Node(shop.transform, "Cash") },
-			new MenuShopBase.Section { type = MenuShopBase.Sections.diamons, obj = Node(shop.transform, "Crystals") },
-		};
-		GameObject mainPanel = Node(null, "MainPanel");
-		mainPanel.SetActive(!inShop);
-		MenuElements main = MenuPage("MainMenu", mainPanel);
-		MenuElements shopMenu = MenuPage("ShopBaseMenu", shop.gameObject);
-		shop.gameObject.SetActive(inShop);
-
-		MenuNavigator nav = Scene.Add<MenuNavigator>("MenuNavigator");
-		nav.history = inShop ? new List<MenuElements> { main, shopMenu } : new List<MenuElements> { main };
-		nav.pose = nav.history.Count - 1;
-		nav.speed = 10;
-		nav.topMenu = Node(nav.transform, "TopMenu").transform;
-		nav.backBtn = Child<tk2dUIItem>(nav.transform, "BackBtn");
-		nav.backgroundClassic = Node(nav.transform, "Background").transform;
-		nav.mask = Child<tk2dUIMask>(nav.transform, "Mask");
-		nav.mask.transform.localPosition = new Vector3(-1550, 0, 0);
-		nav.gameObject.SetActive(true);
-		return nav;
 	}
 
 	[Fact]
@@ -223,7 +122,7 @@ public class MenuTopBarTests
 	public void LevelShowsTheLevelAndLevelUpOpensTheRewardWhoseButtonChecksMoney()
 	{
 		ToMenu();
-		Navigator(false, out _);
+		Navigator(out _);
 		Stamina.Value = 2;
 		Stamina.lastusingtime = Now();
 		MenuStamina stamina = TopStamina();
@@ -272,8 +171,8 @@ public class MenuTopBarTests
 	public void RankpointsShowTheRankAndRankUpOpensTheRewardWhoseButtonChecksMoney()
 	{
 		ToMenu();
-		Navigator(false, out _);
-		MenuRankpoints rank = Scene.Add<MenuRankpoints>("MenuRankpoints");
+		Navigator(out _);
+		MenuRankpoints rank = Add<MenuRankpoints>("MenuRankpoints");
 		rank.numbersMesh = Child<tk2dTextMesh>(rank.transform, "Numbers");
 		rank.titleMesh = Child<tk2dTextMesh>(rank.transform, "Title");
 		rank.badje = Child<tk2dSprite>(rank.transform, "Badge");
@@ -397,7 +296,7 @@ public class MenuTopBarTests
 	public void DonateWithoutEnoughCrystalsSendsThePlayerToTheShopsCrystalsTab()
 	{
 		ToMenu();
-		MenuNavigator nav = Navigator(false, out MenuShopBase shop);
+		MenuNavigator nav = Navigator(out MenuShopBase shop);
 		Stamina.Value = 1;
 		Stamina.lastusingtime = Now();
 		MenuStamina stamina = TopStamina();
@@ -423,7 +322,7 @@ public class MenuTopBarTests
 	{
 		ToMenu();
 		ShopTab.tabWhenShopOpen = MenuShopBase.Sections.diamons;
-		MenuNavigator nav = Navigator(true, out MenuShopBase shop);
+		MenuNavigator nav = Navigator(out MenuShopBase shop, true);
 		EngineLoop.Run(2);
 		Assert.True(shop.sections[1].obj.activeSelf);
 

@@ -1,11 +1,11 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 using S = ProfileMenuBase.Sections;
 
 // The player's profile (header, equipment, battles, statistics, squad counters), achievements, the friend search and the nickname change.
@@ -23,9 +23,7 @@ public class ProfileTests
 
 	public ProfileTests()
 	{
-		Scene.Reset();
-		Money.OnDollarsChange = null;
-		Money.OnCryChange = null;
+		Scene.Reset(true);
 		PlayerProfile.user_id = 0;
 		PlayerProfile.need_refresh = true;
 	}
@@ -33,29 +31,12 @@ public class ProfileTests
 	// Logged in, in the Menu level, with its dialog camera, GUI camera and UI manager; prefabs kept under an inactive holder.
 	static void ToMenu()
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
-		DialogCamera cam = Scene.Add<DialogCamera>("DialogCamera");
-		cam.tag = "DialogCamera";
-		cam.centerPosition = Node(cam.transform, "CenterPosition").transform;
-		tk2dCamera gui = Scene.Add<tk2dCamera>("GuiCamera");
+		LogIn();
+		DialogCamera cam = DialogLayer();
+		tk2dCamera gui = Add<tk2dCamera>("GuiCamera");
 		gui.tag = "GuiCamera";
-		foreach (Component c in new Component[] { cam, gui, Scene.Add<tk2dUIManager>("tk2dUIManager") })
-			c.gameObject.SetActive(true);
-		prefabs = new GameObject("Prefabs");
-		prefabs.SetActive(false);
-	}
-
-	static GameObject Node(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component
-	{
-		return Node(parent, name).AddComponent<T>();
+		Activate(cam, gui, Add<tk2dUIManager>("tk2dUIManager"));
+		prefabs = Node(null, "Prefabs", false);
 	}
 
 	// Every unset GameObject, Transform or plain UI field gets a child named after it, as the editor links the scene.
@@ -82,16 +63,6 @@ public class ProfileTests
 		return Fill(Child<T>(prefabs.transform, name));
 	}
 
-	static ISFSObject Json(string json)
-	{
-		return SFSObject.NewFromJsonData(json.Replace('\'', '"'));
-	}
-
-	static ISFSObject Sent(string cmd)
-	{
-		return GameServer.Requests.LastOrDefault(r => r.Cmd == cmd)?.Params;
-	}
-
 	static T[] Rows<T>(tk2dUIScrollableArea scroll)
 	{
 		return scroll.contentContainer.transform.Cast<Transform>().Select(t => t.GetComponent<T>()).ToArray();
@@ -102,18 +73,9 @@ public class ProfileTests
 		return place.Cast<Transform>().SingleOrDefault(t => t.gameObject.activeSelf)?.name;
 	}
 
-	static MenuElements Page(string name, Transform element)
-	{
-		MenuElements page = Scene.Add<MenuElements>(name);
-		page.background = Node(page.transform, "Background").transform;
-		page.elements = new[] { element };
-		page.gameObject.SetActive(true);
-		return page;
-	}
-
 	static MenuNavigator Navigator(MenuElements current)
 	{
-		MenuNavigator nav = Scene.Add<MenuNavigator>("MenuNavigator");
+		MenuNavigator nav = Add<MenuNavigator>("MenuNavigator");
 		nav.history = new[] { current }.ToList();
 		nav.speed = 10;
 		Fill(nav).mask.transform.localPosition = new Vector3(-1550, 0, 0);
@@ -148,20 +110,13 @@ public class ProfileTests
 	// the own profile) and sections (hidden), and the header.
 	static ProfileMenuBase Profile()
 	{
-		ProfileMenuBase b = Scene.Add<ProfileMenuBase>("ProfileMenuBase");
+		ProfileMenuBase b = Add<ProfileMenuBase>("ProfileMenuBase");
 		Transform t = b.transform;
-		MenuPreview3dObjects preview = Page("ProfileMenu", t).gameObject.AddComponent<MenuPreview3dObjects>();
+		MenuPreview3dObjects preview = Page("ProfileMenu", b.gameObject).gameObject.AddComponent<MenuPreview3dObjects>();
 		preview.elements = new[] { new MenuPreview3dObjects.PreviewElement3D { obj = Node(t, "W").transform }, new MenuPreview3dObjects.PreviewElement3D { obj = Node(t, "H").transform } };
 		b.tabs = Fill(Child<MenuTabsControl>(t, "Tabs"));
 		b.tabs.playSounds = false;
-		b.buttons2 = Enumerable.Range(0, 6).Select(i =>
-		{
-			tk2dUIItem tab = Child<tk2dUIItem>(b.tabs.transform, "Tab" + i);
-			tab.gameObject.AddComponent<BoxCollider>();
-			Child<tk2dSlicedSprite>(tab.transform, "Back");
-			Child<tk2dTextMesh>(tab.transform, "Label");
-			return tab;
-		}).ToArray();
+		b.buttons2 = Enumerable.Range(0, 6).Select(i => Tab(b.tabs.transform, "Tab" + i)).ToArray();
 		b.tabs.buttons = b.buttons1 = b.buttons2.Take(5).ToArray();
 		ProfileBattleMenu battles = Fill(Child<ProfileBattleMenu>(t, "Battles"));
 		(battles.battleprefab, battles.baseBattleElement) = (BattleRow(prefabs.transform), BattleRow(battles.transform));
@@ -186,7 +141,7 @@ public class ProfileTests
 		ProfileMenuBase b = Profile();
 		b.gameObject.SetActive(true);
 		EngineLoop.Run(10);
-		Assert.Equal((int)player, Sent("get_player_profile").GetInt("user_id"));
+		Assert.Equal((int)player, Last("get_player_profile").GetInt("user_id"));
 		return b;
 	}
 
@@ -311,8 +266,8 @@ public class ProfileTests
 	// The achievements page opened from the page given (the navigator's current one).
 	static AchivementItemRow Achievements(string from)
 	{
-		MenuAchivements m = Scene.Add<MenuAchivements>("Achivements");
-		m.menuNavigator = Navigator(Page(from, Node(null, from).transform));
+		MenuAchivements m = Add<MenuAchivements>("Achivements");
+		m.menuNavigator = Navigator(Page(from, Node(null, from)));
 		m.achivementrowprefab = Prefab<AchivementItemRow>("AchivementRow").gameObject;
 		Fill(m).gameObject.SetActive(true);
 		EngineLoop.Run(30);
@@ -330,7 +285,7 @@ public class ProfileTests
 		Assert.True(row.getButton.gameObject.activeSelf);
 
 		row.getButton.SimulateClick();
-		Assert.Equal(1, Sent("get_achievement_reward").GetInt("id"));
+		Assert.Equal(1, Last("get_achievement_reward").GetInt("id"));
 		EngineLoop.Run(10);
 		Assert.Equal(15000 + 500, Money.Dollars);
 		row = Assert.Single(Rows<AchivementItemRow>(MenuAchivements.Instance.scroll));
@@ -346,7 +301,7 @@ public class ProfileTests
 		GameServer.Reply("get_player_profile_achievements", "player_profile_achievements", Json("{'achievementprogress':[{'id':1,'stage':2,'rewarded_stage':1,'progress':150}]}"));
 		EngineLoop.Run(10);
 		AchivementItemRow row = Achievements("ProfileMenu");
-		Assert.Equal(2002, Sent("get_player_profile_achievements").GetInt("user_id"));
+		Assert.Equal(2002, Last("get_player_profile_achievements").GetInt("user_id"));
 		Assert.Equal(("100/100", "10"), (row.progressText.text, row.rewardText.text));
 		Assert.False(row.getButton.gameObject.activeSelf);
 		Assert.Equal(4, SAUser.achievements.achievements[1].progress);
@@ -355,8 +310,8 @@ public class ProfileTests
 	// The friends page's search button clicked: the search dialog open over it.
 	static FriendsSearchDialog Search(out MenuNavigator nav)
 	{
-		nav = Navigator(Page("FriendsMenu", Node(null, "Friends").transform));
-		SearchFriends search = Scene.Add<SearchFriends>("SearchButton");
+		nav = Navigator(Page("FriendsMenu", Node(null, "Friends")));
+		SearchFriends search = Add<SearchFriends>("SearchButton");
 		search.prefab = Prefab<FriendsSearchDialog>("FriendsSearchDialog").gameObject;
 		search.gameObject.AddComponent<tk2dUIItem>();
 		search.gameObject.SetActive(true);
@@ -377,21 +332,21 @@ public class ProfileTests
 		FriendsSearchDialog d = Search(out MenuNavigator nav);
 		d.UserInput.Text = "2002";
 		d.button.SimulateClick();
-		Assert.Equal(2002, Sent("friend_search").GetInt("id"));
+		Assert.Equal(2002, Last("friend_search").GetInt("id"));
 		Assert.True(EngineLoop.RunUntil(() => nav.GetCurrentMenu().name == "ProfileMenu" && nav.state == MenuNavigator.States.Idle, 500));
 		Assert.Empty(DialogCamera.Instance.dialogs);
 		ProfileMenuElement h = b.GetComponentInChildren<ProfileMenuElement>();
-		Assert.Equal((2002, "HUNTER"), (Sent("get_player_profile").GetInt("user_id"), h.name.text));
+		Assert.Equal((2002, "HUNTER"), (Last("get_player_profile").GetInt("user_id"), h.name.text));
 
 		GameServer.Reply("friend_add", "friend_add_ok", Json("{'friends':[2002]}"));
 		GameServer.Reply("friend_remove", "friend_remove_ok", Json("{'friends':[]}"));
 		h.friendInviteButton.GetComponent<tk2dUIItem>().SimulateClick();
 		EngineLoop.Run(10);
-		Assert.Equal(2002, Sent("friend_add").GetInt("id"));
+		Assert.Equal(2002, Last("friend_add").GetInt("id"));
 		Assert.True(h.friendDeleteButton.activeSelf && !h.friendInviteButton.activeSelf);
 		h.friendDeleteButton.GetComponent<tk2dUIItem>().SimulateClick();
 		EngineLoop.Run(10);
-		Assert.Equal(2002, Sent("friend_remove").GetInt("id"));
+		Assert.Equal(2002, Last("friend_remove").GetInt("id"));
 		Assert.True(h.friendInviteButton.activeSelf && !h.friendDeleteButton.activeSelf);
 	}
 
@@ -408,7 +363,7 @@ public class ProfileTests
 			d.button.SimulateClick();
 			EngineLoop.Run(30);
 			Assert.True(d.errormesh.renderer.enabled && d.state == DialogBasic.STATE_SHOWED);
-			Assert.Equal(typed == "999" ? 999 : (int?)null, Sent("friend_search")?.GetInt("id"));
+			Assert.Equal(typed == "999" ? 999 : (int?)null, Last("friend_search")?.GetInt("id"));
 		}
 		Assert.Equal(("FriendsMenu", MenuNavigator.States.Idle), (nav.GetCurrentMenu().name, nav.state));
 	}
@@ -418,7 +373,7 @@ public class ProfileTests
 	{
 		ServerData.vars["CHANGE_NAME_FLAG_COST"] = 30;
 		DialogCamera.Instance.dialogPrefabs.Add(Prefab<ChangeNicknameDialog>("ChangeNicknameDialog").gameObject);
-		NicknameDialogControl c = Fill(Scene.Add<NicknameDialogControl>("EditNickname"));
+		NicknameDialogControl c = Fill(Add<NicknameDialogControl>("EditNickname"));
 		c.gameObject.SetActive(true);
 		c.button.SimulateClick();
 		ChangeNicknameDialog d = DialogCamera.Instance.dialogs.Single().GetComponent<ChangeNicknameDialog>();
@@ -435,7 +390,7 @@ public class ProfileTests
 		d.nameinput.Text = "Hunter";
 		EngineLoop.Step();
 		d.button.SimulateClick();
-		ISFSObject sent = Sent("setupnicknameandflag");
+		ISFSObject sent = Last("setupnicknameandflag");
 		Assert.Equal(("HUNTER", 1, 0), (sent.GetUtfString("nickname"), sent.GetInt("flag"), sent.GetInt("startGame")));
 		Assert.Equal((120 - 30, "HUNTER"), (Money.Cry, SAUser.PLAYER_NAME));
 		Assert.True(EngineLoop.RunUntil(() => DialogCamera.Instance.dialogs.Count == 0, 50));
@@ -460,7 +415,7 @@ public class ProfileTests
 		EngineLoop.Step();
 		Assert.True(d.button.enabled);
 		d.button.SimulateClick();
-		Assert.Null(Sent("setupnicknameandflag"));
+		Assert.Null(Last("setupnicknameandflag"));
 		Assert.Equal((29, "SNIPER", DialogBasic.STATE_SHOWED), (Money.Cry, SAUser.PLAYER_NAME, d.state));
 	}
 }

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 using A = MenuRatingPersonal.Areas;
 using K = MenuRatingPersonal.Type;
 
@@ -23,31 +23,18 @@ public class RatingTests
 
 	static void ToMenu()
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
+		LogIn();
 		foreach (var v in new Dictionary<string, int> { ["CUP_1_COUNT"] = 3, ["CUP_2_COUNT"] = 2, ["LEAGUE_1_RANKPOINTS"] = 1000, ["RATING_RECALC_DAY"] = 1, ["RESTART_TIME_UTC"] = 0, ["SQUAD_LEAGUE_1_RANKPOINGS"] = 12000 })
 			ServerData.vars[v.Key] = v.Value;
 		ServerData.rating_rewards = new List<List<RatingReward>> { Rewards(1, 500, 10, 100) };
 		ServerData.squad_rewards = new List<List<RatingReward>> { Rewards(1, 300), Rewards(1, 900) };
 		ServerData.tournament_rewards = new List<List<RatingReward>> { Rewards(1, 700) };
-		Scene.Add<tk2dUIManager>("UIManager").gameObject.SetActive(true);
-		Scene.Add<tk2dCamera>("GUICamera").gameObject.SetActive(true);
+		Add<tk2dUIManager>("UIManager").gameObject.SetActive(true);
+		Add<tk2dCamera>("GUICamera").gameObject.SetActive(true);
 		prefabs = Node(null, "Prefabs", false).transform;
 	}
 
-	static List<RatingReward> Rewards(params int[] pr) => Enumerable.Range(0, pr.Length / 2).Select(i => new RatingReward(J($"{{'place':{pr[2 * i]},'reward':{pr[2 * i + 1]}}}"))).ToList();
-
-	static ISFSObject J(string json) => SFSObject.NewFromJsonData(json.Replace('\'', '"'));
-
-	static GameObject Node(Transform parent, string name, bool on = true)
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(on);
-		go.transform.parent = parent;
-		return go;
-	}
-
-	static T Kid<T>(Transform parent, string name, bool on = true) where T : Component => Node(parent, name, on).AddComponent<T>();
+	static List<RatingReward> Rewards(params int[] pr) => Enumerable.Range(0, pr.Length / 2).Select(i => new RatingReward(Json($"{{'place':{pr[2 * i]},'reward':{pr[2 * i + 1]}}}"))).ToList();
 
 	// Sets each unset field as the scene does: a child holding the part (GameObjects start hidden), rows wired in turn.
 	static T Wire<T>(T o, Transform p = null)
@@ -60,13 +47,13 @@ public class RatingTests
 			if (v is UnityEngine.Object u ? u : v != null)
 				continue;
 			if (t == typeof(GameObject))
-				v = Kid<tk2dSlicedSprite>(p, f.Name, false).gameObject;
+				v = Child<tk2dSlicedSprite>(p, f.Name, false).gameObject;
 			else if (t == typeof(Transform))
 				v = Node(p, f.Name).transform;
 			else if (t == typeof(tk2dTextMesh[]))
-				v = new[] { Kid<tk2dTextMesh>(p, f.Name + 0), Kid<tk2dTextMesh>(p, f.Name + 1) };
+				v = new[] { Child<tk2dTextMesh>(p, f.Name + 0), Child<tk2dTextMesh>(p, f.Name + 1) };
 			else if (t == typeof(MenuRatingPersonal))
-				v = Kid<MenuRatingPersonal>(p, f.Name, false);
+				v = Child<MenuRatingPersonal>(p, f.Name, false);
 			else if (typeof(Component).IsAssignableFrom(t) && (t.Assembly != typeof(MenuRating).Assembly || t == typeof(Button) || t.Name.StartsWith("Rating")))
 			{
 				v = typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(t).Invoke(Node(p, f.Name), null);
@@ -83,7 +70,7 @@ public class RatingTests
 	// The ratings screen: the carousel of the Personal, Friends and Squad pages and its arrows.
 	static MenuRating Ratings()
 	{
-		MenuRating r = Scene.Add<MenuRating>("Ratings");
+		MenuRating r = Add<MenuRating>("Ratings");
 		r.switchSpeed = 10;
 		r.tests = new tk2dUIItem[0];
 		r.allElements = new List<GameObject>
@@ -92,7 +79,7 @@ public class RatingTests
 			Page(r, "Friends"),
 			Page(r, "Squad", ("weekrating", K.squad, A.week, true), ("flagrating", K.squad, A.find, false)),
 		};
-		RatingsMenuSwitchControl s = r.switchBtns = Wire(Kid<RatingsMenuSwitchControl>(r.transform, "SwitchBtns"));
+		RatingsMenuSwitchControl s = r.switchBtns = Wire(Child<RatingsMenuSwitchControl>(r.transform, "SwitchBtns"));
 		s.fadeTime = 0.3f;
 		foreach (tk2dUIItem b in new[] { s.leftBtn, s.rightBtn })
 		{
@@ -105,18 +92,18 @@ public class RatingTests
 
 	static GameObject Page(MenuRating r, string name, params (string field, K type, A area, bool on)[] lists)
 	{
-		MenuRatingPersonalControl c = Kid<MenuRatingPersonalControl>(r.transform, name);
+		MenuRatingPersonalControl c = Child<MenuRatingPersonalControl>(r.transform, name);
 		c.Content = Node(c.transform, "Content");
-		c.HeaderName = Kid<tk2dTextMesh>(c.transform, "Header").gameObject;
-		Kid<tk2dSlicedSprite>(c.transform, "Fill").gameObject.AddComponent<PreviewMenuFill>().gameObject.AddComponent<MeshRenderer>();
+		c.HeaderName = Child<tk2dTextMesh>(c.transform, "Header").gameObject;
+		Child<tk2dSlicedSprite>(c.transform, "Fill").gameObject.AddComponent<PreviewMenuFill>().gameObject.AddComponent<MeshRenderer>();
 		foreach (var d in lists)
 		{
-			MenuRatingPersonal l = Kid<MenuRatingPersonal>(c.Content.transform, d.field, d.on);
+			MenuRatingPersonal l = Child<MenuRatingPersonal>(c.Content.transform, d.field, d.on);
 			l.type = d.type;
 			l.area = d.area;
-			l.ratingrowprefab = Wire(Kid<RatingPlayerRow>(prefabs, "PlayerRow")).gameObject;
-			l.cupratingrowprefab = Wire(Kid<RatingCupRow>(prefabs, "CupRow")).gameObject;
-			l.squadratingrowprefab = Wire(Kid<RatingSquadRow>(prefabs, "SquadRow")).gameObject;
+			l.ratingrowprefab = Wire(Child<RatingPlayerRow>(prefabs, "PlayerRow")).gameObject;
+			l.cupratingrowprefab = Wire(Child<RatingCupRow>(prefabs, "CupRow")).gameObject;
+			l.squadratingrowprefab = Wire(Child<RatingSquadRow>(prefabs, "SquadRow")).gameObject;
 			typeof(MenuRatingPersonalControl).GetField(d.field).SetValue(c, Wire(l));
 		}
 		return Wire(c).gameObject;
@@ -138,7 +125,7 @@ public class RatingTests
 	// Answers (the client takes server events every 0.1 s) and lets the rows settle.
 	static void Answer(string cmd, string json)
 	{
-		GameServer.Push(cmd, J(json));
+		GameServer.Push(cmd, Json(json));
 		EngineLoop.Run(8);
 	}
 
@@ -150,10 +137,10 @@ public class RatingTests
 
 	static MenuNavigator Navigator()
 	{
-		MenuNavigator nav = Wire(Scene.Add<MenuNavigator>("MenuNavigator"));
+		MenuNavigator nav = Wire(Add<MenuNavigator>("MenuNavigator"));
 		nav.history = new[] { "MainMenu", "ProfileMenu", "SquadMenu" }.Select(n =>
 		{
-			MenuElements m = Scene.Add<MenuElements>(n);
+			MenuElements m = Add<MenuElements>(n);
 			m.background = Node(m.transform, "Bg").transform;
 			m.elements = new Transform[0];
 			m.gameObject.AddComponent<MenuPreview3dObjects>().elements = new MenuPreview3dObjects.PreviewElement3D[0];
@@ -258,7 +245,7 @@ public class RatingTests
 	{
 		ToMenu();
 		MenuNavigator nav = Navigator();
-		SAUser.squad = new Squad(J(Squad(5, "Hawks")));
+		SAUser.squad = new Squad(Json(Squad(5, "Hawks")));
 		MenuRating r = Ratings();
 		EngineLoop.Step();
 		r.switchBtns.rightBtn.SimulateClick();
@@ -306,7 +293,7 @@ public class RatingTests
 	{
 		ToMenu();
 		SAUser.squad_id = 5;
-		AlphaSaver card = Scene.Add<AlphaSaver>("Card");
+		AlphaSaver card = Add<AlphaSaver>("Card");
 		MenuMainRatings turn = card.gameObject.AddComponent<MenuMainRatings>();
 		turn.ratingPersonal = card.personal = Node(card.transform, "Personal");
 		turn.ratingSquad = card.squad = Node(card.transform, "Squad", false);
@@ -320,7 +307,7 @@ public class RatingTests
 			MenuMainLastWeekRating last = part.AddComponent<MenuMainLastWeekRating>();
 			(last.loadinggo, last.contentgo, last.ratingType) = (loading, content, (MenuMainLastWeekRating.RatingType)type);
 		}
-		tk2dTextMesh royal = Kid<tk2dTextMesh>(card.squad.transform, "Royal");
+		tk2dTextMesh royal = Child<tk2dTextMesh>(card.squad.transform, "Royal");
 		royal.gameObject.AddComponent<SquadRoyalText>();
 		card.gameObject.SetActive(true);
 		Assert.Equal(5, Sent("squad_get_data").GetInt("squad_id"));
@@ -353,16 +340,16 @@ public class RatingTests
 	public void TopFiveCarouselTurnsToTheNextCardAndFadesItsNeighbours()
 	{
 		ToMenu();
-		TopFiveRatingControll t = Scene.Add<TopFiveRatingControll>("TopFive");
+		TopFiveRatingControll t = Add<TopFiveRatingControll>("TopFive");
 		t.gameObject.AddComponent<tk2dUIItem>();
 		t.scrollGO = Node(t.transform, "Scroll");
-		t.menuNavigator = Kid<MenuNavigator>(t.transform, "Navigator", false);
+		t.menuNavigator = Child<MenuNavigator>(t.transform, "Navigator", false);
 		(t.scrollSpeed, t.scrollWaitTime, t.squadList, t.personalList) = (100, 1, new GameObject[9], new GameObject[9]);
 		t.alphaSaver = Enumerable.Range(0, 9).Select(i =>
 		{
-			AlphaSaver card = Kid<AlphaSaver>(t.scrollGO.transform, "Card" + i);
-			t.personalList[i] = card.personal = Kid<tk2dTextMesh>(card.transform, "Personal", i != 1).gameObject;
-			t.squadList[i] = card.squad = Kid<tk2dTextMesh>(card.transform, "Squad", i == 1).gameObject;
+			AlphaSaver card = Child<AlphaSaver>(t.scrollGO.transform, "Card" + i);
+			t.personalList[i] = card.personal = Child<tk2dTextMesh>(card.transform, "Personal", i != 1).gameObject;
+			t.squadList[i] = card.squad = Child<tk2dTextMesh>(card.transform, "Squad", i == 1).gameObject;
 			return card;
 		}).ToList();
 		Wire(t).gameObject.SetActive(true);
@@ -378,13 +365,13 @@ public class RatingTests
 	public void RanksListTheTitlesByRankpointsAndMarkThePlayersRank()
 	{
 		ToMenu();
-		MenuRanks m = Scene.Add<MenuRanks>("Ranks");
+		MenuRanks m = Add<MenuRanks>("Ranks");
 		m.rankItemsInfo = new[] { new RankItem(), new RankItem { columns = 1 } };
-		RankItemRow row = Kid<RankItemRow>(prefabs, "RankRow");
-		row.rankIcons = Enumerable.Range(0, 3).Select(i => Kid<tk2dSprite>(row.transform, "Icon" + i)).ToArray();
+		RankItemRow row = Child<RankItemRow>(prefabs, "RankRow");
+		row.rankIcons = Enumerable.Range(0, 3).Select(i => Child<tk2dSprite>(row.transform, "Icon" + i)).ToArray();
 		foreach (tk2dSprite icon in row.rankIcons)
 			icon.gameObject.AddComponent<MeshRenderer>().enabled = false;
-		row.rankNameLabel = Kid<tk2dTextMesh>(row.transform, "Name");
+		row.rankNameLabel = Child<tk2dTextMesh>(row.transform, "Name");
 		Node(row.transform, "Separator");
 		m.rankrowprefab = row.gameObject;
 		Wire(m);

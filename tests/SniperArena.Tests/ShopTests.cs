@@ -7,6 +7,7 @@ using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 using Sections = MenuShopBase.Sections;
 
 // The shop (issue 7): items bought and installed, boosters, cash packs through the billing, gifts to another player.
@@ -22,9 +23,7 @@ public class ShopTests : IDisposable
 
 	public ShopTests()
 	{
-		Scene.Reset();
-		Money.OnDollarsChange = null;
-		Money.OnCryChange = null;
+		Scene.Reset(true);
 		ShopTab.tabWhenShopOpen = Sections.avatars;
 		ProfileMenuElement.player = 0;
 	}
@@ -37,16 +36,6 @@ public class ShopTests : IDisposable
 		foreach (FieldInfo f in typeof(OpenIABEventManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 			f.SetValue(null, null);
 	}
-
-	static GameObject Node(Transform parent, string name, bool active = true)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		go.SetActive(active);
-		return go;
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component => Node(parent, name).AddComponent<T>();
 
 	// A button as the scene holds it: a collider, a back sprite, a label.
 	static T Button<T>(Transform parent, string name) where T : Component
@@ -77,12 +66,6 @@ public class ShopTests : IDisposable
 		return c;
 	}
 
-	static int Sent(string cmd) => GameServer.Requests.Count(r => r.Cmd == cmd);
-
-	static ISFSObject Last(string cmd) => GameServer.Requests.Last(r => r.Cmd == cmd).Params;
-
-	static ISFSObject Json(string json) => SFSObject.NewFromJsonData(json.Replace('\'', '"'));
-
 	static T[] Open<T>() where T : DialogBasic => DialogCamera.Instance.centerPosition.GetComponentsInChildren<T>();
 
 	static OnePF.Purchase Paid(string sku) => new OnePF.Purchase { Sku = sku, OrderId = "GPA." + sku, OriginalJson = "{}", Signature = "s" };
@@ -90,22 +73,15 @@ public class ShopTests : IDisposable
 	// Logs in and adds the Menu scene's GUI camera, input, dialog layer (a girl dialog prefab) and money listener.
 	static void ToMenu(bool android = false)
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
+		LogIn();
 		// billing runs on Android only; the host can't log in as Android (its interop is plain): the login's billing start
 		if (android)
 		{
 			Application.platform = RuntimePlatform.Android;
 			SAAndroidBilling.Instance.Init();
 		}
-		SceneNameControl scene = Scene.Add<SceneNameControl>("SceneNameControl");
-		scene.sceneName = SniperArena.SceneNames.Menu;
-		DialogCamera dialogs = Scene.Add<DialogCamera>("DialogCamera");
-		dialogs.tag = "DialogCamera";
-		dialogs.centerPosition = Node(dialogs.transform, "CenterPosition").transform;
-		dialogs.dialogPrefabs.Add(Fill(Node(null, "Girl", false).AddComponent<MessageGirl02Dialog>()).gameObject);
-		foreach (Component c in new Component[] { scene, dialogs, Scene.Add<MenuMoney>("MenuMoney"), Scene.Add<tk2dUIManager>("UI"), Scene.Add<tk2dCamera>("GUICamera") })
-			c.gameObject.SetActive(true);
+		Activate(MenuName(), DialogLayer(Fill(Node(null, "Girl", false).AddComponent<MessageGirl02Dialog>()).gameObject), Add<MenuMoney>("MenuMoney"),
+			Add<tk2dUIManager>("UI"), Add<tk2dCamera>("GUICamera"));
 	}
 
 	// The store answering inventory queries with the packs' prices; the web server's purchase check answering success.
@@ -132,19 +108,19 @@ public class ShopTests : IDisposable
 		cart.AddComponent<tk2dUIItem>();
 		cart.AddComponent<CartBillingGameObjectControl>();
 
-		profile = Fill(Scene.Add<ProfileMenuElement>("ProfileMenuElement"));
+		profile = Fill(Add<ProfileMenuElement>("ProfileMenuElement"));
 		profile.transferGift.AddComponent<tk2dUIItem>();
 		profile.friendInviteButton.AddComponent<tk2dUIItem>();
 		profile.friendDeleteButton.AddComponent<tk2dUIItem>();
 		profile.transferGift.AddComponent<TransferGift>().prefab = Fill(Node(null, "Gift", false).AddComponent<TransferGiftDialog>()).gameObject;
 
-		select = Scene.Add<MenuShopSelect>("ShopSelect");
+		select = Add<MenuShopSelect>("ShopSelect");
 		select.cartButton = cart;
 		select.buttons = Enumerable.Range(0, 6).Select(i => Button<ShopMenuButton>(select.transform, "Button" + i)).ToArray();
 		foreach (ShopMenuButton b in select.buttons)
 			b.slicedSprites = b.GetComponentsInChildren<tk2dSlicedSprite>(true);
 
-		shop = Scene.Add<MenuShopBase>("ShopBaseMenuElements");
+		shop = Add<MenuShopBase>("ShopBaseMenuElements");
 		shop.cartButton = cart;
 		shop.tabs = Fill(Child<MenuTabsControl>(shop.transform, "Tabs"));
 		shop.sections = Enum.GetValues<Sections>().Select(s => new MenuShopBase.Section { type = s, obj = Section(s) }).ToArray();
@@ -153,7 +129,7 @@ public class ShopTests : IDisposable
 		MenuElements[] pages = { Page("ProfileMenu", profile), selectPage = Page("ShopMenu", select), shopPage = Page("ShopBaseMenu", shop) };
 		pages[0].gameObject.AddComponent<MenuPreview3dObjects>().elements = new MenuPreview3dObjects.PreviewElement3D[0];
 		MenuElements first = pages.Single(p => p.name == start);
-		nav = Scene.Add<MenuNavigator>("MenuNavigator");
+		nav = Add<MenuNavigator>("MenuNavigator");
 		nav.history = new List<MenuElements> { first };
 		nav.cartButton = cart;
 		nav.speed = 10;
@@ -167,7 +143,7 @@ public class ShopTests : IDisposable
 
 	static MenuElements Page(string name, Component element)
 	{
-		MenuElements page = Scene.Add<MenuElements>(name);
+		MenuElements page = Add<MenuElements>(name);
 		page.background = Node(page.transform, "Background").transform;
 		page.elements = new[] { element.transform };
 		return page;

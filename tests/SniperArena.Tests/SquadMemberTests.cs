@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // Squads: members (MenuSquad, MenuSquadPlayers, SquadPlayerElement, SquadInviteButton), join requests (MenuSquadRequest,
 // SquadRequestElement), diplomacy (MenuSquadDiplomacy, SquadDiplomacyElement), wars (MenuSquadBattles, SquadWarElement).
@@ -29,18 +29,16 @@ public class SquadMemberTests
 		Money.OnCryChange = null;
 		MenuSquad.squadID = MenuSquad.prev_squadID = 0;
 		MenuSquadPlayers.squad = MenuSquadDiplomacy.squad = null;
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
+		LogIn();
 		SniperArena.currentSceneName = SniperArena.SceneNames.Menu; // as the scene's SceneNameControl sets it
-		DialogCamera camera = Scene.Add<DialogCamera>("DialogCamera");
+		DialogCamera camera = Add<DialogCamera>("DialogCamera");
 		camera.centerPosition = Node(camera.transform, "Center").transform;
-		camera.dialogPrefabs.Add(Fill(Scene.Add<YesNoDialog>("YesNo")).gameObject);
-		camera.dialogPrefabs.Add(Fill(Scene.Add<MessageGirl02Dialog>("Girl02")).gameObject);
-		(nickname = Scene.Add<tk2dTextMesh>("Nickname")).tag = "TopPlayerBlockNickname";
-		foreach (Component c in new Component[] { camera, nickname, Scene.Add<tk2dUIManager>("UI"), Scene.Add<tk2dCamera>("GUICamera") })
-			c.gameObject.SetActive(true);
+		camera.dialogPrefabs.Add(Fill(Add<YesNoDialog>("YesNo")).gameObject);
+		camera.dialogPrefabs.Add(Fill(Add<MessageGirl02Dialog>("Girl02")).gameObject);
+		(nickname = Add<tk2dTextMesh>("Nickname")).tag = "TopPlayerBlockNickname";
+		Activate(camera, nickname, Add<tk2dUIManager>("UI"), Add<tk2dCamera>("GUICamera"));
 
-		Transform t = (menu = Scene.Add<MenuSquad>("MenuSquad")).transform;
+		Transform t = (menu = Add<MenuSquad>("MenuSquad")).transform;
 		MenuTabsControl tabs = menu.tabs = Child<MenuTabsControl>(t, "Tabs");
 		tabs.separator = Child<tk2dSlicedSprite>(tabs.transform, "Separator");
 		tabs.border = Child<tk2dSlicedSprite>(tabs.transform, "Border");
@@ -56,13 +54,13 @@ public class SquadMemberTests
 		tabs.buttons = menu.buttons1 = menu.buttons2.Take(3).ToArray();
 		(menu.squadRequestBtn = menu.buttons2[3].gameObject).SetActive(false);
 		(menu.settingsBtn = menu.buttons2[4].gameObject).SetActive(false);
-		players = Scene.Add<MenuSquadPlayers>("Players", t);
+		players = Add<MenuSquadPlayers>("Players", t);
 		players.playerPrefab = Prefab<SquadPlayerElement>(MemberMenus);
 		players.squadJoinButton = Child<tk2dUIItem>(players.transform, "Join").gameObject;
 		Child<tk2dTextMesh>(players.squadJoinButton.transform, "Text");
-		requests = Scene.Add<MenuSquadRequest>("Requests", t);
+		requests = Add<MenuSquadRequest>("Requests", t);
 		requests.playerPrefab = Prefab<SquadRequestElement>();
-		diplomacy = Scene.Add<MenuSquadDiplomacy>("Diplomacy", t);
+		diplomacy = Add<MenuSquadDiplomacy>("Diplomacy", t);
 		diplomacy.playerPrefab = Prefab<SquadDiplomacyElement>(d =>
 		{
 			d.squadControlButton = Node(d.transform, "Control");
@@ -70,20 +68,20 @@ public class SquadMemberTests
 			d.squadRejectButton = Child<tk2dUIItem>(d.squadControlButton.transform, "Reject");
 			(d.fill = Node(d.transform, "Fill")).SetActive(false);
 		});
-		battles = Scene.Add<MenuSquadBattles>("Battles", t);
+		battles = Add<MenuSquadBattles>("Battles", t);
 		battles.CurrentWar = Fill(Child<SquadWarElement>(battles.transform, "CurrentWar"));
 		battles.warPrefab = Prefab<SquadWarElement>();
 		Component[] sections = { Fill(players), t, Fill(diplomacy), Fill(requests), t, Fill(battles) }; // tournament and settings are other jobs
 		menu.sections = sections.Select((c, i) => new MenuSquad.Section { type = (MenuSquad.Sections)i, obj = c == t ? Node(t, "Other") : c.gameObject }).ToArray();
 
 		Transform menus = new GameObject("Menus").transform;
-		SquadMenuInitialization init = Scene.Add<SquadMenuInitialization>("MySquad");
+		SquadMenuInitialization init = Add<SquadMenuInitialization>("MySquad");
 		mySquad = init.button = init.gameObject.AddComponent<tk2dUIItem>();
 		init.MySquadInitialization = true;
 		init.gameObject.SetActive(true);
-		WarNodesMenu war = Scene.Add<WarNodesMenu>("WarNodes");
+		WarNodesMenu war = Add<WarNodesMenu>("WarNodes");
 		war.territory_name = Child<tk2dTextMesh>(war.transform, "Territory");
-		nav = Scene.Add<MenuNavigator>("MenuNavigator", menus);
+		nav = Add<MenuNavigator>("MenuNavigator", menus);
 		nav.history = new List<MenuElements> { Page(menus, "MainMenu", init.gameObject) };
 		Page(menus, "SquadMenu", menu.gameObject);
 		Page(menus, "ProfileMenu", new GameObject());
@@ -99,7 +97,7 @@ public class SquadMemberTests
 
 	static MenuElements Page(Transform menus, string name, GameObject element)
 	{
-		MenuElements page = Scene.Add<MenuElements>(name, menus);
+		MenuElements page = Add<MenuElements>(name, menus);
 		page.background = Node(page.transform, "Background").transform;
 		page.elements = new[] { element.transform };
 		page.gameObject.SetActive(true);
@@ -113,7 +111,7 @@ public class SquadMemberTests
 		foreach (GameObject g in m)
 		{
 			g.SetActive(false);
-			Scene.Set(e, g.name, g);
+			Set(e, g.name, g);
 		}
 		e.LeaveSquadButton = Child<tk2dUIItem>(m[0].transform, "Leave");
 		e.DismissButton = Child<tk2dUIItem>(m[2].transform, "Dismiss");
@@ -124,20 +122,10 @@ public class SquadMemberTests
 		e.MenuCloseButtons = m.Select(g => Child<tk2dUIItem>(g.transform, "Close")).ToArray();
 	}
 
-	static GameObject Node(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component => Node(parent, name).AddComponent<T>();
-
 	// A prefab: an asset under an inactive holder (active itself, as a prefab is), its fields set, the rest filled.
 	static GameObject Prefab<T>(Action<T> set = null) where T : Component
 	{
-		GameObject assets = new GameObject("Assets");
-		assets.SetActive(false);
+		GameObject assets = Node(null, "Assets", false);
 		T c = Child<T>(assets.transform, typeof(T).Name);
 		set?.Invoke(c);
 		return Fill(c).gameObject;
@@ -162,8 +150,6 @@ public class SquadMemberTests
 		}
 		return c;
 	}
-
-	static ISFSObject Json(string s) => SFSObject.NewFromJsonData(s.Replace('\'', '"'));
 
 	static ISFSObject SquadData(int max, string extra, params string[] members) => Json($"{{'id':{Id},'name':'Wolves','description':'Howl',"
 		+ $"'emblem_id':2,'wins':4,'status':1,'cup_2':1,'max_members':{max},{extra}'members':[{string.Join(",", members)}]}}");
@@ -228,8 +214,6 @@ public class SquadMemberTests
 		EngineLoop.Run(20);
 		return Dialogs<YesNoDialog>().Single();
 	}
-
-	static int Sent(string cmd) => GameServer.Requests.Count(r => r.Cmd == cmd);
 
 	static int Last(string cmd, string key = "squad_id") => GameServer.Requests.Last(r => r.Cmd == cmd).Params.GetInt(key);
 
@@ -354,7 +338,7 @@ public class SquadMemberTests
 		Give(SquadData(20, "", M(Me, 4)));
 		SAUser.squad_requests = new List<SquadRequest> { new SquadRequest(3002, Id) };
 		PlayerProfile.squad_invites.Clear();
-		tk2dUIItem button = Scene.Add<tk2dUIItem>("SquadInviteButton");
+		tk2dUIItem button = Add<tk2dUIItem>("SquadInviteButton");
 		button.gameObject.AddComponent<SquadInviteButton>();
 		button.gameObject.SetActive(true);
 		EngineLoop.Step();

@@ -1,11 +1,11 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // Squads: creating, editing and leaving one (MenuSquadSettings); finding one (the squad search, the invitations)
 // and joining it from its page (MenuSquadPlayers and its SquadJoinButton).
@@ -25,27 +25,20 @@ public class SquadTests
 		MenuSquad.squadID = 0;
 		MenuSquadPlayers.squad = null;
 		MenuRating.canPress = true;
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
+		LogIn();
 		ServerData.vars["CREATE_SQUAD_COST"] = 100;
 		ServerData.vars["RENAME_SQUAD_COST"] = 50;
-		tk2dCamera guiCamera = Scene.Add<tk2dCamera>("GUICamera");
+		tk2dCamera guiCamera = Add<tk2dCamera>("GUICamera");
 		guiCamera.tag = "GuiCamera";
-		DialogCamera dialogs = Scene.Add<DialogCamera>("DialogCamera");
-		dialogs.tag = "DialogCamera";
-		dialogs.centerPosition = Node(dialogs.transform, "CenterPosition").transform;
-		dialogs.dialogPrefabs.Add(Prefab<MessageGirl02Dialog>());
-		dialogs.dialogPrefabs.Add(Prefab<YesNoDialog>());
-		SceneNameControl sceneName = Scene.Add<SceneNameControl>("SceneNameControl");
-		sceneName.sceneName = SniperArena.SceneNames.Menu;
-		nick = Scene.Add<tk2dTextMesh>("Nickname");
+		DialogCamera dialogs = DialogLayer(Prefab<MessageGirl02Dialog>(), Prefab<YesNoDialog>());
+		SceneNameControl sceneName = MenuName();
+		nick = Add<tk2dTextMesh>("Nickname");
 		nick.tag = "TopPlayerBlockNickname";
-		foreach (Component c in new Component[] { sceneName, guiCamera, Scene.Add<tk2dUIManager>("UIManager"), dialogs, nick })
-			c.gameObject.SetActive(true);
+		Activate(sceneName, guiCamera, Add<tk2dUIManager>("UIManager"), dialogs, nick);
 		menus = new GameObject("Menus").transform;
 		foreach (string name in new[] { "MainMenu", "SquadMenu", "CreateSquadMenu", "RatingsMenu", "ShopBaseMenu", "WarNodesMenu" })
 		{
-			MenuElements menu = Scene.Add<MenuElements>(name, menus);
+			MenuElements menu = Add<MenuElements>(name, menus);
 			menu.background = Node(menu.transform, "Background", false).transform;
 			menu.elements = new[] { Node(menu.transform, name + "Panel", false).transform };
 			if (name == "WarNodesMenu")
@@ -53,16 +46,6 @@ public class SquadTests
 			menu.gameObject.SetActive(true);
 		}
 	}
-
-	static GameObject Node(Transform parent, string name, bool active = true)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		go.SetActive(active);
-		return go;
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component => Node(parent, name).AddComponent<T>();
 
 	static T[] Children<T>(Transform parent, string name) where T : Component => Enumerable.Range(0, 3).Select(i => Child<T>(parent, name + i)).ToArray();
 
@@ -92,22 +75,16 @@ public class SquadTests
 		return c;
 	}
 
-	static GameObject Prefab<T>() where T : DialogBasic => Fill(Scene.Add<T>(typeof(T).Name)).gameObject;
-
-	static ISFSObject Obj(string json) => SFSObject.NewFromJsonData(json.Replace('\'', '"'));
+	static GameObject Prefab<T>() where T : DialogBasic => Fill(Add<T>(typeof(T).Name)).gameObject;
 
 	static string Sq(int id, string name, int status, int max, string members, string more = "", int emblem = 1) => $"{{'id':{id},'name':'{name}','status':{status},'max_members':{max},'emblem_id':{emblem},'rankpoints':900{more}" + (members == null ? "}" : $",'members':[{members}]}}");
-
-	static int Sent(string cmd) => GameServer.Requests.Count(r => r.Cmd == cmd);
-
-	static ISFSObject Last(string cmd) => GameServer.Requests.Last(r => r.Cmd == cmd).Params;
 
 	Transform Panel(string menu) => menus.FindChild(menu).GetComponent<MenuElements>().elements[0];
 
 	// The navigator with its history, the last menu shown.
 	void Nav(params string[] history)
 	{
-		nav = Scene.Add<MenuNavigator>("MenuNavigator", menus);
+		nav = Add<MenuNavigator>("MenuNavigator", menus);
 		nav.history = history.Select(m => menus.FindChild(m).GetComponent<MenuElements>()).ToList();
 		nav.pose = history.Length - 1;
 		nav.history[nav.pose].elements[0].gameObject.SetActive(true);
@@ -126,7 +103,7 @@ public class SquadTests
 
 	MenuSquadSettings Settings(string menu)
 	{
-		MenuSquadSettings s = Scene.Add<MenuSquadSettings>("SquadSettings", Panel(menu));
+		MenuSquadSettings s = Add<MenuSquadSettings>("SquadSettings", Panel(menu));
 		s.Emblems = Node(s.transform, "Emblems").transform;
 		foreach (string id in new[] { "1", "2" })
 		{
@@ -150,8 +127,8 @@ public class SquadTests
 	// The squad page: its members list (rows from a prefab) and the join button.
 	MenuSquadPlayers Players()
 	{
-		MenuSquadPlayers p = Scene.Add<MenuSquadPlayers>("SquadPlayers", Panel("SquadMenu"));
-		SquadPlayerElement member = Scene.Add<SquadPlayerElement>("PlayerRow");
+		MenuSquadPlayers p = Add<MenuSquadPlayers>("SquadPlayers", Panel("SquadMenu"));
+		SquadPlayerElement member = Add<SquadPlayerElement>("PlayerRow");
 		member.ProfileButton = Child<Button>(member.transform, "Profile");
 		member.PromoteButtons = member.DemoteButton = member.MenuCloseButtons = new tk2dUIItem[0];
 		p.playerPrefab = Fill(member).gameObject;
@@ -173,7 +150,7 @@ public class SquadTests
 
 	static RatingSquadRow Row(Transform parent)
 	{
-		RatingSquadRow row = Scene.Add<RatingSquadRow>("SquadRow", parent);
+		RatingSquadRow row = Add<RatingSquadRow>("SquadRow", parent);
 		row.SquadButton = Child<Button>(row.transform, "SquadButton");
 		Fill(row).fill.SetActive(false);
 		row.gameObject.SetActive(true);
@@ -182,7 +159,7 @@ public class SquadTests
 
 	MenuRatingPersonal Search(string text)
 	{
-		MenuRatingPersonal r = Scene.Add<MenuRatingPersonal>("FindSquad", Panel("RatingsMenu"));
+		MenuRatingPersonal r = Add<MenuRatingPersonal>("FindSquad", Panel("RatingsMenu"));
 		r.type = MenuRatingPersonal.Type.squad;
 		r.area = MenuRatingPersonal.Areas.find;
 		r.squadratingrowprefab = Row(null).gameObject;
@@ -212,7 +189,7 @@ public class SquadTests
 
 		Assert.True(On("SquadMenu"));
 		Assert.True(DialogCamera.Instance.centerPosition.GetComponentInChildren<MessageGirl02Dialog>().gameObject.activeInHierarchy);
-		GameServer.Push("squad_data_ok", Obj(Sq(21, "WOLVES", 1, 20, Me)));
+		GameServer.Push("squad_data_ok", Json(Sq(21, "WOLVES", 1, 20, Me)));
 		EngineLoop.Run(5);
 		Assert.Equal((21, "WOLVES"), (SAUser.squad_id, SAUser.squad.name));
 	}
@@ -220,7 +197,7 @@ public class SquadTests
 	[Fact]
 	public void EditingTheSquadSendsSquadChangeDataAndLeavingItSendsSquadLeave()
 	{
-		GameServer.Push("squad_data_ok", Obj(Sq(21, "WOLVES", 0, 20, Me, ",'description':'OLD','emblems':[1,2]")));
+		GameServer.Push("squad_data_ok", Json(Sq(21, "WOLVES", 0, 20, Me, ",'description':'OLD','emblems':[1,2]")));
 		EngineLoop.Run(5);
 		MenuSquadSettings s = Settings("SquadMenu");
 		Nav("MainMenu", "SquadMenu");
@@ -231,7 +208,7 @@ public class SquadTests
 		s.Emblems.FindChild("2").GetComponentInChildren<tk2dUIItem>().SimulateClick();
 		EngineLoop.Step();
 		Assert.Equal("2", s.SelectedEmblem.parent.name);
-		GameServer.Reply("squad_change_data", "squad_data_ok", Obj(Sq(21, "WOLVES", 0, 20, Me, ",'description':'BEST SNIPERS','emblems':[1,2]", 2)));
+		GameServer.Reply("squad_change_data", "squad_data_ok", Json(Sq(21, "WOLVES", 0, 20, Me, ",'description':'BEST SNIPERS','emblems':[1,2]", 2)));
 		s.SaveButton.SimulateClick();
 		ISFSObject sent = Last("squad_change_data");
 		Assert.Equal((21, "WOLVES", "BEST SNIPERS", 0, 2, 0), (sent.GetInt("squad_id"), sent.GetUtfString("name"), sent.GetUtfString("desc"), sent.GetInt("status"), sent.GetInt("emblem_id"), sent.GetInt("t_min_status")));
@@ -283,8 +260,8 @@ public class SquadTests
 	[Fact]
 	public void SearchListsTheSquadsFoundAndJoiningAnOpenOneSendsSquadJoinPublic()
 	{
-		GameServer.Reply("squad_search", "squad_search_ok", Obj($"{{'ratings':[{Sq(31, "WOLF PACK", 1, 20, null, ",'member_count':12")},{Sq(32, "WOLVES", 0, 20, null, ",'member_count':5")}]}}"));
-		GameServer.Reply("squad_get_data", "squad_other_data_ok", Obj(Sq(31, "WOLF PACK", 1, 20, Ghost)));
+		GameServer.Reply("squad_search", "squad_search_ok", Json($"{{'ratings':[{Sq(31, "WOLF PACK", 1, 20, null, ",'member_count':12")},{Sq(32, "WOLVES", 0, 20, null, ",'member_count':5")}]}}"));
+		GameServer.Reply("squad_get_data", "squad_other_data_ok", Json(Sq(31, "WOLF PACK", 1, 20, Ghost)));
 		MenuSquadPlayers page = Players();
 		MenuRatingPersonal search = Search("wolf");
 		Nav("MainMenu", "RatingsMenu");
@@ -300,7 +277,7 @@ public class SquadTests
 		Assert.Equal(new[] { "Ghost" }, Rows<SquadPlayerElement>(page.scroll).Select(m => m.NameTextMesh.text));
 		Assert.Equal((true, "BtnOrange", true), Join(page));
 
-		GameServer.Reply("squad_join_public", "squad_data_ok", Obj(Sq(31, "WOLF PACK", 1, 20, Ghost + "," + Me)));
+		GameServer.Reply("squad_join_public", "squad_data_ok", Json(Sq(31, "WOLF PACK", 1, 20, Ghost + "," + Me)));
 		page.squadJoinButton.GetComponent<tk2dUIItem>().SimulateClick();
 		Assert.Equal(31, Last("squad_join_public").GetInt("squad_id"));
 		EngineLoop.Run(5);
@@ -311,13 +288,13 @@ public class SquadTests
 	[Fact]
 	public void InvitationsAreListedAndTheInvitedSquadsJoinButtonAcceptsTheInvitation()
 	{
-		GameServer.Push("squad_invites_ok", Obj("{'squad_invites':[{'user_id':7,'squad_id':41,'flag_id':1,'avatar_id':1,'emblem_id':2,'name':'Ghost','squad_name':'HAWKS'},"
+		GameServer.Push("squad_invites_ok", Json("{'squad_invites':[{'user_id':7,'squad_id':41,'flag_id':1,'avatar_id':1,'emblem_id':2,'name':'Ghost','squad_name':'HAWKS'},"
 			+ "{'user_id':8,'squad_id':42,'flag_id':4,'avatar_id':2,'emblem_id':1,'name':'Viper','squad_name':'COBRAS'}]}"));
 		EngineLoop.Run(5);
-		GameServer.Reply("squad_get_data", "squad_other_data_ok", Obj(Sq(41, "HAWKS", Squad.STATUS_CLOSED, 20, Ghost)));
+		GameServer.Reply("squad_get_data", "squad_other_data_ok", Json(Sq(41, "HAWKS", Squad.STATUS_CLOSED, 20, Ghost)));
 		MenuSquadPlayers page = Players();
-		SquadsInviteMenu invites = Scene.Add<SquadsInviteMenu>("SquadsInvite", Panel("MainMenu"));
-		SquadInviteRow prefab = Scene.Add<SquadInviteRow>("InviteRow");
+		SquadsInviteMenu invites = Add<SquadsInviteMenu>("SquadsInvite", Panel("MainMenu"));
+		SquadInviteRow prefab = Add<SquadInviteRow>("InviteRow");
 		prefab.ProfileButton = Child<Button>(prefab.transform, "Profile");
 		invites.squadsInvitePrefab = Fill(prefab).gameObject;
 		prefab.gameObject.SetActive(true);
@@ -331,7 +308,7 @@ public class SquadTests
 		EngineLoop.Run(30);
 		Assert.Equal("HAWKS", page.SquadNameTextMesh.text);
 		Assert.Equal((true, "BtnOrange", true), Join(page));
-		GameServer.Reply("squad_accept_invite", "squad_data_ok", Obj(Sq(41, "HAWKS", 2, 20, Ghost + "," + Me)));
+		GameServer.Reply("squad_accept_invite", "squad_data_ok", Json(Sq(41, "HAWKS", 2, 20, Ghost + "," + Me)));
 		page.squadJoinButton.GetComponent<tk2dUIItem>().SimulateClick();
 		Assert.Equal(41, Last("squad_accept_invite").GetInt("squad_id"));
 		Assert.Empty(SAUser.squad_invites);
@@ -342,7 +319,7 @@ public class SquadTests
 	[Fact]
 	public void AModeratedSquadTakesOneRequestAClosedFullOrOwnSquadNoneAndAnEmptySearchListsNothing()
 	{
-		GameServer.Reply("squad_search", "squad_search_ok", Obj("{'ratings':[]}"));
+		GameServer.Reply("squad_search", "squad_search_ok", Json("{'ratings':[]}"));
 		MenuSquadPlayers page = Players();
 		MenuRatingPersonal search = Search("nobody");
 		Panel("RatingsMenu").gameObject.SetActive(true);
@@ -352,7 +329,7 @@ public class SquadTests
 		tk2dUIItem join = page.squadJoinButton.GetComponent<tk2dUIItem>();
 		void Show(string squad)
 		{
-			GameServer.Push("squad_other_data_ok", Obj(squad));
+			GameServer.Push("squad_other_data_ok", Json(squad));
 			EngineLoop.Run(30);
 		}
 

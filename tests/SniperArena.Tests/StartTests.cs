@@ -1,20 +1,14 @@
-using System;
-using System.IO;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 public class StartTests
 {
 	public StartTests()
 	{
 		Scene.Reset();
-	}
-
-	static ConnectionControl Start()
-	{
-		return Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
 	}
 
 	static bool InMenu()
@@ -30,12 +24,8 @@ public class StartTests
 	// What the Menu scene holds that these jobs use: its dialog layer and the money display.
 	static void MenuScene()
 	{
-		DialogCamera dialogCamera = Scene.Add<DialogCamera>("DialogCamera");
-		dialogCamera.tag = "DialogCamera";
-		dialogCamera.centerPosition = new GameObject("CenterPosition").transform;
-		dialogCamera.centerPosition.parent = dialogCamera.transform;
-		dialogCamera.gameObject.SetActive(true);
-		Scene.Add<MenuMoney>("MenuMoney").gameObject.SetActive(true);
+		DialogLayer().gameObject.SetActive(true);
+		Add<MenuMoney>("MenuMoney").gameObject.SetActive(true);
 	}
 
 	static WarningDialog WaitForWarning()
@@ -47,8 +37,7 @@ public class StartTests
 	[Fact]
 	public void StartLogsInFillsTheDataClassesAndOpensTheMenu()
 	{
-		Start();
-		Assert.True(EngineLoop.RunUntil(InMenu, 5000));
+		LogIn();
 		Assert.Equal(15000, Money.Dollars);
 		Assert.Equal(120, Money.Cry);
 		Assert.Equal("Sniper", SAUser.PLAYER_NAME);
@@ -100,8 +89,7 @@ public class StartTests
 		pong.PutLong("clientTime", 1);
 		pong.PutLong("serverTime", 1765400000000);
 		GameServer.Reply("ping", "pong", pong);
-		Start();
-		Assert.True(EngineLoop.RunUntil(InMenu, 5000));
+		LogIn();
 		Assert.True(EngineLoop.RunUntil(() => SniperArena.servertime == 1765400000000, 200));
 		Assert.Contains(GameServer.Requests, r => r.Cmd == "ping");
 	}
@@ -109,8 +97,7 @@ public class StartTests
 	[Fact]
 	public void MoneyPushesChangeTheMoney()
 	{
-		Start();
-		Assert.True(EngineLoop.RunUntil(InMenu, 5000));
+		LogIn();
 		MenuScene();
 		ISFSObject dollars = new SFSObject();
 		dollars.PutInt("dollars", 500);
@@ -126,8 +113,7 @@ public class StartTests
 	[Fact]
 	public void LostConnectionOpensTheConnectionLostDialog()
 	{
-		Start();
-		Assert.True(EngineLoop.RunUntil(InMenu, 5000));
+		LogIn();
 		MenuScene();
 		GameServer.DropConnections();
 		WarningDialog warning = WaitForWarning();

@@ -1,11 +1,10 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // Weapon camouflage (tuning): the camos of the active weapon in the bottom scroll, their stats and requirements,
 // buying one (Money.Pay, buytuning, tuningbuyed) and the server taking it off (tuningremoved, weaponcamoremoved).
@@ -13,56 +12,18 @@ public class TuningCamoTests
 {
 	public TuningCamoTests()
 	{
-		Scene.Reset();
-		// the engine reset ends objects without OnDestroy: drop the money displays of earlier tests
-		Money.OnDollarsChange = null;
-		Money.OnCryChange = null;
+		Scene.Reset(true);
 		SniperArena.currentItem = SniperArena.Items.weapon;
 	}
 
 	// Logs in, reaches the Menu level and builds the Menu scene's UI manager, GUI camera and dialog layer (a YesNo prefab).
 	static void ToMenu()
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
-		SceneNameControl sceneName = Scene.Add<SceneNameControl>("SceneNameControl");
-		sceneName.sceneName = SniperArena.SceneNames.Menu;
-		tk2dCamera guiCamera = Scene.Add<tk2dCamera>("GUICamera");
+		LogIn();
+		SceneNameControl sceneName = MenuName();
+		tk2dCamera guiCamera = Add<tk2dCamera>("GUICamera");
 		guiCamera.gameObject.AddComponent<Camera>();
-		DialogCamera dialogCamera = Scene.Add<DialogCamera>("DialogCamera");
-		dialogCamera.tag = "DialogCamera";
-		dialogCamera.centerPosition = Node(dialogCamera.transform, "CenterPosition").transform;
-		dialogCamera.dialogPrefabs.Add(YesNoPrefab());
-		foreach (Component c in new Component[] { sceneName, guiCamera, dialogCamera, Scene.Add<tk2dUIManager>("tk2dUIManager") })
-			c.gameObject.SetActive(true);
-	}
-
-	static GameObject Node(Transform parent, string name, bool active = true)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		go.SetActive(active);
-		return go;
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component
-	{
-		return Node(parent, name).AddComponent<T>();
-	}
-
-	static GameObject YesNoPrefab()
-	{
-		YesNoDialog d = Scene.Add<YesNoDialog>("YesNoDialog");
-		UnityEngine.Object.DontDestroyOnLoad(d.gameObject);
-		d.dialog = Node(d.transform, "Window");
-		d.header = Child<tk2dTextMesh>(d.dialog.transform, "Header");
-		d.message = Child<tk2dTextMesh>(d.dialog.transform, "Message");
-		d.messageResources = Child<tk2dTextMesh>(d.dialog.transform, "MessageResources");
-		d.crystals = Node(d.dialog.transform, "Crystals");
-		d.crystalsValue = Child<tk2dTextMesh>(d.crystals.transform, "Value");
-		d.okbutton = Child<tk2dUIItem>(d.dialog.transform, "okbutton");
-		d.cancelbutton = Child<tk2dUIItem>(d.dialog.transform, "cancelbutton");
-		return d.gameObject;
+		Activate(sceneName, guiCamera, DialogLayer(YesNoPrefab()), Add<tk2dUIManager>("tk2dUIManager"));
 	}
 
 	// The camos the tests add to the login's one (ORSIS cam01: 20 crystals, 10 battles, stability +5%):
@@ -138,7 +99,7 @@ public class TuningCamoTests
 	// The weapon camouflage menu as the Menu scene holds it (inactive until opened).
 	static MenuWeaponCamouflages CamoMenu(Transform parent = null)
 	{
-		MenuWeaponCamouflages m = Scene.Add<MenuWeaponCamouflages>("CamouflagesWeapon", parent);
+		MenuWeaponCamouflages m = Add<MenuWeaponCamouflages>("CamouflagesWeapon", parent);
 		Transform t = m.transform;
 		m.item = SniperArena.Items.weapon;
 		m.namecamo = Child<tk2dTextMesh>(t, "CamoName");
@@ -163,7 +124,7 @@ public class TuningCamoTests
 		m.paintStatPrefab = paint.gameObject;
 		m.buttons = Child<MenuCamouflageButtons>(t, "Buttons");
 		foreach (MenuCamouflageButton.ButtonType type in Enum.GetValues(typeof(MenuCamouflageButton.ButtonType)))
-			Scene.Set(m.buttons, type.ToString(), Button(m.buttons.transform, type));
+			Set(m.buttons, type.ToString(), Button(m.buttons.transform, type));
 		m.bottomNavigator = Scroll(t, 1, 2, 3, 4, 5);
 		return m;
 	}
@@ -208,20 +169,6 @@ public class TuningCamoTests
 	{
 		ISFSObject o = new SFSObject();
 		o.PutInt("tuning_group", (int)group);
-		return o;
-	}
-
-	static int Sent(string cmd)
-	{
-		return GameServer.Requests.Count(r => r.Cmd == cmd);
-	}
-
-	static ISFSObject Tuning(int group, int item, int type)
-	{
-		ISFSObject o = new SFSObject();
-		o.PutInt("tuning_group", group);
-		o.PutInt("item_type", item);
-		o.PutInt("tuning_type", type);
 		return o;
 	}
 
@@ -317,47 +264,12 @@ public class TuningCamoTests
 	// The navigator: the camo menu shown, the shop (its cash and crystals tabs) to go to.
 	static MenuNavigator Navigator(GameObject camoMenu, out MenuShopBase shop)
 	{
-		MenuShopBase shopBase = shop = Scene.Add<MenuShopBase>("ShopBaseMenuElements");
-		shop.tabs = Child<MenuTabsControl>(shop.transform, "Tabs");
-		foreach (string part in new[] { "Separator", "Border", "Selector" })
-			Scene.Set(shop.tabs, part.ToLower(), Child<tk2dSlicedSprite>(shop.tabs.transform, part));
-		shop.tabs.mask = Child<tk2dUIMask>(shop.tabs.transform, "Mask");
-		shop.tabs.buttons = new[] { "CashTab", "CrystalsTab" }.Select(n =>
-		{
-			tk2dUIItem b = Child<tk2dUIItem>(shopBase.tabs.transform, n);
-			b.gameObject.AddComponent<BoxCollider>();
-			Child<tk2dSlicedSprite>(b.transform, "Back");
-			Child<tk2dTextMesh>(b.transform, "Label");
-			return b;
-		}).ToArray();
-		shop.sections = new[]
-		{
-			new MenuShopBase.Section { type = MenuShopBase.Sections.cash, obj = Node(shop.transform, "Cash") },
-			new MenuShopBase.Section { type = MenuShopBase.Sections.diamons, obj = Node(shop.transform, "Crystals") },
-		};
+		shop = Shop();
 		MenuElements camoPage = Page("CamouflagesWeaponMenu", camoMenu);
 		MenuPreview3dObjects weapon = camoPage.gameObject.AddComponent<MenuPreview3dObjects>();
 		weapon.elements = new[] { new MenuPreview3dObjects.PreviewElement3D { obj = camoMenu.GetComponent<MenuWeaponCamouflages>().modelBlock.transform } };
 		Page("ShopBaseMenu", shop.gameObject);
-		MenuNavigator nav = Scene.Add<MenuNavigator>("MenuNavigator");
-		nav.history = new List<MenuElements> { camoPage };
-		nav.speed = 10;
-		nav.topMenu = Node(nav.transform, "TopMenu").transform;
-		nav.backBtn = Child<tk2dUIItem>(nav.transform, "BackBtn");
-		nav.backgroundClassic = Node(nav.transform, "Background").transform;
-		nav.mask = Child<tk2dUIMask>(nav.transform, "Mask");
-		nav.mask.transform.localPosition = new Vector3(-1550, 0, 0);
-		nav.gameObject.SetActive(true);
-		return nav;
-	}
-
-	static MenuElements Page(string name, GameObject element)
-	{
-		MenuElements page = Scene.Add<MenuElements>(name);
-		page.background = Node(page.transform, "Background").transform;
-		page.elements = new[] { element.transform };
-		page.gameObject.SetActive(true);
-		return page;
+		return Scene.Navigator(camoPage);
 	}
 
 	[Fact]

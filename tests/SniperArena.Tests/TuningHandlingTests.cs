@@ -1,11 +1,10 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // Weapon handling (tuning): the service menu lists the active weapon's handlings, previews them on the stats, buys one
 // (`buytuning`) and shows it installed; the tuning icon shows the handling or the helmet's tuning.
@@ -13,9 +12,7 @@ public class TuningHandlingTests
 {
 	public TuningHandlingTests()
 	{
-		Scene.Reset();
-		Money.OnDollarsChange = null;
-		Money.OnCryChange = null;
+		Scene.Reset(true);
 		SniperArena.currentItem = SniperArena.Items.weapon;
 	}
 
@@ -23,17 +20,9 @@ public class TuningHandlingTests
 	// dialog), money listener, UI manager, GUI camera, the socket server link and the purchase spin light.
 	static void ToMenu()
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
-		SceneNameControl sceneName = Scene.Add<SceneNameControl>("SceneNameControl");
-		sceneName.sceneName = SniperArena.SceneNames.Menu;
-		DialogCamera dialogCamera = Scene.Add<DialogCamera>("DialogCamera");
-		dialogCamera.tag = "DialogCamera";
-		dialogCamera.centerPosition = Node(dialogCamera.transform, "CenterPosition").transform;
-		dialogCamera.dialogPrefabs.Add(YesNoPrefab());
-		foreach (Component c in new Component[] { sceneName, dialogCamera, Scene.Add<MenuMoney>("MenuMoney"), Scene.Add<tk2dUIManager>("tk2dUIManager"),
-			Scene.Add<tk2dCamera>("GUICamera"), Scene.Add<SocketServerLink>("SocketServerLink"), Scene.Add<Animation>("FX_SpinLight") })
-			c.gameObject.SetActive(true);
+		LogIn();
+		Activate(MenuName(), DialogLayer(YesNoPrefab()), Add<MenuMoney>("MenuMoney"), Add<tk2dUIManager>("tk2dUIManager"),
+			Add<tk2dCamera>("GUICamera"), Add<SocketServerLink>("SocketServerLink"), Add<Animation>("FX_SpinLight"));
 		EngineLoop.Step();
 	}
 
@@ -49,35 +38,6 @@ public class TuningHandlingTests
 			moneytype = Money.MoneyTypes.Crystals, max_uses = 5, tuning_required = 3, zoom = 1 });
 	}
 
-	static GameObject Node(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component
-	{
-		return Node(parent, name).AddComponent<T>();
-	}
-
-	static GameObject YesNoPrefab()
-	{
-		GameObject go = new GameObject("YesNoDialog");
-		go.SetActive(false);
-		UnityEngine.Object.DontDestroyOnLoad(go);
-		YesNoDialog d = go.AddComponent<YesNoDialog>();
-		d.dialog = Node(go.transform, "Window");
-		d.header = Child<tk2dTextMesh>(d.dialog.transform, "Header");
-		d.message = Child<tk2dTextMesh>(d.dialog.transform, "Message");
-		d.messageResources = Child<tk2dTextMesh>(d.dialog.transform, "MessageResources");
-		d.crystals = Node(d.dialog.transform, "Crystals");
-		d.crystalsValue = Child<tk2dTextMesh>(d.crystals.transform, "CrystalsValue");
-		d.okbutton = Child<tk2dUIItem>(d.dialog.transform, "okbutton");
-		d.cancelbutton = Child<tk2dUIItem>(d.dialog.transform, "cancelbutton");
-		return go;
-	}
-
 	// One of the four buy-panel buttons: its clickable part, price, required rank/tuning labels and the wait spinner.
 	static MenuWeaponServiceButton ServiceButton(Transform parent, string name, MenuWeaponServiceButton.ButtonType type)
 	{
@@ -91,8 +51,7 @@ public class TuningHandlingTests
 		b.iconRequired = Child<tk2dSprite>(b.transform, "IconRequired");
 		b.textRequired = Child<tk2dTextMesh>(b.transform, "TextRequired");
 		b.textRequiredTuning = Child<tk2dTextMesh>(b.transform, "TextRequiredTuning");
-		b.loadinggo = Node(b.transform, "Loading");
-		b.loadinggo.SetActive(false);
+		b.loadinggo = Node(b.transform, "Loading", false);
 		b.spiner = Node(b.loadinggo.transform, "Spiner").transform;
 		b.textWait = Child<tk2dTextMesh>(b.transform, "TextWait");
 		return b;
@@ -142,7 +101,7 @@ public class TuningHandlingTests
 	// The weapon service menu as the scene holds it, opened on the active weapon (its first frames run).
 	static MenuWeaponService OpenService()
 	{
-		MenuWeaponService s = Scene.Add<MenuWeaponService>("WeaponServiceMenu");
+		MenuWeaponService s = Add<MenuWeaponService>("WeaponServiceMenu");
 		Transform t = s.transform;
 		s.item = SniperArena.Items.weapon;
 		s.buttons = Child<MenuWeaponServiceButtons>(t, "Buttons");
@@ -211,20 +170,6 @@ public class TuningHandlingTests
 		return s.infoBlock.GetComponentsInChildren<MenuPaintStat>().Select(p => p.textMesh.text).ToArray();
 	}
 
-	static List<Sfs2X.Requests.ExtensionRequest> Sent(string cmd)
-	{
-		return GameServer.Requests.Where(r => r.Cmd == cmd).ToList();
-	}
-
-	static ISFSObject Bought(int group, int item, int type)
-	{
-		ISFSObject o = new SFSObject();
-		o.PutInt("tuning_group", group);
-		o.PutInt("item_type", item);
-		o.PutInt("tuning_type", type);
-		return o;
-	}
-
 	static bool Waiting(MenuWeaponServiceButton upgrade)
 	{
 		return upgrade.loadinggo.activeSelf && !upgrade.button.gameObject.activeSelf && !tk2dUIManager.Instance.InputEnabled;
@@ -259,7 +204,7 @@ public class TuningHandlingTests
 		Assert.EndsWith("^C82bc0bFF+25%", info[0]);
 		Assert.EndsWith("^C82bc0bFF+10%", info[1]);
 		Assert.Equal(0, Weapons.GetActiveWeapon().handling_type);
-		Assert.Empty(Sent("buytuning"));
+		Assert.Empty(Requests("buytuning"));
 	}
 
 	[Fact]
@@ -271,11 +216,11 @@ public class TuningHandlingTests
 		Select(s, 2);
 		WaitShown(s, s.buttons.upgrade);
 		Assert.True(EngineLoop.RunUntil(() => s.buttons.upgrade.costText[0].text == "20", 100));
-		GameServer.Reply("buytuning", "tuningbuyed", Bought(1, 1, 2));
+		GameServer.Reply("buytuning", "tuningbuyed", Tuning(1, 1, 2));
 
 		s.buttons.upgrade.button.SimulateClick();
 		Assert.Equal(100, Money.Cry);
-		ISFSObject sent = Assert.Single(Sent("buytuning")).Params;
+		ISFSObject sent = Assert.Single(Requests("buytuning")).Params;
 		Assert.Equal((1, 2, 1), (sent.GetInt("item_type"), sent.GetInt("tuning_type"), sent.GetInt("tuning_group")));
 		Assert.True(Waiting(s.buttons.upgrade));
 
@@ -295,7 +240,7 @@ public class TuningHandlingTests
 	[Fact]
 	public void TuningIconShowsTheHandlingIconForTheWeaponAndTheDazzleIconForTheHelmet()
 	{
-		tk2dSprite icon = Scene.Add<tk2dSprite>("TuningBtnIcon");
+		tk2dSprite icon = Add<tk2dSprite>("TuningBtnIcon");
 		MenuTuningIconControl control = icon.gameObject.AddComponent<MenuTuningIconControl>();
 		control.label = Child<tk2dTextMesh>(icon.transform, "Label");
 		icon.gameObject.SetActive(true);
@@ -329,7 +274,7 @@ public class TuningHandlingTests
 		Assert.Equal("handle02", s.buttons.requiredTuning.iconRequired.CurrentSprite.name);
 		s.buttons.required.button.SimulateClick();
 		s.buttons.requiredTuning.button.SimulateClick();
-		Assert.Empty(Sent("buytuning"));
+		Assert.Empty(Requests("buytuning"));
 
 		// reopened with the rank reached for 3 and a reward for 4
 		s.gameObject.SetActive(false);
@@ -354,7 +299,7 @@ public class TuningHandlingTests
 
 		s.buttons.upgrade.button.SimulateClick();
 		Assert.Equal(1499, Money.Dollars);
-		Assert.Empty(Sent("buytuning"));
+		Assert.Empty(Requests("buytuning"));
 		Assert.False(Waiting(s.buttons.upgrade));
 		Assert.True(EngineLoop.RunUntil(() => nav.GetCurrentMenu().name == "ShopBaseMenu", 500));
 		Assert.True(shop.sections[0].obj.activeSelf);
@@ -383,14 +328,14 @@ public class TuningHandlingTests
 		EngineLoop.Run(20);
 		ask.cancelbutton.SimulateClick();
 		Assert.True(EngineLoop.RunUntil(() => DialogCamera.Instance.dialogs.Count == 0, 50));
-		Assert.Empty(Sent("buytuning"));
+		Assert.Empty(Requests("buytuning"));
 		Assert.Equal(120, Money.Cry);
 
 		s.buttons.upgrade.button.SimulateClick();
 		ask = DialogCamera.Instance.dialogs.Single().GetComponent<YesNoDialog>();
 		EngineLoop.Run(20);
 		ask.okbutton.SimulateClick();
-		Assert.Equal(2, Assert.Single(Sent("buytuning")).Params.GetInt("tuning_type"));
+		Assert.Equal(2, Assert.Single(Requests("buytuning")).Params.GetInt("tuning_type"));
 		Assert.Equal(100, Money.Cry);
 		Assert.True(Waiting(s.buttons.upgrade));
 	}
@@ -407,61 +352,15 @@ public class TuningHandlingTests
 
 		// no answer yet, then a camo and another handling bought
 		EngineLoop.Run(20);
-		GameServer.Push("tuningbuyed", Bought(0, 1, 1));
-		GameServer.Push("tuningbuyed", Bought(1, 1, 2));
+		GameServer.Push("tuningbuyed", Tuning(0, 1, 1));
+		GameServer.Push("tuningbuyed", Tuning(1, 1, 2));
 		EngineLoop.Run(20);
 		Assert.True(Waiting(s.buttons.upgrade));
 		Assert.Equal(s.buttons.upgrade, Shown(s));
 		Assert.Equal(0, Weapons.GetActiveWeapon().handling_type);
 
-		GameServer.Push("tuningbuyed", Bought(1, 1, 1));
+		GameServer.Push("tuningbuyed", Tuning(1, 1, 1));
 		WaitShown(s, s.buttons.installed);
 		Assert.Equal((1, 5), (Weapons.GetActiveWeapon().handling_type, Weapons.GetActiveWeapon().handling_leftuses));
-	}
-
-	static MenuElements MenuPage(string name, params GameObject[] elements)
-	{
-		MenuElements menu = Scene.Add<MenuElements>(name);
-		menu.background = Node(menu.transform, "Background").transform;
-		menu.elements = elements.Select(e => e.transform).ToArray();
-		menu.gameObject.SetActive(true);
-		return menu;
-	}
-
-	// The navigator on the main menu, with the shop (its cash and crystals tabs) to go to.
-	static MenuNavigator Navigator(out MenuShopBase shop)
-	{
-		MenuShopBase shopBase = shop = Scene.Add<MenuShopBase>("ShopBaseMenuElements");
-		shop.tabs = Child<MenuTabsControl>(shop.transform, "Tabs");
-		foreach (string part in new[] { "Separator", "Border", "Selector" })
-			Scene.Set(shop.tabs, part.ToLower(), Child<tk2dSlicedSprite>(shop.tabs.transform, part));
-		shop.tabs.mask = Child<tk2dUIMask>(shop.tabs.transform, "Mask");
-		shop.tabs.buttons = new[] { "CashTab", "CrystalsTab" }.Select(n =>
-		{
-			tk2dUIItem b = Child<tk2dUIItem>(shopBase.tabs.transform, n);
-			b.gameObject.AddComponent<BoxCollider>();
-			Child<tk2dSlicedSprite>(b.transform, "Back");
-			Child<tk2dTextMesh>(b.transform, "Label");
-			return b;
-		}).ToArray();
-		shop.sections = new[]
-		{
-			new MenuShopBase.Section { type = MenuShopBase.Sections.cash, obj = Node(shop.transform, "Cash") },
-			new MenuShopBase.Section { type = MenuShopBase.Sections.diamons, obj = Node(shop.transform, "Crystals") },
-		};
-		MenuElements main = MenuPage("MainMenu", Node(null, "MainPanel"));
-		MenuPage("ShopBaseMenu", shop.gameObject);
-		shop.gameObject.SetActive(false);
-
-		MenuNavigator nav = Scene.Add<MenuNavigator>("MenuNavigator");
-		nav.history = new List<MenuElements> { main };
-		nav.speed = 10;
-		nav.topMenu = Node(nav.transform, "TopMenu").transform;
-		nav.backBtn = Child<tk2dUIItem>(nav.transform, "BackBtn");
-		nav.backgroundClassic = Node(nav.transform, "Background").transform;
-		nav.mask = Child<tk2dUIMask>(nav.transform, "Mask");
-		nav.mask.transform.localPosition = new Vector3(-1550, 0, 0);
-		nav.gameObject.SetActive(true);
-		return nav;
 	}
 }

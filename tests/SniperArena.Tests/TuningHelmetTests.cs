@@ -1,11 +1,9 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Sfs2X;
-using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // Helmet tuning: the camouflage (MenuHelmetCamouflages) and aero paint (MenuHelmetAero) menus, their buttons and the helmet preview.
 public class TuningHelmetTests
@@ -14,9 +12,7 @@ public class TuningHelmetTests
 
 	public TuningHelmetTests()
 	{
-		Scene.Reset();
-		Money.OnDollarsChange = null;
-		Money.OnCryChange = null;
+		Scene.Reset(true);
 		// the armory's helmet tab is the one shown (MenuPrevewSwitchControl sets it)
 		SniperArena.currentItem = SniperArena.Items.helmet;
 	}
@@ -24,46 +20,12 @@ public class TuningHelmetTests
 	// Logs in and builds what the Menu scene holds around the tuning menus: GUI camera, UI manager, dialog layer, server link.
 	static DialogCamera ToMenu()
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 5000));
-		SceneNameControl sceneName = Scene.Add<SceneNameControl>("SceneNameControl");
-		sceneName.sceneName = SniperArena.SceneNames.Menu;
-		DialogCamera dialogCamera = Scene.Add<DialogCamera>("DialogCamera");
-		dialogCamera.tag = "DialogCamera";
-		dialogCamera.centerPosition = Node(dialogCamera.transform, "CenterPosition").transform;
-		dialogCamera.dialogPrefabs.Add(YesNoPrefab());
-		foreach (Component c in new Component[] { sceneName, Scene.Add<tk2dCamera>("GUICamera"), Scene.Add<tk2dUIManager>("tk2dUIManager"), dialogCamera, Scene.Add<SocketServerLink>("SocketServerLink") })
-			c.gameObject.SetActive(true);
+		LogIn();
+		SceneNameControl sceneName = MenuName();
+		DialogCamera dialogCamera = DialogLayer(YesNoPrefab());
+		Activate(sceneName, Add<tk2dCamera>("GUICamera"), Add<tk2dUIManager>("tk2dUIManager"), dialogCamera, Add<SocketServerLink>("SocketServerLink"));
 		EngineLoop.Step();
 		return dialogCamera;
-	}
-
-	static GameObject Node(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component
-	{
-		return Node(parent, name).AddComponent<T>();
-	}
-
-	// The yes/no dialog prefab: its window, texts and the two buttons.
-	static GameObject YesNoPrefab()
-	{
-		YesNoDialog d = Scene.Add<YesNoDialog>("YesNoDialog");
-		UnityEngine.Object.DontDestroyOnLoad(d.gameObject);
-		d.dialog = Node(d.transform, "Window");
-		d.header = Child<tk2dTextMesh>(d.dialog.transform, "Header");
-		d.message = Child<tk2dTextMesh>(d.dialog.transform, "Message");
-		d.messageResources = Child<tk2dTextMesh>(d.dialog.transform, "MessageResources");
-		d.crystals = Node(d.dialog.transform, "Crystals");
-		d.crystalsValue = Child<tk2dTextMesh>(d.crystals.transform, "Value");
-		d.okbutton = Child<tk2dUIItem>(d.dialog.transform, "okbutton");
-		d.cancelbutton = Child<tk2dUIItem>(d.dialog.transform, "cancelbutton");
-		return d.gameObject;
 	}
 
 	// RECON bought, delivered and worn; its menu model (two materials: helmet, mask) loaded earlier by the armory.
@@ -108,66 +70,65 @@ public class TuningHelmetTests
 	static TMenu PaintMenu<TMenu, TButtons, TButton>(string lastButton, params int[] paints)
 		where TMenu : MonoBehaviour where TButtons : MonoBehaviour where TButton : MonoBehaviour
 	{
-		TMenu menu = Scene.Add<TMenu>(typeof(TMenu).Name);
+		TMenu menu = Add<TMenu>(typeof(TMenu).Name);
 		Transform t = menu.transform;
-		Scene.Set(menu, "item", (int)SniperArena.Items.helmet);
+		Set(menu, "item", (int)SniperArena.Items.helmet);
 		TButtons buttons = Child<TButtons>(t, "Buttons");
 		string[] names = { "upgrade", "installed", "required", "requiredMaxPart", "requiredTuning", lastButton };
 		for (int i = 0; i < names.Length; i++)
-			Scene.Set(buttons, names[i], PaintButton<TButton>(buttons.transform, names[i], i));
-		Scene.Set(menu, "buttons", buttons);
-		Scene.Set(menu, "bottomNavigator", Strip(t, paints));
-		Scene.Set(menu, "namecamo", Child<tk2dTextMesh>(t, "Name"));
+			Set(buttons, names[i], PaintButton<TButton>(buttons.transform, names[i], i));
+		Set(menu, "buttons", buttons);
+		Set(menu, "bottomNavigator", Strip(t, paints));
+		Set(menu, "namecamo", Child<tk2dTextMesh>(t, "Name"));
 		MenuUpgradeStats stats = new MenuUpgradeStats();
 		stats.damage = Stat(t, "Armor");
 		stats.speed = Stat(t, "Seekpower");
 		stats.zoom = Stat(t, "Camouflage");
 		stats.stability = Stat(t, "Battery");
 		stats.amount = Stat(t, "Frequency");
-		Scene.Set(menu, "stats", stats);
-		Scene.Set(menu, "loader", Node(t, "Loader"));
+		Set(menu, "stats", stats);
+		Set(menu, "loader", Node(t, "Loader"));
 		MenuWeaponLights lights = Child<MenuWeaponLights>(t, "Lights");
 		lights.baseLight = Child<Light>(lights.transform, "Base");
 		lights.backLight = Child<Light>(lights.transform, "Back");
 		lights.supportLight = Child<Light>(lights.transform, "Support");
-		Scene.Set(menu, "lights", lights);
+		Set(menu, "lights", lights);
 		MenuHelmetsLoaded loaded = Child<MenuHelmetsLoaded>(t, "HelmetsLoaded");
 		loaded.loadingBundle = Child<LoadingBundle>(loaded.transform, "LoadingBundle");
 		loaded.loader = Node(loaded.transform, "Loader");
 		loaded.helmetcontroller = Child<HelmetController>(loaded.transform, "Helmet");
-		Scene.Set(menu, "menuHelmetLoaded", loaded);
-		Scene.Set(menu, "model", loaded.helmetcontroller.transform);
-		Scene.Set(menu, "modelBlock", Node(t, "ModelBlock"));
-		Scene.Set(menu, "camoBlock", Node(t, "CamoBlock"));
-		Scene.Set(menu, "infoBlock", Node(t, "InfoBlock").transform);
-		MenuPaintStat stat = Scene.Add<MenuPaintStat>("PaintStat");
+		Set(menu, "menuHelmetLoaded", loaded);
+		Set(menu, "model", loaded.helmetcontroller.transform);
+		Set(menu, "modelBlock", Node(t, "ModelBlock"));
+		Set(menu, "camoBlock", Node(t, "CamoBlock"));
+		Set(menu, "infoBlock", Node(t, "InfoBlock").transform);
+		MenuPaintStat stat = Add<MenuPaintStat>("PaintStat");
 		UnityEngine.Object.DontDestroyOnLoad(stat.gameObject);
 		stat.icon = Child<tk2dSprite>(stat.transform, "Icon");
 		stat.textMesh = Child<tk2dTextMesh>(stat.transform, "Text");
-		Scene.Set(menu, "paintStatPrefab", stat.gameObject);
+		Set(menu, "paintStatPrefab", stat.gameObject);
 		return menu;
 	}
 
 	// One button of the block (hidden until shown): its clickable part, price, required icon and texts, the wait spinner.
 	static TButton PaintButton<TButton>(Transform buttons, string name, int type) where TButton : MonoBehaviour
 	{
-		TButton b = Scene.Add<TButton>(name, buttons);
+		TButton b = Add<TButton>(name, buttons);
 		Transform t = b.transform;
-		Scene.Set(b, "buttonType", type);
+		Set(b, "buttonType", type);
 		tk2dUIItem item = Child<tk2dUIItem>(t, "Button");
 		item.gameObject.AddComponent<BoxCollider>();
-		Scene.Set(b, "button", item);
-		Scene.Set(b, "blueSpites", Node(item.transform, "Blue"));
-		Scene.Set(b, "greenSprites", Node(item.transform, "Green"));
-		Scene.Set(b, "costText", new[] { Child<tk2dTextMesh>(item.transform, "Price") });
-		Scene.Set(b, "iconRequired", Child<tk2dSprite>(t, "IconRequired"));
-		Scene.Set(b, "textRequired", Child<tk2dTextMesh>(t, "TextRequired"));
-		Scene.Set(b, "textRequiredMaxPart", Child<tk2dTextMesh>(t, "TextRequiredMaxPart"));
-		Scene.Set(b, "textRequiredTuning", Child<tk2dTextMesh>(t, "TextRequiredTuning"));
-		GameObject loading = Node(t, "Loading");
-		loading.SetActive(false);
-		Scene.Set(b, "loadinggo", loading);
-		Scene.Set(b, "textWait", Child<tk2dTextMesh>(loading.transform, "Wait"));
+		Set(b, "button", item);
+		Set(b, "blueSpites", Node(item.transform, "Blue"));
+		Set(b, "greenSprites", Node(item.transform, "Green"));
+		Set(b, "costText", new[] { Child<tk2dTextMesh>(item.transform, "Price") });
+		Set(b, "iconRequired", Child<tk2dSprite>(t, "IconRequired"));
+		Set(b, "textRequired", Child<tk2dTextMesh>(t, "TextRequired"));
+		Set(b, "textRequiredMaxPart", Child<tk2dTextMesh>(t, "TextRequiredMaxPart"));
+		Set(b, "textRequiredTuning", Child<tk2dTextMesh>(t, "TextRequiredTuning"));
+		GameObject loading = Node(t, "Loading", false);
+		Set(b, "loadinggo", loading);
+		Set(b, "textWait", Child<tk2dTextMesh>(loading.transform, "Wait"));
 		return b;
 	}
 
@@ -238,15 +199,6 @@ public class TuningHelmetTests
 		return tex == null ? null : tex.name;
 	}
 
-	static ISFSObject Bought(Tunings.TuningGroups group, int itemType, int tuningType)
-	{
-		ISFSObject o = new SFSObject();
-		o.PutInt("tuning_group", (int)group);
-		o.PutInt("item_type", itemType);
-		o.PutInt("tuning_type", tuningType);
-		return o;
-	}
-
 	// The purchases sent: tuning group, item type, tuning type.
 	static BuyRequest[] Sent(string cmd)
 	{
@@ -255,31 +207,12 @@ public class TuningHelmetTests
 
 	record BuyRequest(int Group, int Item, int Tuning);
 
-	// A page of the navigator: its background and the one panel it shows.
-	static MenuElements MenuPage(string name, GameObject element)
-	{
-		MenuElements menu = Scene.Add<MenuElements>(name);
-		menu.background = Node(menu.transform, "Background").transform;
-		menu.elements = new[] { element.transform };
-		menu.gameObject.SetActive(true);
-		return menu;
-	}
-
 	// The navigator showing the page that holds the menu, and the shop's page beside it.
 	static MenuNavigator Navigator(GameObject shown)
 	{
-		MenuElements page = MenuPage("CamouflagesHelmetMenu", shown);
-		MenuPage("ShopBaseMenu", Node(null, "ShopPanel")).elements[0].gameObject.SetActive(false);
-		MenuNavigator nav = Scene.Add<MenuNavigator>("MenuNavigator");
-		nav.history = new List<MenuElements> { page };
-		nav.speed = 10;
-		nav.topMenu = Node(nav.transform, "TopMenu").transform;
-		nav.backBtn = Child<tk2dUIItem>(nav.transform, "BackBtn");
-		nav.backgroundClassic = Node(nav.transform, "Background").transform;
-		nav.mask = Child<tk2dUIMask>(nav.transform, "Mask");
-		nav.mask.transform.localPosition = new Vector3(-1550, 0, 0);
-		nav.gameObject.SetActive(true);
-		return nav;
+		MenuElements page = Page("CamouflagesHelmetMenu", shown);
+		Page("ShopBaseMenu", Node(null, "ShopPanel")).elements[0].gameObject.SetActive(false);
+		return Scene.Navigator(page);
 	}
 
 	[Fact]
@@ -288,7 +221,7 @@ public class TuningHelmetTests
 		ToMenu();
 		Helmet recon = WearRecon();
 		PaintsOnSale();
-		GameServer.Reply("buytuning", "tuningbuyed", Bought(Tunings.TuningGroups.HelmetCamo, 1, 1));
+		GameServer.Reply("buytuning", "tuningbuyed", Tuning((int)Tunings.TuningGroups.HelmetCamo, 1, 1));
 		MenuHelmetCamouflages menu = CamoMenu();
 		Transform buttons = menu.buttons.transform;
 		HelmetController preview = menu.menuHelmetLoaded.helmetcontroller;
@@ -324,7 +257,7 @@ public class TuningHelmetTests
 		recon.aero_type = 1;
 		recon.aero_leftuses = 3;
 		recon.RecaculateAttributes();
-		GameServer.Reply("buytuning", "tuningbuyed", Bought(Tunings.TuningGroups.HelmetAero, 1, 2));
+		GameServer.Reply("buytuning", "tuningbuyed", Tuning((int)Tunings.TuningGroups.HelmetAero, 1, 2));
 		MenuHelmetAero menu = AeroMenu();
 		Transform buttons = menu.buttons.transform;
 		HelmetController preview = menu.menuHelmetLoaded.helmetcontroller;

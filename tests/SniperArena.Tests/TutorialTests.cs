@@ -1,11 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Sfs2X;
 using UnityEngine;
 using Xunit;
+using static Scene;
 using static UnityEngine.EngineLoop;
 
 // Tutorials: the battle's stages (1xx) and the menu's (3xx/4xx).
@@ -28,8 +28,7 @@ public class TutorialTests : IDisposable
 	// TUTORIAL_MSG<k>_TEXT reads k, its _MOUSE form "k m", TUTORIAL_HEADER_MSG<k>_TEXT "Hk".
 	static void LogIn(int stage)
 	{
-		Program.Prepare("http://localhost:5080", new Uri(Path.Combine(AppContext.BaseDirectory, "fileserver")).AbsoluteUri, "localhost");
-		Assert.True(RunUntil(() => Application.loadedLevelName == "Menu", 5000));
+		Scene.LogIn();
 		SAUser.tutorial_stage = stage;
 		foreach (string k in "1_3 1_4 1_6 1_8 1_9_1 1_9_2 1_10 1_11 1_12 3_1 3_3 3_5 4_1 4_2 4_3 4_4".Split(' '))
 			foreach ((string key, string text) in new[] { ("MSG" + k + "_TEXT", k), ("MSG" + k + "_TEXT_MOUSE", k + " m"), ("HEADER_MSG" + k + "_TEXT", "H" + k) })
@@ -39,37 +38,23 @@ public class TutorialTests : IDisposable
 			}
 	}
 
-	static GameObject Node(string name, Transform parent = null, bool active = true)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		go.SetActive(active);
-		return go;
-	}
-
-	static T Add<T>(string name, Transform parent = null) where T : Component => Node(name, parent).AddComponent<T>();
-
 	static GameObject Prefab<T>() where T : DialogBasic
 	{
-		T d = Scene.Add<T>(typeof(T).Name);
-		Transform w = (d.dialog = Node("Window", d.transform)).transform;
+		T d = Add<T>(typeof(T).Name);
+		Transform w = (d.dialog = Node(d.transform, "Window")).transform;
 		if (d is TutorialDialog t)
-			(t.header, t.subheader, t.arrowButton) = (Add<tk2dTextMesh>("Header", w), Add<tk2dTextMesh>("Sub", w), Add<tk2dUIItem>("Arrow", w));
+			(t.header, t.subheader, t.arrowButton) = (Child<tk2dTextMesh>(w, "Header"), Child<tk2dTextMesh>(w, "Sub"), Child<tk2dUIItem>(w, "Arrow"));
 		if (d is TutorialDialog2 t2)
-			t2.text = Add<tk2dTextMesh>("Text", w);
+			t2.text = Child<tk2dTextMesh>(w, "Text");
 		if (d is NicknameDialog n)
-			(n.button, n.nameinput) = (Add<tk2dUIItem>("Ok", w), Add<tk2dUITextInput>("Name", w));
+			(n.button, n.nameinput) = (Child<tk2dUIItem>(w, "Ok"), Child<tk2dUITextInput>(w, "Name"));
 		return d.gameObject;
 	}
 
 	static void Dialogs()
 	{
-		Scene.Add<tk2dUIManager>("UIManager").gameObject.SetActive(true);
-		DialogCamera c = Scene.Add<DialogCamera>("DialogCamera");
-		c.tag = "DialogCamera";
-		c.centerPosition = Node("Center", c.transform).transform;
-		c.dialogPrefabs.Add(Prefab<NicknameDialog>());
-		c.gameObject.SetActive(true);
+		Add<tk2dUIManager>("UIManager").gameObject.SetActive(true);
+		DialogLayer(Prefab<NicknameDialog>()).gameObject.SetActive(true);
 	}
 
 	static string Shown() => string.Join(" | ", DialogCamera.Instance.dialogs.Select(d => d.GetComponent<TutorialDialog>() is TutorialDialog t
@@ -100,28 +85,28 @@ public class TutorialTests : IDisposable
 		(Sounds.game.sounds, Sounds.weapon.sounds) = (new List<AudioClip>(), new List<AudioClip>());
 		Application.LoadLevel("Game");
 		Dialogs();
-		GameEnemy enemy = Scene.Add<GameEnemy>("Enemy");
+		GameEnemy enemy = Add<GameEnemy>("Enemy");
 		enemy.gameObject.AddComponent<EnemyAnimationControl>();
-		(enemy.nameEnemy, enemy.lookAt, enemy.lookAtDummy) = ("robot_1", "", Node("Dummy", enemy.transform).transform);
+		(enemy.nameEnemy, enemy.lookAt, enemy.lookAtDummy) = ("robot_1", "", Node(enemy.transform, "Dummy").transform);
 		enemy.lookAtDummy.localPosition = new Vector3(0, 0, -1);
-		Node("Head", enemy.transform).AddComponent<BoxCollider>().tag = "EnemyHead";
+		Node(enemy.transform, "Head").AddComponent<BoxCollider>().tag = "EnemyHead";
 		enemy.transform.position = new Vector3(0, 0, 10);
 		enemy.gameObject.SetActive(true);
-		TutorialController t = Scene.Add<TutorialController>("Tutorial");
+		TutorialController t = Add<TutorialController>("Tutorial");
 		t.tutorialDialogPrefab = Prefab<TutorialDialog>();
 		t.tutorialDialog2Prefab = Prefab<TutorialDialog2>();
-		t.mainCamera = Add<Camera>("Eyes");
+		t.mainCamera = Child<Camera>(null, "Eyes");
 		t.mainCamera.transform.rotation = Quaternion.Euler(0, 90, 0);
-		t.gameShoot = Scene.Add<GameShoot>("Player");
+		t.gameShoot = Add<GameShoot>("Player");
 		t.gameScopeControl = t.gameShoot.GetComponent<GameScopeControl>();
-		t.gameScopeControl.zoomValueMesh = Add<tk2dTextMesh>("Zoom");
-		(t.scopeEnableGO, t.zoomButton) = (Node("ScopeView", null, false), Add<tk2dUIItem>("Zoom"));
-		(t.ReplayMeshes, t.RespawnMeshes) = (Node("Replay"), Node("Respawn"));
-		t.stage = Enumerable.Range(0, 9).Select(i => new TutorialController.Stage { go = new[] { Node("Hide" + i) }, show = new[] { Node("Show" + i, null, false) } }).ToArray();
-		Game game = Scene.Add<Game>("Game");
+		t.gameScopeControl.zoomValueMesh = Child<tk2dTextMesh>(null, "Zoom");
+		(t.scopeEnableGO, t.zoomButton) = (Node(null, "ScopeView", false), Child<tk2dUIItem>(null, "Zoom"));
+		(t.ReplayMeshes, t.RespawnMeshes) = (Node(null, "Replay"), Node(null, "Respawn"));
+		t.stage = Enumerable.Range(0, 9).Select(i => new TutorialController.Stage { go = new[] { Node(null, "Hide" + i) }, show = new[] { Node(null, "Show" + i, false) } }).ToArray();
+		Game game = Add<Game>("Game");
 		(game.blackScreen = game.gameObject.AddComponent<BlackScreen>()).enabled = game.enabled = false;
 		game.gameObject.SetActive(true);
-		Scene.Add<GameSpawnPoints>("SpawnPoints").gameObject.SetActive(true);
+		Add<GameSpawnPoints>("SpawnPoints").gameObject.SetActive(true);
 		t.gameObject.SetActive(true);
 		return t;
 	}
@@ -198,19 +183,19 @@ public class TutorialTests : IDisposable
 	{
 		LogIn(stage);
 		Dialogs();
-		Transform menus = Node("Menus").transform;
-		MenuNavigator nav = Scene.Add<MenuNavigator>("MenuNavigator", menus);
-		(nav.speed, nav.topMenu, nav.backgroundClassic) = (10, Node("Top").transform, Node("Bg").transform);
-		(nav.mask, nav.backBtn) = (Add<tk2dUIMask>("Mask"), Add<tk2dUIItem>("Back"));
+		Transform menus = Node(null, "Menus").transform;
+		MenuNavigator nav = Add<MenuNavigator>("MenuNavigator", menus);
+		(nav.speed, nav.topMenu, nav.backgroundClassic) = (10, Node(null, "Top").transform, Node(null, "Bg").transform);
+		(nav.mask, nav.backBtn) = (Child<tk2dUIMask>(null, "Mask"), Child<tk2dUIItem>(null, "Back"));
 		nav.history = new List<MenuElements> { Page(menus, first, true) };
-		TutorialControllermenu t = Scene.Add<TutorialControllermenu>("Tutorial");
+		TutorialControllermenu t = Add<TutorialControllermenu>("Tutorial");
 		(t.nav, t.tutorialDialogPrefab, t.tutorialDialog2Prefab) = (nav, Prefab<TutorialDialog>(), Prefab<TutorialDialog2>());
 		MenuElements armory = Page(menus, "ArmoryWeaponMenuTuror");
 		(t.weaponMenu, t.upgradeBtn) = (Go(armory, nav), Go(Page(menus, "UpgradeMenu"), nav));
-		(t.weaponEquip, t.resaultTableButton) = (Add<tk2dUIItem>("Equip", armory.elements[0]), Add<tk2dUIItem>("ResultsTable"));
+		(t.weaponEquip, t.resaultTableButton) = (Child<tk2dUIItem>(armory.elements[0], "Equip"), Child<tk2dUIItem>(null, "ResultsTable"));
 		foreach (string f in "crystalBtn installedBtn arrow arrow2 arrow3 tutor402Enable tutorial4StageGO selector updateCurentButton".Split(' '))
-			Scene.Set(t, f, Node(f, null, false));
-		t.nicknameDialog = Add<NicknameDialogControl>("NicknameControl");
+			Set(t, f, Node(null, f, false));
+		t.nicknameDialog = Child<NicknameDialogControl>(null, "NicknameControl");
 		nav.gameObject.SetActive(true);
 		t.gameObject.SetActive(true);
 		Step();
@@ -219,17 +204,17 @@ public class TutorialTests : IDisposable
 
 	static MenuElements Page(Transform menus, string name, bool shown = false)
 	{
-		MenuElements m = Scene.Add<MenuElements>(name, menus);
-		(m.background, m.elements) = (Node(name + "Bg", null, shown).transform, new[] { Node(name + "Panel", null, shown).transform });
+		MenuElements m = Add<MenuElements>(name, menus);
+		(m.background, m.elements) = (Node(null, name + "Bg", shown).transform, new[] { Node(null, name + "Panel", shown).transform });
 		if (name == "UpgradeMenu")
-			m.gameObject.AddComponent<MenuPreview3dObjects>().elements = new[] { new MenuPreview3dObjects.PreviewElement3D { obj = Node("Model").transform } };
+			m.gameObject.AddComponent<MenuPreview3dObjects>().elements = new[] { new MenuPreview3dObjects.PreviewElement3D { obj = Node(null, "Model").transform } };
 		m.gameObject.SetActive(true);
 		return m;
 	}
 
 	static tk2dUIItem Go(MenuElements menu, MenuNavigator nav)
 	{
-		MenuNavigateRequest r = Scene.Add<MenuNavigateRequest>("To" + menu.name);
+		MenuNavigateRequest r = Add<MenuNavigateRequest>("To" + menu.name);
 		(r.navigator, r.requestMenu) = (nav, menu);
 		r.gameObject.SetActive(true);
 		return r.gameObject.AddComponent<tk2dUIItem>();
