@@ -38,6 +38,7 @@ namespace UnityEngine
 			phase++;
 			foreach (var m in Behaviours()) m.Tick(true);
 			inFrame = false;
+			Input.EndFrame();
 			while (doomed.Count > 0)
 			{
 				var o = doomed[0];

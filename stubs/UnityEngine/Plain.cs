@@ -185,14 +185,18 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get; set; }
 		public static Touch[] touches { get; set; } = new Touch[0];
 		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
-		internal static void ResetInput() { mousePosition = Vector3.zero; touches = new Touch[0]; axes.Clear(); inputString = ""; }
+		internal static void ResetInput() { mousePosition = Vector3.zero; touches = new Touch[0]; axes.Clear(); inputString = ""; held.Clear(); down.Clear(); }
 		// Host/test side settable: the text typed since the last frame.
 		public static string inputString { get; set; } = "";
 		public static int touchCount { get { return touches.Length; } }
 		public static Touch GetTouch(int index) { return touches[index]; }
 		public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out var v) ? v : 0; }
-		public static bool GetKey(KeyCode key) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		// Host/test side settable: a key pressed (down in the next frame, held until released) or released.
+		public static void SetKey(KeyCode key, bool pressed) { if (pressed) { held.Add(key); down.Add(key); } else held.Remove(key); }
+		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+		internal static void EndFrame() { down.Clear(); }
+		public static bool GetKey(KeyCode key) { return held.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetMouseButtonDown(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }
 	}

@@ -340,6 +340,25 @@ public class ArmoryBuyTests : IDisposable
 	}
 
 	[Fact]
+	public void ADeliveryAnsweredAfterTheScrollMovedPutsItsTuningsOnTheDeliveredWeapon()
+	{
+		ToMenu();
+		W(2).purchasingOptions.owned = true;
+		W(2).purchasingOptions.purchaseTimeUTC = Now - 1800;
+		MenuArmory armory = Armory(SniperArena.Items.weapon);
+		Select(armory, 2);
+		Shows(armory, armory.buttons.delivery);
+		armory.buttons.delivery.button.SimulateClick();
+
+		// the answer comes once ORSIS (camouflage 1) is under the selector
+		Select(armory, 1);
+		GameServer.Push("weapondelivered", Obj(("weapontype", 2), ("camo_type", 0), ("camo_leftuses", 0), ("handling_type", 2), ("handling_leftuses", 3)));
+		EngineLoop.Run(5);
+		Assert.Equal(1, W(1).camo_type);
+		Assert.Equal((2, 3), (W(2).handling_type, W(2).handling_leftuses));
+	}
+
+	[Fact]
 	public void InstallingADeliveredWeaponSendsInstallweaponAndMakesItTheActiveOne()
 	{
 		ToMenu();

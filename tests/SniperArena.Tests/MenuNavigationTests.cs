@@ -288,7 +288,7 @@ public class MenuNavigationTests
 	}
 
 	[Fact]
-	public void BackButtonTellsItsListenersWhenReleased()
+	public void BackKeyPressesTheBackButtonOnceAndItTellsItsListeners()
 	{
 		MenuNavigator nav = MenuScene();
 		int backs = 0;
@@ -296,7 +296,8 @@ public class MenuNavigationTests
 		MenuBackButton.OnClick += listener;
 		try
 		{
-			nav.backBtn.SimulateClick();
+			Input.SetKey(KeyCode.Escape, true);
+			EngineLoop.Run(3);
 			Assert.Equal(1, backs);
 		}
 		finally

@@ -496,10 +496,11 @@ public class MenuArmory : MonoBehaviour
 	{
 		menuWeaponLoaded.StopDownload();
 		menuWeaponLoaded.SwitchWeapon(weapon.type, weapon.camo_type);
-		weapon.camo_type = camo_type;
-		weapon.camo_leftuses = camo_leftuses;
-		weapon.handling_type = handling_type;
-		weapon.handling_leftuses = handling_leftuses;
+		Weapon delivered = Weapons.GetWeaponViaType(type);
+		delivered.camo_type = camo_type;
+		delivered.camo_leftuses = camo_leftuses;
+		delivered.handling_type = handling_type;
+		delivered.handling_leftuses = handling_leftuses;
 		menuWeaponLoaded.SwitchWeapon(weapon.type, weapon.camo_type);
 	}
 	

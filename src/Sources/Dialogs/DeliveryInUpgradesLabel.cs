@@ -115,8 +115,8 @@ public class DeliveryInUpgradesLabel : DeliveryLabel
 			                    {
 				string key = ICON_KEY + w.GetKey(part.part, stage.stage);
 				PlayerPrefs.SetInt(key, ICON_SHOWED);
-				ShowLabel(false);
 			});
+			ShowLabel(false);
 		}
 	}
 
@@ -131,8 +131,8 @@ public class DeliveryInUpgradesLabel : DeliveryLabel
 			                    {
 				string key = ICON_KEY + h.GetKey(part.part, stage.stage);
 				PlayerPrefs.SetInt(key, ICON_SHOWED);
-				ShowLabel(false);
 			});
+			ShowLabel(false);
 		}
 	}
 }
