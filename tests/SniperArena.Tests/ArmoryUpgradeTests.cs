@@ -29,11 +29,11 @@ public class ArmoryUpgradeTests
 		return Obj((item + "type", type), (item + "parttype", part), (item + "partstage", stage));
 	}
 
-	// A translation of the current language for a word the server's localizations don't hold.
-	static string Word(string key, string text)
+	// The current language's translation of a word, as the file server's localizations hold it.
+	static string Word(string key)
 	{
-		Localization.SetupWord(key);
-		Localization.AddTranslate(key, text, Localization.currentLanguage);
+		string text = Localization.GetTranslationForWord(Localization.GetWord(key));
+		Assert.NotEmpty(text);
 		return text;
 	}
 
@@ -229,7 +229,7 @@ public class ArmoryUpgradeTests
 		ToMenu();
 		Weapon orsis = Weapons.GetActiveWeapon();
 		WeaponPartStage stage = Weapons.GetPart(orsis, WeaponPart.WeaponPartType.silencer).stages[0];
-		string description = Word("UPGRADE_TRAC300_silencer_1", "A longer silencer");
+		string description = Word("UPGRADE_TRAC300_silencer_1");
 		GameServer.Reply("buyweaponpart", "weaponpartbuyed", PartAnswer("weapon", 1, (int)WeaponPart.WeaponPartType.silencer, 1));
 		GameServer.Reply("checkweaponpartdelivery", "weaponpartdelivered", PartAnswer("weapon", 1, (int)WeaponPart.WeaponPartType.silencer, 1));
 		GameServer.Reply("installweaponpart", "weaponpartinstalled", PartAnswer("weapon", 1, (int)WeaponPart.WeaponPartType.silencer, 1));
@@ -424,8 +424,8 @@ public class ArmoryUpgradeTests
 	public void APartOnItsWayBlocksBuyingAnotherWithAMessage()
 	{
 		ToMenu();
-		string header = Word("OTHER_DELIVERY_HEADER", "Delivery in progress");
-		string message = Word("OTHER_DELIVERY_MESSAGE", "Wait for the part on its way");
+		string header = Word("OTHER_DELIVERY_HEADER");
+		string message = Word("OTHER_DELIVERY_MESSAGE");
 		BoughtNow(WeaponPart.WeaponPartType.sight, 2);
 		MenuUpgrade menu = UpgradeMenu(SniperArena.Items.weapon);
 		EngineLoop.Run(3);
@@ -479,8 +479,8 @@ public class ArmoryUpgradeTests
 	public void StatsHelpOpensItsExplanation()
 	{
 		ToMenu();
-		string header = Word("UPGRADE_STATS_HELP_HEADER", "Weapon stats");
-		string message = Word("UPGRADE_STATS_HELP_MESSAGE", "Damage, speed, zoom, stability and ammo");
+		string header = Word("UPGRADE_STATS_HELP_HEADER");
+		string message = Word("UPGRADE_STATS_HELP_MESSAGE");
 		MenuUpgrade menu = UpgradeMenu(SniperArena.Items.weapon);
 		EngineLoop.Run(3);
 

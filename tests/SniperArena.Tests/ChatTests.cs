@@ -203,14 +203,12 @@ public class ChatTests
 		Assert.Equal((0, -1), (Last("chat_leave").GetInt("room_type"), ChatRoom.GetCurrentRoom()));
 	}
 
-	// The battle's quick chat (words behind its button) held by the Game, in the server's game room; booster words installed.
+	// The battle's quick chat (words behind its button) held by the Game, in the server's game room.
 	static Chat QuickChat()
 	{
 		GameServer.Join("Map01_1", true);
 		Push("user_team", "{'playername':'" + SAUser.DEVICE_ID + "','team':0}");
 		SniperArena.gametoload = SniperArena.GameNames.Map01;
-		for (int i = 1003; i < 1006; i++)
-			GameChat.words.Add(new GameChat.Word { id = i, key = "GAMECHAT_BOOSTER_1", translation = "HEALED" });
 		Game game = Add<Game>("Game");
 		game.gameObject.AddComponent<GameTimer>().timeMesh = Child<tk2dTextMesh>(game.transform, "Time");
 		Transform off = prefabs.transform; // battle parts the chat doesn't run
@@ -261,7 +259,7 @@ public class ChatTests
 		Push("booster_on", "{'type':1,'name':'Bot1','amount':0}");
 		Push("booster_on", "{'type':1,'name':'Bot1','amount':0}");
 		ChatMessage shown = Assert.Single(Log(chat));
-		Assert.Equal(("HUNTER:", "HEALED", 1f), (shown.namemesh.text, shown.messagemesh.text, shown.alpha));
+		Assert.Equal(("HUNTER:", "Особые патроны!", 1f), (shown.namemesh.text, shown.messagemesh.text, shown.alpha));
 		EngineLoop.Run(300);
 		Assert.InRange(shown.alpha, 0.1f, 0.9f);
 		EngineLoop.Run(50);

@@ -317,6 +317,8 @@ public class MenuNavigationTests
 		ConfirmDialog dialog = Assert.Single(OpenDialogs<ConfirmDialog>());
 		EngineLoop.Run(20);
 		Assert.Equal(DialogBasic.STATE_SHOWED, dialog.state);
+		// in the device's language (ru), from the file server's words
+		Assert.Equal(("Подтверждение", "Выйти из игры?"), (dialog.header.text, dialog.message.text));
 
 		dialog.yesbutton.SimulateClick();
 		Assert.False(SocketServer.smartFox.IsConnected);

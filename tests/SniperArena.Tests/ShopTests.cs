@@ -356,8 +356,10 @@ public class ShopTests : IDisposable
 		Func<ShopCashElement, string> store = p => p.GetComponent<SAAndroidMenuBillingGetSkuDetails>().buttontextmesh.text;
 		Assert.Equal(("100", "$0.99", "$4.99"), (best.price.text.text, store(best), store(bonus)));
 		Assert.True(best.stock.gameObject.activeSelf && best.stock.crown.renderer.enabled);
-		Assert.Equal(new Vector3(-18.5f, 1, -1), best.stock.left.localPosition);
-		Assert.Equal(new Vector3(18.5f, 2, -2), best.stock.right.localPosition);
+		// the offer ribbon fits its word
+		Assert.Equal("Акция", best.stock.label.text);
+		Assert.Equal(new Vector3(-68.5f, 1, -1), best.stock.left.localPosition);
+		Assert.Equal(new Vector3(68.5f, 2, -2), best.stock.right.localPosition);
 		Assert.False(bonus.stock.gameObject.activeSelf);
 		Assert.Equal("+10%", bonus.discount.value.text);
 		Assert.Equal(new[] { "500", "550" }, bonus.price.GetComponentsInChildren<tk2dTextMesh>().Select(t => t.text));

@@ -25,18 +25,22 @@ public class TutorialTests : IDisposable
 		Scene.Reset();
 	}
 
-	// TUTORIAL_MSG<k>_TEXT reads k, its _MOUSE form "k m", TUTORIAL_HEADER_MSG<k>_TEXT "Hk".
+	// What a shown text is, as the tests name it: the word TUTORIAL_MSG<k>_TEXT is k, its _MOUSE form "k m",
+	// TUTORIAL_HEADER_MSG<k>_TEXT "Hk" (the file server's words, in the current language).
+	static readonly Dictionary<string, string> codes = new Dictionary<string, string>();
+
 	static void LogIn(int stage)
 	{
 		Scene.LogIn();
 		SAUser.tutorial_stage = stage;
+		codes.Clear();
 		foreach (string k in "1_3 1_4 1_6 1_8 1_9_1 1_9_2 1_10 1_11 1_12 3_1 3_3 3_5 4_1 4_2 4_3 4_4".Split(' '))
-			foreach ((string key, string text) in new[] { ("MSG" + k + "_TEXT", k), ("MSG" + k + "_TEXT_MOUSE", k + " m"), ("HEADER_MSG" + k + "_TEXT", "H" + k) })
-			{
-				Localization.SetupWord("TUTORIAL_" + key);
-				Localization.AddTranslate("TUTORIAL_" + key, text, Localization.currentLanguage);
-			}
+			foreach ((string key, string code) in new[] { ("MSG" + k + "_TEXT", k), ("MSG" + k + "_TEXT_MOUSE", k + " m"), ("HEADER_MSG" + k + "_TEXT", "H" + k) })
+				if (Localization.GetWord("TUTORIAL_" + key) != null)
+					codes.Add(Localization.GetTranslationForWord(Localization.GetWord("TUTORIAL_" + key)), code);
 	}
+
+	static string Code(string text) => codes.TryGetValue(text, out string code) ? code : text;
 
 	static GameObject Prefab<T>() where T : DialogBasic
 	{
@@ -58,7 +62,7 @@ public class TutorialTests : IDisposable
 	}
 
 	static string Shown() => string.Join(" | ", DialogCamera.Instance.dialogs.Select(d => d.GetComponent<TutorialDialog>() is TutorialDialog t
-		? t.header.text + "/" + t.subheader.text : d.GetComponent<TutorialDialog2>()?.text.text ?? d.name));
+		? Code(t.header.text) + "/" + Code(t.subheader.text) : Code(d.GetComponent<TutorialDialog2>()?.text.text ?? d.name)));
 
 	// The newest dialog's arrow, touched in a frame (as tk2dUIManager does): a level load lands at the frame's end.
 	static void Next()
