@@ -96,6 +96,8 @@ public class ShopItem
 		group = (Shop.Groups)o.GetInt("group") - 1;
 		money_type = (Money.MoneyTypes)o.GetInt("money_type") - 1;
 		price = o.GetInt("price");
+		limited_start = o.GetLong("limited_start");
+		limited_end = o.GetLong("limited_end");
 		limited_percent = o.GetInt("limited_percent");
 	}
 }

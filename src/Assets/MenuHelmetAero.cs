@@ -121,7 +121,7 @@ public class MenuHelmetAero : MonoBehaviour
 					Tunings.Tuning more = Tunings.GetTuning(Tunings.TuningGroups.HelmetAero,this.activeHelmet.type,camotype);
 					if(more != null)
 					{
-						button.GetChild(0).gameObject.SetActive(false);
+						button.GetChild(0).gameObject.SetActive(!more.IsRequirementsMet() && ServerData.GetTuningReward(Tunings.TuningGroups.HelmetAero, more.tuningType) == 0);
 					}
 					else
 					{

@@ -32,6 +32,7 @@ public class ShopTests : IDisposable
 	{
 		Application.platform = RuntimePlatform.WindowsPlayer;
 		OnePF.OpenIAB.TestPurchase = null;
+		GameServer.LoginDataPath = null;
 		// the store's events are static: drop this test's billing listeners
 		foreach (FieldInfo f in typeof(OpenIABEventManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 			f.SetValue(null, null);
@@ -134,6 +135,14 @@ public class ShopTests : IDisposable
 		nav.cartButton = cart;
 		nav.speed = 10;
 		Child<NicknameDialogControl>(Fill(nav).topMenu, "Nickname");
+		// each select button opens the shop
+		foreach (ShopMenuButton b in select.buttons)
+		{
+			b.gameObject.AddComponent<tk2dUIItem>();
+			MenuNavigateRequest open = b.gameObject.AddComponent<MenuNavigateRequest>();
+			open.navigator = nav;
+			open.requestMenu = shopPage;
+		}
 		foreach (MenuElements p in pages)
 			p.gameObject.SetActive(true);
 		first.elements[0].gameObject.SetActive(true);
@@ -290,9 +299,12 @@ public class ShopTests : IDisposable
 	[Fact]
 	public void RowsShowTheLevelRequiredAndTheDiscountAndRefuseEmblemsWithoutASquadOrItemsWithoutMoney()
 	{
+		// the server's shop offers the emblem at 25% off until two hours ahead
+		GameServer.LoginDataPath = Path.Combine(Path.GetTempPath(), "shoptests-login.json");
+		File.WriteAllText(GameServer.LoginDataPath, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Sfs2X", "login.json")).Replace("\"price\":5000}",
+			"\"price\":5000,\"limited_percent\":25,\"limited_start\":" + Now() + ",\"limited_end\":" + (Now() + 7200) + "}"));
 		ToMenu();
 		Experience.Value = 0;
-		Shop.items[(int)Shop.Groups.Emblems][2].limited_percent = 25;
 		Money.Cry = 19;
 		Menu("ShopBaseMenu");
 		ShopBuyElement avatar = Row(Sections.avatars);
@@ -303,6 +315,7 @@ public class ShopTests : IDisposable
 		Experience.Value = 420;
 		ShopBuyElement emblem = Tab(Sections.emblems);
 		Assert.Equal("-25%", emblem.discount.text);
+		Assert.Matches(@"^\^CffffffFF(2:00:00|1:59:5\d)$", emblem.delivery.text);
 		Assert.True(emblem.discount.transform.parent.gameObject.activeSelf);
 		Assert.Equal("5 000", emblem.priceLbl.text);
 		emblem.buybutton.SimulateClick();
@@ -399,8 +412,10 @@ public class ShopTests : IDisposable
 		Assert.True(x[0] < x[1] && x[1] == 0 && x[2] == -x[0]);
 		Assert.Equal(x.Take(3), x.Skip(3));
 		Assert.Equal((tk2dCamera.Instance.ScreenExtents.xMax * 2 - 204) / 3, select.buttons[5].slicedSprites[0].dimensions.x);
-		ShopTab.tabWhenShopOpen = Sections.diamons;
-		Assert.True(Go(shopPage));
+		// the second button, crystals (the shop was last on avatars)
+		select.buttons[1].GetComponent<tk2dUIItem>().SimulateClick();
+		Assert.True(EngineLoop.RunUntil(() => nav.GetCurrentMenu() == shopPage && nav.state == MenuNavigator.States.Idle, 500));
+		Assert.Equal(new[] { Sections.diamons }, Visible());
 
 		OnePF.OpenIAB.TestPurchase = Paid("crystals_100");
 		Money.Cry = 120;

@@ -285,7 +285,13 @@ public class TuningHandlingTests
 		Select(s, 3);
 		WaitShown(s, s.buttons.upgrade);
 		Select(s, 4);
-		Assert.True(EngineLoop.RunUntil(() => s.buttons.upgrade.costText[0].text == "40" && Shown(s) == s.buttons.upgrade, 300));
+		Assert.True(EngineLoop.RunUntil(() => s.buttons.upgrade.costText[0].text == "0" && Shown(s) == s.buttons.upgrade, 300));
+		// the reward costs nothing and gives its 3 battles
+		GameServer.Reply("buytuning", "tuningbuyed", Tuning(1, 1, 4));
+		s.buttons.upgrade.button.SimulateClick();
+		WaitShown(s, s.buttons.installed);
+		Assert.Equal(120, Money.Cry);
+		Assert.Equal((4, 3), (Weapons.GetActiveWeapon().handling_type, Weapons.GetActiveWeapon().handling_leftuses));
 	}
 
 	[Fact]

@@ -306,6 +306,8 @@ public class TuningHelmetTests
 		Transform buttons = menu.buttons.transform;
 
 		Assert.True(EngineLoop.RunUntil(() => Settled(buttons, Required), 500));
+		foreach (Transform paint in menu.bottomNavigator.elements)
+			Assert.Equal(paint.GetComponent<MenuWeaponCamoBtn>().camotype <= 3, paint.FindChild("Icon").GetChild(0).gameObject.activeSelf);
 		MenuAeroButton required = Button<MenuAeroButton>(buttons, Required);
 		Assert.Equal(Title.GetImageName(900), required.iconRequired.CurrentSprite.name);
 		Assert.True(required.iconRequired.gameObject.activeSelf);

@@ -64,7 +64,7 @@ public class MenuShopBuyItems : MonoBehaviour {
 		
 		foreach(Dictionary<int, ShopItem> shopGroup in Shop.items){
 			foreach(KeyValuePair<int, ShopItem> record in shopGroup){
-				if(record.Value.group == group && (record.Value.limited_end - Util.GetUTCUnixTimeMSecs() > 0 || (record.Value.limited_end == 0 && record.Value.group == group))){
+				if(record.Value.group == group && (record.Value.limited_end - Util.GetUTCUnixTimeSecsLikeInt() > 0 || (record.Value.limited_end == 0 && record.Value.group == group))){
 					if(record.Value.limited_end < updateTime && record.Value.limited_end != 0){
 						updateTime = record.Value.limited_end;
 					}
@@ -101,7 +101,7 @@ public class MenuShopBuyItems : MonoBehaviour {
 	
 	IEnumerator Refresh(){
 		yield return new WaitForSeconds(1);
-		if(Util.GetUTCUnixTimeMSecs() < updateTime){
+		if(Util.GetUTCUnixTimeSecsLikeInt() < updateTime){
 			StartCoroutine("Refresh");
 		}else{
 			Reset();

@@ -30,6 +30,8 @@ public class MenuShopSelect : MonoBehaviour {
 				x = guicamera.ScreenExtents.xMax / 100 * 65.35f;
 			}
 			buttons[i].transform.localPosition = new Vector3(x, buttons[i].transform.localPosition.y, buttons[i].transform.localPosition.z);
+			MenuShopBase.Sections section = (MenuShopBase.Sections)i;
+			buttons[i].GetComponent<tk2dUIItem>().OnClick += () => ShopTab.tabWhenShopOpen = section;
 		}
 	}
 }

@@ -224,7 +224,8 @@ public class MenuWeaponServiceButton : MonoBehaviour
 			return;
 		}
 		this.menuCamBtns.menu.GetCurrentWeapon().handling_type = tuning_type;
-		this.menuCamBtns.menu.GetCurrentWeapon().handling_leftuses = Tunings.GetTuning(Tunings.TuningGroups.WeaponHandling, this.menuCamBtns.menu.GetCurrentWeapon().type, tuning_type).max_uses;
+		int reward = ServerData.GetTuningReward(Tunings.TuningGroups.WeaponHandling, tuning_type);
+		this.menuCamBtns.menu.GetCurrentWeapon().handling_leftuses = reward > 0 ? reward : Tunings.GetTuning(Tunings.TuningGroups.WeaponHandling, this.menuCamBtns.menu.GetCurrentWeapon().type, tuning_type).max_uses;
 		this.menuCamBtns.menu.ApplyStats();
 		this.menuCamBtns.ShowButton(this.menuCamBtns.installed, string.Format(Localization.GetTranslationForWord(Localization.GetWord("LEFT_BATTLES")), this.menuCamBtns.menu.GetCurrentWeapon().handling_leftuses));
 		this.menuCamBtns.menu.LockBottomButtons();

@@ -89,7 +89,7 @@ public class MenuWeaponServiceButtons : MonoBehaviour
             case MenuWeaponServiceButton.ButtonType.upgrade:
                 if (this.menu.item == SniperArena.Items.weapon)
                 {
-                    this.upgrade.SetCost(this.menu.GetCurrentHandle().price);
+                    this.upgrade.SetCost(ServerData.GetTuningReward(this.menu.GetCurrentHandle().tuningGroup, this.menu.GetCurrentHandle().tuningType) != 0 ? 0 : this.menu.GetCurrentHandle().price);
                 }
                 break;
             case MenuWeaponServiceButton.ButtonType.required:
@@ -124,7 +124,7 @@ public class MenuWeaponServiceButtons : MonoBehaviour
             case MenuWeaponServiceButton.ButtonType.upgrade:
                 if (this.menu.item == SniperArena.Items.weapon)
                 {
-                    this.upgrade.SetCost(this.menu.GetCurrentHandle().price);
+                    this.upgrade.SetCost(ServerData.GetTuningReward(this.menu.GetCurrentHandle().tuningGroup, this.menu.GetCurrentHandle().tuningType) != 0 ? 0 : this.menu.GetCurrentHandle().price);
                 }
                 break;
             case MenuWeaponServiceButton.ButtonType.required:
