@@ -306,13 +306,19 @@ public class SquadMemberTests
 	public void AnotherSquadHasNoMemberMenusNorSlots_ASquadErrorIsTold_ItsDiplomacyOffersTheAlliance_AMemberTapOpensHisProfile()
 	{
 		Give(SquadData(20, "", M(Me, 4)));
-		GameServer.Reply("squad_get_data", "squad_other_data_ok", Json("{'id':9,'name':'Bears','emblem_id':1,'max_members':20,'members':[" + M(3001, 4) + "," + M(3002, 0) + "]}"));
+		ISFSObject bears = Json("{'id':9,'name':'Bears','emblem_id':1,'max_members':20,'members':[" + M(3001, 4) + "," + M(3002, 0) + "]}");
+		GameServer.Reply("squad_get_data", "squad_other_data_ok", bears);
 		GameServer.Reply("squad_get_diplomacy", "squad_diplomacy_ok", List("alliances", Ally(12, 0)));
 		GameServer.Reply("squad_alliance_invite", "squad_alliance_ok", List("alliances", Ally(9, 0)));
 		Open(9);
 		Assert.Equal((9, "Bears", 2), (Last("squad_get_data"), players.SquadNameTextMesh.text, Rows().Length));
 		Assert.All(Rows(), r => Assert.False(r.MenuButton.gameObject.activeSelf));
 		Assert.False(players.buySlotsButton.gameObject.activeSelf || menu.squadRequestBtn.activeSelf);
+		GameServer.Push("squad_data_ok", SquadData(20, "", M(Me, 4))); // the player's own squad, while Bears are shown
+		EngineLoop.Run(20);
+		GameServer.Push("squad_other_data_ok", bears);
+		EngineLoop.Run(20);
+		Assert.True(players.contentgo.activeSelf && Rows().Length == 2);
 		GameServer.Push("squad_error", new SFSObject());
 		EngineLoop.Run(20);
 		Assert.Single(Dialogs<MessageGirl02Dialog>());
@@ -423,13 +429,12 @@ public class SquadMemberTests
 	public void BattlesShowTheFirstCommitsMockWars_WarRulesOpenAndClose()
 	{
 		Show(SquadData(20, "", M(Me, 4), M(2001, 1)));
-		Shop.emblems[3] = new Emblem(Json("{'id':3,'name':'EMBLEM_3'}"));
 		MenuSquad.currentSection = MenuSquad.Sections.battles;
 		menu.ShowCurrentSection();
 		EngineLoop.Run(20);
 		SquadWarElement[] wars = Rows<SquadWarElement>(battles.scroll);
 		Assert.Equal((20, "ULTRA SQUAD", "Wolves"), (wars.Length, battles.CurrentWar.SquadName.text, battles.SquadNameTextMesh.text));
-		Assert.All(wars, w => Assert.Equal("ENEMY SQUAD", w.SquadName.text));
+		Assert.All(wars, w => Assert.Equal(("ENEMY SQUAD", "EMBLEM_3"), (w.SquadName.text, w.Emblem.CurrentSprite.name)));
 		Assert.EndsWith(": 4", battles.WinsTextMesh.text);
 		battles.WarRulesButton.SimulateClick();
 		Assert.True(battles.WarRulesGO.activeSelf);

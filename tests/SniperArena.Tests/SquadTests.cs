@@ -174,24 +174,33 @@ public class SquadTests
 	[Fact]
 	public void CreatingASquadSendsSquadCreateAndTheServersSquadBecomesThePlayers()
 	{
-		MenuSquadSettings s = Settings("CreateSquadMenu");
-		Nav("SquadMenu", "CreateSquadMenu");
+		MenuSquadSettings s = Settings("SquadMenu"); // with no squad, the squad menu shows its settings as the creation screen
+		Nav("MainMenu", "SquadMenu");
 		Assert.True(s.contentGO.activeSelf && s.PayAndSaveButton.gameObject.activeSelf && !s.EmblemsBlock.activeSelf);
 		Assert.Equal("100", s.PayAndSaveTextMesh.text);
 
+		s.SquadName.Text = "Wolfs";
+		s.PayAndSaveButton.SimulateClick();
+		GameServer.Push("squad_duplicate_name", new SFSObject());
+		EngineLoop.Run(5);
 		s.SquadName.Text = "Wolves";
 		s.MembershipSelectButton.SimulateClick();
 		s.MembershipButtons[1].SimulateClick();
+		EngineLoop.Step();
 		GameServer.Reply("squad_create", "squad_create_ok", new SFSObject());
 		s.PayAndSaveButton.SimulateClick();
 		Assert.Equal(("WOLVES", Squad.STATUS_OPEN), (Last("squad_create").GetUtfString("name"), Last("squad_create").GetInt("status")));
 		Assert.Equal("[Wolves] Sniper", nick.text);
 
-		Assert.True(On("SquadMenu"));
-		Assert.True(DialogCamera.Instance.centerPosition.GetComponentInChildren<MessageGirl02Dialog>().gameObject.activeInHierarchy);
+		Assert.True(On("MainMenu"));
+		Assert.Single(DialogCamera.Instance.centerPosition.GetComponentsInChildren<MessageGirl02Dialog>());
 		GameServer.Push("squad_data_ok", Json(Sq(21, "WOLVES", 1, 20, Me)));
 		EngineLoop.Run(5);
 		Assert.Equal((21, "WOLVES"), (SAUser.squad_id, SAUser.squad.name));
+		MenuNavigateRequest.ShowMenu("SquadMenu"); // as the dialog's OK does (Menu.GoToSquadMenu)
+		Assert.True(On("SquadMenu"));
+		EngineLoop.Run(30);
+		Assert.True(s.LeaveSquadButton.gameObject.activeSelf);
 	}
 
 	[Fact]

@@ -146,6 +146,7 @@ public class MenuSquadSettings : MonoBehaviour
 			saveButtonInactive = true;
 
 			PayAndSaveButton.gameObject.SetActive(false);
+			LeaveSquadButton.gameObject.SetActive(true);
 
 			currentStatus = newStatus = squad.status;
 			currentTerMinStatus = newTerMinStatus = squad.t_min_status;
@@ -408,6 +409,7 @@ public class MenuSquadSettings : MonoBehaviour
 	{
 		SetError("SQUAD_ERROR_DUPLICATE_NAME");
 		SocketServerLink.Instance.OnSquadDuplicateName -= OnDuplicateName;
+		SocketServerLink.Instance.OnSquadCreateOk -= OnCreateOk;
 	}
 	
 	void OnCreateOk()

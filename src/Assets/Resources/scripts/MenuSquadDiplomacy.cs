@@ -217,6 +217,7 @@ public class MenuSquadDiplomacy : MonoBehaviour {
 		}
 		else
 		{
+			inprocess = false;
             return;
 		}
 		if (SAUser.squad != null)

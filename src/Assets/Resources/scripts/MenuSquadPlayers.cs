@@ -119,6 +119,7 @@ public class MenuSquadPlayers : MonoBehaviour {
 		}
 		else
 		{
+			inprocess = false;
 			return;
 		}
 		foreach (SquadMember member in squad.members)
