@@ -20,19 +20,21 @@ public class MapTests
 	{
 		Scene.Reset(true);
 		SniperArena.battle_mode = Tournament.registration = Tournament.instance_id = 0;
+		MenuMapsScroll.lastplayedid = -1;
 	}
 
-	// Logs in; the Menu's UI manager, camera, dialogs, energy bar; the maps beyond the login's two.
-	static MenuStamina ToMenu()
+	// Logs in (unless back from a battle); the Menu's UI manager, camera, dialogs, energy bar; the maps beyond the login's two.
+	static MenuStamina ToMenu(bool login = true)
 	{
-		LogIn();
+		if (login)
+			LogIn();
 		var sn = MenuName();
 		var dc = DialogLayer(Fill(Add<TerritoryBidDialog>("BidDialog")).gameObject);
 		var st = Add<MenuStamina>("MenuStamina");
 		(st.staminaBar, st.energydialogPrefab) = (Child<StaminaBar>(st.transform, "Bar"), Fill(Add<EnergyDialog>("EnergyDialog")).gameObject);
 		Activate(Add<tk2dUIManager>("UI"), Add<tk2dCamera>("Camera"), dc, Fill(st), sn);
 		foreach (var (map, cost, level) in new[] { ("Map03", 6, 5), ("Map04", 2, 1), ("Map05", 4, 2), ("Map08", 3, 1) })
-			ServerData.mapInfo[map] = Json($"{{'stamina_cost':{cost},'min_level':{level}}}");
+			ServerData.mapInfo[map] = Json($"{{'stamina_cost':{cost},'min_level':{level},'max_players':8}}");
 		return st;
 	}
 
@@ -129,6 +131,23 @@ public class MapTests
 		}
 		Assert.Equal((true, false, false), (panels.dailyQuests.activeSelf, panels.warBid.activeSelf, panels.checkIn.activeSelf));
 		Assert.Equal((true, "10", "cam01", false), (tunings.weaponCamo.activeSelf, tunings.weaponCamoValueMesh.text, tunings.weaponCamoIcon.CurrentSprite.name, tunings.helmetAero.activeSelf));
+	}
+
+	[Fact]
+	public void AfterABattleTheMapsGlideBackToItsMapAndShowItsQuest()
+	{
+		var s = Scroll(Mode.DeathMatch, 5, ToMenu());
+		(Stamina.Value, Stamina.lastusingtime) = (8, Util.GetUTCUnixTimeSecsLikeInt());
+		Map(s, "Map01").playButton.SimulateClick();
+		Assert.True(InLevel("Matchmaking"));
+		// the battle's scene ends: back in the Menu
+		Add<Game>("Game").gameObject.SetActive(true);
+		Application.LoadLevel("Menu");
+		s = Scroll(Mode.DeathMatch, 5, ToMenu(false));
+		// it stays there: the quest of the map played
+		Until(() => MenuMapsScroll.lastplayedid == -1, 100);
+		for (int i = 0; i < 10; i++, EngineLoop.Step())
+			Assert.Equal(ServerData.GetDailyQuestByID(1).name + "   3/10", s.questDescription.text);
 	}
 
 	static float Alpha(tk2dUIItem arrow) => arrow.GetComponentInChildren<tk2dSprite>().color.a;
@@ -276,29 +295,41 @@ public class MapTests
 		Assert.False(s.betMaxButton.activeSelf);
 	}
 
-	[Fact]
-	public void AttackedTerritoryLeadsToNodesNodeAttackLoadsTheBattle()
+	// Territory 1's nodes (tournament: of instance 55): node 1 held by the defenders or the attackers, its battle since `battle`; squad 9 attacks.
+	static ISFSObject NodesUpdate(int owner, long battle = 0, int instance = 0) => Json($"{{'territory_id':1,'instance_id':{instance},'attacker_squad_id':9,'nodes':[{{'id':1,'current_owner':{owner},'battle_start':{battle},'battle_timer':600}}]}}");
+
+	// The nodes page (node 1, Map05) the map's play button opens through the navigator.
+	static LoadGameNodeButton NodesPage(MenuStamina st, MenuMapsScroll s)
 	{
-		MenuStamina st = ToMenu();
 		var nodes = Fill(Add<WarNodesMenu>("WarNodes"));
 		var node = Fill(Child<LoadGameNodeButton>(nodes.transform, "Node1"));
-		var click = node.gameObject.AddComponent<tk2dUIItem>();
+		node.gameObject.AddComponent<tk2dUIItem>();
 		(node.map, node.node_id, node.menuStamina, node.warNodesMenu) = (Maps.Map05, 1, st, nodes);
-		node.iconCooldown.gameObject.SetActive(false);
-		var s = WarMaps(st, Bids(7, "Wolves", 9));
 		var nav = Fill(Add<MenuNavigator>("MenuNavigator"));
 		(nav.history, nav.speed, nav.mask.transform.localPosition) = (new List<MenuElements> { Page("MapSelectMenu", s.gameObject) }, 10, new Vector3(-1550, 0, 0));
 		Page("WarNodesMenu", nodes.gameObject);
 		nav.gameObject.SetActive(true);
 		EngineLoop.Step();
-
 		Map(s, "Map0").playButton.SimulateClick();
 		Until(() => nav.GetCurrentMenu().name == "WarNodesMenu", 500);
-		Assert.Equal("T1", nodes.territory_name.text);
-		// a locked node takes no click; a refused attack lets the player try again
+		Until(() => !On(node.iconCooldown));
+		return node;
+	}
+
+	[Fact]
+	public void AttackedTerritoryLeadsToNodesNodeAttackLoadsTheBattle()
+	{
+		MenuStamina st = ToMenu();
+		GameServer.Reply("war_get_nodes", "war_nodes_update", NodesUpdate(WarTerritory.DEFENDER));
+		var node = NodesPage(st, WarMaps(st, Bids(7, "Wolves", 9)));
+		var click = node.GetComponent<tk2dUIItem>();
+		Assert.Equal(("T1", 1, 0, true), (node.warNodesMenu.territory_name.text, Last("war_get_nodes").GetInt("territory_id"), Last("war_get_nodes").GetInt("instance_id"), On(node.iconLock)));
+		// a locked node takes no click; taken by the attackers, its battle on, it opens; a refused attack lets the player try again
 		click.SimulateClick();
-		node.iconLock.gameObject.SetActive(false);
 		Assert.Equal(0, Sent("war_attack_node"));
+		GameServer.Push("war_nodes_update", NodesUpdate(WarTerritory.ATTACKER, Now - 15000));
+		Until(() => !On(node.iconLock));
+		Assert.StartsWith("09:", node.timer.text);
 		click.SimulateClick();
 		GameServer.Push("war_attack_error", new SFSObject());
 		EngineLoop.Run(10);
@@ -337,5 +368,12 @@ public class MapTests
 		// the squad's battle began: play opens
 		GameServer.Push("tournament_info_ok", Info(1130, 55));
 		Until(() => On(e.playButton) && !On(e.lockButton), 60);
+		// on to the nodes of its battle's territory: a node attacked
+		GameServer.Reply("war_get_nodes", "war_nodes_update", NodesUpdate(WarTerritory.ATTACKER, Now - 15000, 55));
+		var node = NodesPage(st, s);
+		Assert.Equal((55, false), (Last("war_get_nodes").GetInt("instance_id"), On(node.iconLock)));
+		node.GetComponent<tk2dUIItem>().SimulateClick();
+		var attack = Last("war_attack_node");
+		Assert.Equal((1, 1, 55), (attack.GetInt("territory_id"), attack.GetInt("node_id"), attack.GetInt("instance_id")));
 	}
 }

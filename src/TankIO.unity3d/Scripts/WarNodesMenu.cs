@@ -18,13 +18,16 @@ public class WarNodesMenu : MonoBehaviour
 
 	void OnEnable()
 	{
+		SocketServerLink.Instance.OnNodesUpdate += OnNodesUpdate;
 		if (is_tournament)
 		{
 			territory_name.text = Localization.GetTranslationForWord(Localization.GetWord("TOURNAMENT_SLIDER"));
+			SocketServerLink.Instance.WarGetNodes(0, Tournament.instance_id);
 		}
 		else if (War.territories.ContainsKey(territory_id))
 		{
 			territory_name.text = War.territories[territory_id].name;
+			SocketServerLink.Instance.WarGetNodes(territory_id, 0);
 		}
 		territory_name.Commit();
 	}
@@ -32,8 +35,24 @@ public class WarNodesMenu : MonoBehaviour
 	// leaving the map ends tournament mode; the navigator restores it on the way back
 	void OnDisable()
 	{
+		SocketServerLink.Instance.OnNodesUpdate -= OnNodesUpdate;
 		is_tournament = false;
 		loadstarted = false;
+	}
+
+	// the server's news of the nodes: each node button cooling down, locked or open, with the time left
+	void OnNodesUpdate()
+	{
+		WarTerritory territory = is_tournament ? Tournament.territory : War.territories[territory_id];
+		foreach (LoadGameNodeButton button in GetComponentsInChildren<LoadGameNodeButton>())
+		{
+			WarNode node = territory.nodes[button.node_id];
+			int cooldown = node.GetCooldownTimeLeft();
+			int time = cooldown >= 0 ? cooldown : node.GetBattleTimeLeft();
+			button.iconCooldown.gameObject.SetActive(cooldown >= 0);
+			button.iconLock.gameObject.SetActive(cooldown < 0 && !territory.CanAttackNode(button.node_id));
+			button.timer.text = time >= 0 ? string.Format("{0:00}:{1:00}", time / 60, time % 60) : string.Empty;
+		}
 	}
 
 	public void OnNodeClick(int node_id)

@@ -360,14 +360,14 @@ public class MenuMapsScroll : MonoBehaviour
 
 	void MoveMaps()
 	{
-		if (Mathf.Abs(offset - oldoffset) >= mapsoffest_y) 
+		if (Mathf.Abs(Mathf.RoundToInt(offset) - oldoffset) >= mapsoffest_y) 
 		{
 			if (offset - oldoffset > 0) {
 				PoseChange();
-				oldoffset = Mathf.Floor(offset / mapsoffest_y) * mapsoffest_y;
+				oldoffset = Mathf.Floor(Mathf.RoundToInt(offset) / mapsoffest_y) * mapsoffest_y;
 			} else {
 				PoseChange();
-				oldoffset = Mathf.Ceil(offset / mapsoffest_y) * mapsoffest_y;
+				oldoffset = Mathf.Ceil(Mathf.RoundToInt(offset) / mapsoffest_y) * mapsoffest_y;
 			}
 		}
 
