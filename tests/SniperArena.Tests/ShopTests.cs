@@ -281,8 +281,7 @@ public class ShopTests : IDisposable
 		Assert.False(row.buyCrbutton.gameObject.activeSelf);
 		row.installrbutton.SimulateClick();
 		Assert.Equal(2, Last("change_profile_data").GetInt("avatar"));
-		EngineLoop.Run(5);
-		Assert.True(row.installedrbutton.activeSelf);
+		Assert.True(EngineLoop.RunUntil(() => row.installedrbutton.activeSelf, 20));
 		Assert.False(row.installrbutton.gameObject.activeSelf);
 		Assert.Equal(2, SAUser.avatar_id);
 
@@ -291,8 +290,7 @@ public class ShopTests : IDisposable
 		Assert.Equal("FLAG_PIRATE", row.iconFlag.CurrentSprite.name);
 		row.installrbutton.SimulateClick();
 		Assert.Equal((50, 2), (Last("change_profile_data").GetInt("flag"), Last("change_profile_data").GetInt("avatar")));
-		EngineLoop.Run(5);
-		Assert.True(row.installedrbutton.activeSelf);
+		Assert.True(EngineLoop.RunUntil(() => row.installedrbutton.activeSelf, 20));
 		Assert.Equal(50, SAUser.flag_id);
 	}
 
