@@ -47,6 +47,7 @@ namespace UnityEngine
 	{
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000;
+		public float fieldOfView { get; set; } = 60;
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
 

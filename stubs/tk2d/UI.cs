@@ -55,15 +55,10 @@ public class tk2dUIManager : MonoBehaviour
 	public tk2dUIItem PressedUIItem;
 	public tk2dUIItem[] PressedUIItems = new tk2dUIItem[1];
 
+	// Kept past its level's end, as the engine lets the level's objects reach it while they are destroyed.
 	void Awake()
 	{
 		Instance = this;
-	}
-
-	void OnDestroy()
-	{
-		if (Instance == this)
-			Instance = null;
 	}
 
 	internal void AnyPress()

@@ -132,6 +132,12 @@ public class BattleDamageTests
 		Nodes(v, "onState", "offState");
 		Parts<tk2dTextMesh>(v, "costMesh", "valueMesh");
 		Parts<tk2dSprite>(v, "scope");
+		if (name == "location")
+		{
+			Nodes(v, "timeState");
+			Parts<tk2dTextMesh>(v, "timeValueMesh");
+			v.timeState.SetActive(false);
+		}
 	}
 
 	GameBoosters Boosters(string name)
@@ -158,9 +164,11 @@ public class BattleDamageTests
 		GameServer.Join("Map01_1", true);
 		Push("user_team", "{'playername':'@me','team':0}");
 		GameServer.Reply("userloadgame", "userLoadGameResponse", Json("{'playername':'@me','adddata':{}}"));
+		Application.LoadLevel("Game");
 		Transform assets = Node("Assets", null).transform;
 		assets.gameObject.SetActive(false);
 		EnemyCharacter.enemy.standPrefab = Node("EnemyStand", assets);
+		(Sounds.game.sounds, Sounds.weapon.sounds) = (new List<AudioClip>(), new List<AudioClip>());
 
 		Root("UIManager").AddComponent<tk2dUIManager>();
 		Transform gui = Root("GuiCamera", "GuiCamera").AddComponent<tk2dCamera>().transform;
@@ -217,6 +225,7 @@ public class BattleDamageTests
 		panel = Node("Boosters", gui).transform;
 		Booster("health");
 		Booster("bullet");
+		Booster("location");
 
 		spawns = Root("SpawnPoints").AddComponent<GameSpawnPoints>();
 		MapBonusSpawner bonuses = Root("Bonuses").AddComponent<MapBonusSpawner>();
@@ -398,9 +407,11 @@ public class BattleDamageTests
 	}
 
 	[Fact]
-	public void BuyingABoosterInBattlePaysCrystalsAndTheServersAnswerAddsIt()
+	public void BuyingABoosterInBattlePaysCrystalsTheServersAnswerAddsItAndTheBattleEndsCleanly()
 	{
 		Battle();
+		List<string> errors = new List<string>();
+		Application.RegisterLogCallback((text, trace, type) => { if (type == LogType.Error) errors.Add(text); });
 		SAUser.boosters[0] = 0;
 		GameBoosters heal = Boosters("health");
 		tk2dSlicedSprite background = heal.confirm.transform.FindChild("Background").GetComponent<tk2dSlicedSprite>();
@@ -413,15 +424,25 @@ public class BattleDamageTests
 		Click(heal);
 		Assert.False(heal.confirm.activeSelf);
 
-		Shop.items[3][4].price = 30;
-		Click(heal);
-		Assert.Equal("BtnBlue", background.CurrentSprite.name);
-		Click(heal.buybutton);
-		Assert.Equal(4, Assert.Single(Requests("buy_booster_in_battle")).Params.GetInt("id"));
-		Assert.Equal(90, Money.Cry);
-		Assert.False(heal.confirm.activeSelf);
-		Push("shop_buy_ok", "{'group':3,'id':4}");
-		Assert.Equal("5", heal.GetComponent<GameBooster>().valueMesh.text);
+		GameBoosters location = Boosters("location");
+		Click(location);
+		Assert.Equal("BtnBlue", location.confirm.transform.FindChild("Background").GetComponent<tk2dSlicedSprite>().CurrentSprite.name);
+		Click(location.buybutton);
+		Assert.Equal(7, Assert.Single(Requests("buy_booster_in_battle")).Params.GetInt("id"));
+		Assert.Equal(110, Money.Cry);
+		Assert.False(location.confirm.activeSelf);
+		Push("shop_buy_ok", "{'group':3,'id':7}");
+		GameBooster used = location.GetComponent<GameBooster>();
+		Assert.Equal("5", used.valueMesh.text);
+		Click(location);
+		Assert.Equal(2, Assert.Single(Requests("use_booster")).Params.GetInt("type"));
+		Push("booster_on", "{'name':'@me','type':2,'amount':4}");
+		Assert.True(used.timeState.activeSelf);
+		Assert.Equal("4", used.valueMesh.text);
+
+		GameServer.Push("gameend", new SFSObject());
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "Menu", 200));
+		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -494,6 +515,6 @@ public class BattleDamageTests
 		Assert.Equal("10", Assert.Single(game.battleLog.elements).GetComponent<GamebattleLogBonusElement>().valueText.text);
 		Push("bonushit", "{'shooter':'Enemy','bonustype':4,'spawnid':1}");
 		Assert.Empty(Bonuses());
-		Assert.NotEqual(40, spawns.GetEnemyViaName("Enemy").health);
+		Assert.Equal(100, spawns.GetEnemyViaName("Enemy").health);
 	}
 }

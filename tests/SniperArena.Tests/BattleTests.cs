@@ -322,8 +322,14 @@ public class BattleTests : IDisposable
 		b.scope.actionButtons.scopeButton.SimulateClick();
 		Assert.True(EngineLoop.RunUntil(() => scope.view.activeSelf, 500));
 		Assert.Equal("X01", b.scope.zoomValueMesh.text);
+		Camera eyes = b.scope.mainCamera;
+		EngineLoop.Step();
+		Assert.Equal(40f, eyes.fieldOfView);
 		Raise(tk2dUIManager.Instance, "OnScrollWheelChange", 1f);
 		Assert.Equal("X02", b.scope.zoomValueMesh.text);
+		EngineLoop.Step();
+		Assert.Equal(39.4f, eyes.fieldOfView, 3);
+		Assert.Equal(0.93f, b.looking.addSensitivityViaZoom, 3);
 		EngineLoop.Run(5);
 		Assert.False(scope.enemyInfo.activeSelf);
 
@@ -342,6 +348,9 @@ public class BattleTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => b.shoot.shootState == GameShoot.ShootStates.idle, 200));
 		b.lookingButton.SimulateClick();
 		Assert.Equal("04", b.shoot.bulletCountMesh.text);
+		EngineLoop.Step();
+		// X02 of the rifle's 4.5 zoom: a 3.5th of the way from 40° to 10°, widened by the shot at 10°/s for a frame
+		Assert.Equal(40 - 30 / 3.5f + 0.2f, eyes.fieldOfView, 3);
 		Assert.Contains(GameServer.Requests, r => r.Cmd == "playerfire" && r.Params.GetUtfString("playertarget") == "Bot1" && r.Params.GetUtfString("playerpart") == "EnemyHead");
 		Assert.True(EngineLoop.RunUntil(() => GameServer.Requests.Any(r => r.Cmd == "checkhit" && r.Params.GetUtfString("playertarget") == "Bot1"), 50));
 		Assert.NotNull(GameObject.Find("Blood(Clone)"));
@@ -364,6 +373,7 @@ public class BattleTests : IDisposable
 		Assert.Null(GameObject.Find("Case(Clone)"));
 		Assert.True(EngineLoop.RunUntil(() => GameServer.Requests.Any(r => r.Cmd == "checkreload"), 300));
 		Assert.Equal("05", b.shoot.bulletCountMesh.text);
+		Assert.Equal((60f, 1f), (eyes.fieldOfView, b.looking.addSensitivityViaZoom));
 	}
 
 	[Fact]

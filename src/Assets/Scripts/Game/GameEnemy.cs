@@ -100,7 +100,7 @@ public class GameEnemy : MonoBehaviour
 
     public void Heal()
     {
-        health = 1;
+        health = 100;
     }
 
     public void Die(GameSpawnPoints spawnPoints)

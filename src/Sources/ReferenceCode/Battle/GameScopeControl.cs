@@ -37,9 +37,14 @@ public class GameScopeControl : MonoBehaviour
 
 	private bool inScope;
 	private float zoom;
+	private float normalFOV;
+	private float fov;
+	private float zoomFOV;
+	private float shootFOV;
 
 	void Start()
 	{
+		normalFOV = fov = mainCamera.fieldOfView;
 		if (tk2dUIManager.Instance != null)
 		{
 			tk2dUIManager.Instance.OnScrollWheelChange += OnScrollWheelChange;
@@ -52,6 +57,13 @@ public class GameScopeControl : MonoBehaviour
 		{
 			tk2dUIManager.Instance.OnScrollWheelChange -= OnScrollWheelChange;
 		}
+	}
+
+	// The view's field of view eases to the zoom's at FOVSpeed (degrees a second); a shot's kick widens it on top.
+	void Update()
+	{
+		fov = Mathf.MoveTowards(fov, inScope ? zoomFOV : normalFOV, (float)FOVSpeed * Time.deltaTime);
+		mainCamera.fieldOfView = fov + shootFOV;
 	}
 
 	public bool InScope()
@@ -89,11 +101,28 @@ public class GameScopeControl : MonoBehaviour
 		}
 	}
 
-	// The shot's kick: the view is pushed up (stun) for stunInSpeed seconds, then eased back over stunOutSpeed.
+	// The shot's kick: the view is pushed up (stun) for stunInSpeed seconds, then eased back over stunOutSpeed;
+	// its field of view widens by power at fovInSpeed and narrows back at fovOutSpeed (degrees a second).
 	public void DoShootEffect(ShootEffect effect)
 	{
 		StopCoroutine("ShootEffectCoroutine");
 		StartCoroutine("ShootEffectCoroutine", effect);
+		StopCoroutine("ShootFOVCoroutine");
+		StartCoroutine("ShootFOVCoroutine", effect);
+	}
+
+	IEnumerator ShootFOVCoroutine(ShootEffect effect)
+	{
+		while (shootFOV < effect.power)
+		{
+			shootFOV = Mathf.MoveTowards(shootFOV, effect.power, effect.fovInSpeed * Time.deltaTime);
+			yield return null;
+		}
+		while (shootFOV > 0f)
+		{
+			shootFOV = Mathf.MoveTowards(shootFOV, 0f, effect.fovOutSpeed * Time.deltaTime);
+			yield return null;
+		}
 	}
 
 	IEnumerator ShootEffectCoroutine(ShootEffect effect)
@@ -112,11 +141,14 @@ public class GameScopeControl : MonoBehaviour
 	}
 
 	// In the scope the view shows and sways with the rifle's noise (a zero speed would make GameLooking's step infinite); out of it, no sway.
+	// The scope opens at its widest field of view; left, the view is back to its own field of view and look speed.
 	private void ShowScope(bool on)
 	{
 		scope.view.SetActive(on);
 		bool sway = on && noiseParams.speed > 0f && noiseParams.rotateSpeed > 0f;
 		scope.gameLooking.SetNoise(sway, sway ? noiseParams : new GameLooking.NoiseParams());
+		fov = on ? zoomFOVLimits.max : normalFOV;
+		scope.gameLooking.addSensitivityViaZoom = 1f;
 	}
 
 	void OnScrollWheelChange(float change)
@@ -127,10 +159,13 @@ public class GameScopeControl : MonoBehaviour
 		}
 	}
 
+	// Each zoom step narrows the field of view from zoomFOVLimits.max towards .min and slows the look by addToAddSensitivityViaZoom.
 	private void SetZoom(float value)
 	{
 		zoom = Mathf.Clamp(value, zoomTextLimits.min, zoomTextLimits.max);
 		zoomValueMesh.text = "X" + Mathf.RoundToInt(zoom).ToString("00");
 		zoomValueMesh.Commit();
+		zoomFOV = Mathf.Lerp(zoomFOVLimits.max, zoomFOVLimits.min, Mathf.InverseLerp(zoomTextLimits.min, zoomTextLimits.max, zoom));
+		scope.gameLooking.addSensitivityViaZoom = 1f - (zoom - zoomTextLimits.min) * scope.gameLooking.addToAddSensitivityViaZoom;
 	}
 }
