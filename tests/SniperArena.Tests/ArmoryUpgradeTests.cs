@@ -348,10 +348,14 @@ public class ArmoryUpgradeTests
 		Assert.True(Shows(menu, menu.buttons.install));
 		Assert.Equal(1, Sent("checkhelmetpartdelivery"));
 		Assert.True(stage.purchasingOptions.owned && stage.purchasingOptions.delivered);
+		tk2dSprite label = Label(PartButton(menu, "special"));
+		Assert.Equal(1f, label.color.a);
 
+		// the helmet's first part installed: the delivery label goes
 		menu.buttons.install.button.SimulateClick();
 		Assert.True(Shows(menu, menu.buttons.installed));
 		Assert.True(stage.purchasingOptions.active);
+		Assert.Equal(0f, label.color.a);
 		Assert.Equal(8, recon.attributes.seekpower, 3);
 		Assert.True(EngineLoop.RunUntil(() => seekpower.valueText.text == "8", 10));
 	}
