@@ -351,12 +351,16 @@ public class BattleTests : IDisposable
 		EngineLoop.Step();
 		// X02 of the rifle's 4.5 zoom: a 3.5th of the way from 40° to 10°, widened by the shot at 10°/s for a frame
 		Assert.Equal(40 - 30 / 3.5f + 0.2f, eyes.fieldOfView, 3);
+		// the ORSIS's kick on the view: up to 0.6 at 8 a second within 0.1 s, back to 0 at 2 a second by 0.4 s after the shot
+		float peak = Enumerable.Range(0, 4).Max(_ => { EngineLoop.Step(); return b.looking.GetStun(); });
 		Assert.Contains(GameServer.Requests, r => r.Cmd == "playerfire" && r.Params.GetUtfString("playertarget") == "Bot1" && r.Params.GetUtfString("playerpart") == "EnemyHead");
 		Assert.True(EngineLoop.RunUntil(() => GameServer.Requests.Any(r => r.Cmd == "checkhit" && r.Params.GetUtfString("playertarget") == "Bot1"), 50));
 		Assert.NotNull(GameObject.Find("Blood(Clone)"));
 		EngineLoop.Run(10);
 		Assert.Equal(0.4f, scope.enemyHealth, 3);
 		Assert.True(b.hitMarker.activeSelf);
+		EngineLoop.Run(5);
+		Assert.Equal((0.6f, 0f), (peak, b.looking.GetStun()));
 		// the bolt rifle's animation event (no animation runs here) drops the case
 		Weapons.GetActiveWeapon().bundleOptions.gameModel[0].GetComponent<RifleAnimationCallbacks>().DropCase();
 		Assert.NotNull(GameObject.Find("Case(Clone)"));

@@ -101,7 +101,7 @@ public class GameScopeControl : MonoBehaviour
 		}
 	}
 
-	// The shot's kick: the view is pushed up (stun) for stunInSpeed seconds, then eased back over stunOutSpeed;
+	// The shot's kick: the view is pushed up to stun at stunInSpeed a second, then eased back at stunOutSpeed;
 	// its field of view widens by power at fovInSpeed and narrows back at fovOutSpeed (degrees a second).
 	public void DoShootEffect(ShootEffect effect)
 	{
@@ -127,17 +127,17 @@ public class GameScopeControl : MonoBehaviour
 
 	IEnumerator ShootEffectCoroutine(ShootEffect effect)
 	{
-		for (float t = 0f; t < effect.stunInSpeed; t += Time.deltaTime)
+		float stun = scope.gameLooking.GetStun();
+		while (stun < effect.stun)
 		{
-			scope.gameLooking.SetStun(Mathf.Lerp(0f, effect.stun, t / effect.stunInSpeed));
+			scope.gameLooking.SetStun(stun = Mathf.MoveTowards(stun, effect.stun, effect.stunInSpeed * Time.deltaTime));
 			yield return null;
 		}
-		for (float t = 0f; t < effect.stunOutSpeed; t += Time.deltaTime)
+		while (stun > 0f)
 		{
-			scope.gameLooking.SetStun(Mathf.Lerp(effect.stun, 0f, t / effect.stunOutSpeed));
+			scope.gameLooking.SetStun(stun = Mathf.MoveTowards(stun, 0f, effect.stunOutSpeed * Time.deltaTime));
 			yield return null;
 		}
-		scope.gameLooking.SetStun(0f);
 	}
 
 	// In the scope the view shows and sways with the rifle's noise (a zero speed would make GameLooking's step infinite); out of it, no sway.
