@@ -161,6 +161,15 @@ public class SquadDiplomacyElement : MonoBehaviour
 		}
 	}
 
+	private void OnDisable()
+	{
+		Localization.OnRefresh -= OnRefreshLocalization;
+		if (SquadButton != null)
+		{
+			SquadButton.OnPressed -= OnSquadButton;
+		}
+	}
+
 	private void OnSquadButton()
 	{
 		if (MenuSquad.prev_squadID == 0)
