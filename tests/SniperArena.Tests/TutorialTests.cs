@@ -297,6 +297,24 @@ public class TutorialTests : IDisposable
 	}
 
 	[Fact]
+	public void MenuTutorialResumedAtTheCrystalOrInstalledStepGoesOn()
+	{
+		TutorialControllermenu t = MenuScene(402);
+		t.crystalBtn.SetActive(true);
+		Run(2);
+		Assert.Equal("4_3", Shown());
+		t.installedBtn.SetActive(true);
+		Run(2);
+		Assert.Equal(("H4_4/4_4", "403,404"), (Shown(), Stages("tutorial_stage")));
+
+		Scene.Reset();
+		t = MenuScene(403);
+		t.installedBtn.SetActive(true);
+		Run(2);
+		Assert.Equal(("H4_4/4_4", "404"), (Shown(), Stages("tutorial_stage")));
+	}
+
+	[Fact]
 	public void MenuTutorialRefusesBadNicknamesWaitsForResultsSkipsFinishedPlayer()
 	{
 		MenuScene(301);

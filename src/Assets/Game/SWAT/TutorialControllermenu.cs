@@ -113,7 +113,8 @@ public class TutorialControllermenu : MonoBehaviour {
 				arrow.SetActive(false);
 				arrow2.SetActive(true);
 				arrow3.SetActive(true);
-				DialogCamera.Instance.CloseDialog(tutorialDialog5.gameObject);
+				if (tutorialDialog5 != null)
+					DialogCamera.Instance.CloseDialog(tutorialDialog5.gameObject);
 				tutorialDialog5= CreateTutorialDialog2(Localization.GetTranslationForWord(Localization.GetWord("TUTORIAL_MSG4_3_TEXT")));
 				tutorialDialog5.Show();
 				tutorial4StageGO.transform.localPosition = new Vector3(tutorial4StageGO.transform.localPosition.x, tutorial4StageGO.transform.localPosition.y, -350);
@@ -124,7 +125,8 @@ public class TutorialControllermenu : MonoBehaviour {
 			case 9:
 				arrow2.SetActive(false);
 				arrow3.SetActive(false);
-				DialogCamera.Instance.CloseDialog(tutorialDialog5.gameObject);
+				if (tutorialDialog5 != null)
+					DialogCamera.Instance.CloseDialog(tutorialDialog5.gameObject);
 				tutorialDialog4= CreateTutorialDialog(Localization.GetTranslationForWord(Localization.GetWord("TUTORIAL_HEADER_MSG4_4_TEXT")), 
 					                              Localization.GetTranslationForWord(Localization.GetWord("TUTORIAL_MSG4_4_TEXT")));
 				tutorialDialog4.arrowButton.OnClick += tutor4Click;
