@@ -176,7 +176,7 @@ public class NativePlugin : MonoBehaviour
             return res;
         }
 
-        return new byte[0];
+        return pngData;
     }
 
     // =============================== cache dir
@@ -423,17 +423,27 @@ public class NativePlugin : MonoBehaviour
             return false;
         }
 
-        if(NativePlugin.model.StartsWith("iPhone") && NativePlugin.model.CompareTo("iPhone5")<0) 
+        if(NativePlugin.model.StartsWith("iPhone") && ParseModelMajor(NativePlugin.model, 6) < 5) 
         {
             return true;
         }
 
-        if(NativePlugin.model.StartsWith("iPad") && NativePlugin.model.CompareTo("iPad3")<0) 
+        if(NativePlugin.model.StartsWith("iPad") && ParseModelMajor(NativePlugin.model, 4) < 3) 
         {
             return true;
         }
 
         return false;
+    }
+
+    private static int ParseModelMajor(string m, int start)
+    {
+        int n = 0;
+        for(int i = start; i < m.Length && char.IsDigit(m[i]); ++i)
+        {
+            n = n * 10 + (m[i] - '0');
+        }
+        return n;
     }
 
     // ==================================================== bundle id
