@@ -82,10 +82,12 @@ public class MapSelectMenu : UnityEngine.MonoBehaviour
       if (this.allElements.Count < 3)
       {
         this.tempContainer = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(this.elementConners, this.elementConners.transform.position, this.elementConners.transform.rotation);
+        this.tempContainer2 = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(this.elementMiddle, this.elementMiddle.transform.position, this.elementMiddle.transform.rotation);
       }
       else if (this.allElements.Count < 4)
       {
         this.tempContainer = this.allElements[2];
+        this.tempContainer2 = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(this.elementConners, this.elementConners.transform.position, this.elementConners.transform.rotation);
       }
       else
       {
