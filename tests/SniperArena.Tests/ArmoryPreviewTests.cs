@@ -720,4 +720,32 @@ public class ArmoryPreviewTests : IDisposable
 		Assert.Equal(Color.white, paint.icon.color);
 		Assert.True(paint.GetComponent<tk2dUIItem>().enabled);
 	}
+
+	// ---- the bottom item list: a second drag ----
+
+	[Fact]
+	public void ASecondTouchDragOfTheItemListStartsWhereTheFingerIsPut()
+	{
+		BottomScroll list = WeaponList(new List<string>());
+		tk2dUIItem selector = list.selector.GetComponent<tk2dUIItem>();
+		SniperArena.inputType = SniperArena.InputType.mobile;
+		// a finger swipes the list left: the next weapon comes under the selector
+		Press(selector, new Vector2(644, 60));
+		for (int x = 644; x >= 640; x--)
+		{
+			Touch(x, TouchPhase.Moved);
+			EngineLoop.Step();
+		}
+		Touch(640, TouchPhase.Ended);
+		Release(selector);
+		EngineLoop.Run(60);
+		Assert.Equal("SR25", UnderSelector(list));
+
+		// later a finger is put down elsewhere: the list does not move before the finger does
+		float at = list.transform.position.x;
+		Press(selector, new Vector2(300, 60));
+		Touch(300, TouchPhase.Moved);
+		EngineLoop.Step();
+		Assert.Equal(at, list.transform.position.x, 1);
+	}
 }

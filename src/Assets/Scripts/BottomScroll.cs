@@ -100,6 +100,7 @@ public class BottomScroll : MonoBehaviour
 		{
 			scrollTouch = btn.Touch;
 			scrollFingerId = scrollTouch.fingerId;
+			positionTouchOnScreen = Vector2.zero;
 		}
 	}
 
