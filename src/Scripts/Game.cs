@@ -915,6 +915,8 @@ public class Game : MonoBehaviour
 			if(checkenemy == null)
 			{
 				per_id = PlayerBattleStats.GetPlayerIDByName(data.GetUtfString("name"));
+				if(per_id == -1)
+					continue;
 				per_team = PlayerBattleStats.players[per_id].team;
 				
 				if(per_team == 0 || SAUser.my_team == 0)

@@ -302,13 +302,19 @@ public class BattleTests : IDisposable
 		GameServer.Push("respawn", Json("{'playername':'" + name + "','spawnid':1,'adddata':{'team':" + team + ",'camouflage':0}}"));
 	}
 
-	// Bot1 on the spawn point (its statistic row: nick, flag, squad, rank) in view of the player.
+	// A player's statistic row (nick, flag, squad, rank), as the server adds it.
+	static void Stats(string name, string nick)
+	{
+		GameServer.Push("addstatisticplayer", Json("{'name':'" + name + "','nick':'" + nick + "','flag':4,'kills':0,'deaths':0,'rankpointscurrent':0,'rankpointsall':600,"
+			+ "'weapontype':1,'helmettype':0,'weaponnamemod':'','helmetnamemod':'','team':0,'cup_1':0,'cup_2':0,'cup_3':0,'cup_4':0,'veteran':false,"
+			+ "'squad_name':'WOLF','avatar_id':0,'weapon_camo':0,'weapon_handling':0,'helmet_camo':0,'helmet_aero':0}"));
+	}
+
+	// Bot1 on the spawn point with its statistic row, in view of the player.
 	static void Enemy(Battle b)
 	{
 		Respawn("Bot1", 0);
-		GameServer.Push("addstatisticplayer", Json("{'name':'Bot1','nick':'Hunter','flag':4,'kills':0,'deaths':0,'rankpointscurrent':0,'rankpointsall':600,"
-			+ "'weapontype':1,'helmettype':0,'weaponnamemod':'','helmetnamemod':'','team':0,'cup_1':0,'cup_2':0,'cup_3':0,'cup_4':0,'veteran':false,"
-			+ "'squad_name':'WOLF','avatar_id':0,'weapon_camo':0,'weapon_handling':0,'helmet_camo':0,'helmet_aero':0}"));
+		Stats("Bot1", "Hunter");
 		Assert.True(EngineLoop.RunUntil(() => b.spawns.GetEnemyViaName("Bot1") != null, 20));
 		EngineLoop.Run(5);
 	}
@@ -428,6 +434,18 @@ public class BattleTests : IDisposable
 		Assert.NotNull(b.spawns.GetEnemyViaName("Bot2"));
 		Assert.Equal(1, GameObject.FindObjectsOfType(typeof(GameEnemy)).Length);
 		Assert.Equal("00:00", b.timer.timeMesh.text);
+	}
+
+	[Fact]
+	public void MapPlayersSpawnTheKnownEnemyPastAPlayerNotYetInTheStatistic()
+	{
+		Battle b = Start();
+		Stats("Bot1", "Hunter");
+		GameServer.Push("onmapplayers", Json("{'players':[{'name':'Newcomer','spawnid':2,'camouflage':0,'lookAt':'','health':100},"
+			+ "{'name':'Bot1','spawnid':1,'camouflage':0,'lookAt':'','health':70}]}"));
+		EngineLoop.Run(5);
+		Assert.Equal(70, b.spawns.GetEnemyViaName("Bot1")?.health);
+		Assert.Null(b.spawns.GetEnemyViaName("Newcomer"));
 	}
 
 	[Fact]
