@@ -113,7 +113,7 @@ public class BattleTests : IDisposable
 	}
 
 	// The Game scene: the player (eyes, gun camera, hands and rifle), the GUI (scope, action and looking buttons, counters),
-	// the black screen, the spawn points (one at 10 m ahead, x along the view's right), the ghost sniper; the Game object comes
+	// the black screen, the spawn points (one at 10 m ahead, x along the view's right, the next 0.3 m right of it), the ghost sniper; the Game object comes
 	// first, so its first frame sees the weapon still loading (it starts the battle then).
 	static Battle Build(float spawnX)
 	{
@@ -189,10 +189,13 @@ public class BattleTests : IDisposable
 
 		b.spawns = Add<GameSpawnPoints>("SpawnPoints", root);
 		b.spawns.enemyPrefab = EnemyPrefab(assets);
-		GameSpawnPoint point = Add<GameSpawnPoint>("Point1", b.spawns);
-		point.id = 1;
-		point.pose = EnemyAnimationControl.Pose.SIT;
-		point.transform.position = new Vector3(spawnX, 0, 10);
+		for (int id = 1; id <= 2; id++)
+		{
+			GameSpawnPoint point = Add<GameSpawnPoint>("Point" + id, b.spawns);
+			point.id = id;
+			point.pose = EnemyAnimationControl.Pose.SIT;
+			point.transform.position = new Vector3(spawnX + 0.3f * (id - 1), 0, 10);
+		}
 		GhostSniper ghost = Add<GhostSniper>("GhostSniper", root, "GhostSniper");
 		ghost.spawnPoints = b.spawns;
 		ghost.bulletPrefab = Node("GhostBullet", assets);
@@ -297,9 +300,9 @@ public class BattleTests : IDisposable
 		return json.Replace("ME", SAUser.DEVICE_ID);
 	}
 
-	static void Respawn(string name, int team)
+	static void Respawn(string name, int team, int point = 1)
 	{
-		GameServer.Push("respawn", Json("{'playername':'" + name + "','spawnid':1,'adddata':{'team':" + team + ",'camouflage':0}}"));
+		GameServer.Push("respawn", Json("{'playername':'" + name + "','spawnid':" + point + ",'adddata':{'team':" + team + ",'camouflage':0}}"));
 	}
 
 	// A player's statistic row (nick, flag, squad, rank), as the server adds it.
@@ -310,12 +313,12 @@ public class BattleTests : IDisposable
 			+ "'squad_name':'WOLF','avatar_id':0,'weapon_camo':0,'weapon_handling':0,'helmet_camo':0,'helmet_aero':0}"));
 	}
 
-	// Bot1 on the spawn point with its statistic row, in view of the player.
-	static void Enemy(Battle b)
+	// Bot1 (or another) on the spawn point with its statistic row, in view of the player.
+	static void Enemy(Battle b, string name = "Bot1", string nick = "Hunter", int point = 1)
 	{
-		Respawn("Bot1", 0);
-		Stats("Bot1", "Hunter");
-		Assert.True(EngineLoop.RunUntil(() => b.spawns.GetEnemyViaName("Bot1") != null, 20));
+		Respawn(name, 0, point);
+		Stats(name, nick);
+		Assert.True(EngineLoop.RunUntil(() => b.spawns.GetEnemyViaName(name) != null, 20));
 		EngineLoop.Run(5);
 	}
 
@@ -384,6 +387,25 @@ public class BattleTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => GameServer.Requests.Any(r => r.Cmd == "checkreload"), 300));
 		Assert.Equal("05", b.shoot.bulletCountMesh.text);
 		Assert.Equal((60f, 1f), (eyes.fieldOfView, b.looking.addSensitivityViaZoom));
+	}
+
+	[Fact]
+	public void AimingStraightFromOneEnemyOntoTheNextShowsAndReportsTheNext()
+	{
+		Battle b = Start(1.5f);
+		Enemy(b);
+		Enemy(b, "Bot2", "Fox", 2);
+		b.scope.actionButtons.scopeButton.SimulateClick();
+		Assert.True(EngineLoop.RunUntil(() => b.scope.scope.view.activeSelf, 500));
+		foreach ((float turn, string nick) in new[] { (8.53f, "Hunter"), (1.7f, "Fox") })
+		{
+			Input.SetAxis("Mouse X", turn);
+			EngineLoop.Step();
+			Input.SetAxis("Mouse X", 0);
+			EngineLoop.Run(60);
+			Assert.Equal(nick, b.scope.scope.nicknameMesh.text);
+		}
+		Assert.Contains(GameServer.Requests, r => r.Cmd == "lookatenemy" && r.Params.GetUtfString("playertarget") == "Bot2");
 	}
 
 	[Fact]

@@ -110,7 +110,7 @@ public class GameEnemyFinder : MonoBehaviour
         {
             if (target.tag == "EnemyHead" || target.tag == "EnemyBody" || target.tag == "EnemyArms" || target.tag == "EnemyLegs")
             {
-                if (lookAtEnemy == null)
+                if (lookAtEnemy == null || lookAtEnemy.transform.root != target.transform.root)
                 {
                     lookAtEnemy = target.transform.root.GetComponent<GameEnemy>();
                     if (OnEnemyLookAt != null)
