@@ -46,6 +46,9 @@ public class LoadingLevelBundle : MonoBehaviour {
 		
 		levelAssetBundle = download.assetBundle;
 		
+		if (levelAssetBundle == null)
+			yield break;
+
 		levelAssetBundle.LoadAll();
 
         Debug.Log("+++++ LEVEL IS LOADED +++++");
