@@ -68,6 +68,7 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { return comps.OfType<T>().FirstOrDefault(); }
+		public T[] GetComponents<T>() { return comps.OfType<T>().ToArray(); }
 
 		public Component GetComponent(Type type) { return comps.FirstOrDefault(type.IsInstanceOfType); }
 		public Component GetComponent(string type) { return comps.FirstOrDefault(c => c.GetType().Name == type); }

@@ -218,6 +218,7 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return _go.rigidbody; } }
 
 		public T GetComponent<T>() { return _go.GetComponent<T>(); }
+		public T[] GetComponents<T>() { return _go.GetComponents<T>(); }
 		public Component GetComponent(Type type) { return _go.GetComponent(type); }
 		public Component GetComponent(string type) { return _go.GetComponent(type); }
 		public T GetComponentInChildren<T>() { return _go.GetComponentInChildren<T>(); }

@@ -564,7 +564,11 @@ public class MenuNavigationTests
 
 		ServerData.info_messages = new List<InfoMessage>();
 		EngineLoop.Step();
-		Assert.False(button.gameObject.activeSelf);
+		Assert.False(button.valueTime.gameObject.activeInHierarchy);
+
+		ServerData.info_messages = new List<InfoMessage> { Campaign(9, "") };
+		EngineLoop.Step();
+		Assert.True(button.valueTime.gameObject.activeInHierarchy);
 	}
 
 	[Fact]

@@ -8,6 +8,24 @@ public class MenuCampaignButton : MonoBehaviour
 	public tk2dTextMesh valueTime;
 
 	int counter = 0;
+	bool visible = true;
+	
+	private void SetVisible(bool on)
+	{
+		visible = on;
+		foreach (Transform child in transform)
+		{
+			child.gameObject.SetActive(on);
+		}
+		foreach (Renderer r in GetComponents<Renderer>())
+		{
+			r.enabled = on;
+		}
+		foreach (Collider c in GetComponents<Collider>())
+		{
+			c.enabled = on;
+		}
+	}
 	
 	static Dictionary<int, int> shown;
 	
@@ -36,9 +54,9 @@ public class MenuCampaignButton : MonoBehaviour
 	{
 		if (ServerData.info_messages.Count > 0)
 		{
-			if (!gameObject.activeSelf)
+			if (!visible)
 			{
-				gameObject.SetActive(true);
+				SetVisible(true);
 			}
 			valueTime.text = string.Format("{0} {1}", Localization.GetTranslationForWord(Localization.GetWord("CAMPAIGN_BUTTON_TIME")), Words.GetEndingTimeHour(Util.GetUTCUnixTimeSecsLikeInt(), ServerData.info_messages[0].end));
 			valueTime.Commit();
@@ -50,9 +68,9 @@ public class MenuCampaignButton : MonoBehaviour
 		}
 		else
 		{
-			if (gameObject.activeSelf)
+			if (visible)
 			{
-				gameObject.SetActive(false);
+				SetVisible(false);
 			}
 		}
 	}
