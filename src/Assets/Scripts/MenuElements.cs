@@ -7,6 +7,10 @@ public class MenuElements : MonoBehaviour
     public Transform bottomMenu;
     public Transform[] elements;
 
+    private void Awake() {
+        oldPos = transform.position;
+    }
+
     private void Update() {
         if (transform.position != oldPos) {
             foreach (Transform element in elements) {
