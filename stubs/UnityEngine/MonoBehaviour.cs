@@ -108,6 +108,7 @@ namespace UnityEngine
 		}
 
 		public void CancelInvoke() { _invokes.Clear(); }
+		public void CancelInvoke(string methodName) { _invokes.RemoveAll(i => i.Key == methodName); }
 
 		// Due invokes, then coroutines whose wait is over (eof: the end-of-frame pass).
 		internal void Tick(bool eof)

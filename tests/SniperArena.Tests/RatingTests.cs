@@ -359,6 +359,14 @@ public class RatingTests
 		Assert.Equal(40f, t.scrollGO.transform.eulerAngles.y, 0);
 		Assert.Equal(new[] { .5f, 1, .5f, 1, 1, 1, 1, 1, .5f }, alphas());
 		Assert.Equal(new[] { true, false }, new[] { t.squadList[3].activeSelf, t.personalList[3].activeSelf });
+
+		// shown again and pressed at once: its camera still comes on after the half second
+		t.gameObject.SetActive(false);
+		t.gameObject.SetActive(true);
+		Assert.False(t.cam.enabled);
+		t.GetComponent<tk2dUIItem>().SimulateClick();
+		EngineLoop.Run(30);
+		Assert.True(t.cam.enabled);
 	}
 
 	[Fact]

@@ -93,7 +93,7 @@ public class TopFiveRatingControll : MonoBehaviour
 	{
 		touchTk = item.Touch;
 		fingerId = touchTk.fingerId;
-		CancelInvoke();
+		CancelInvoke("StopRotate");
 		oneRotate = true;
 		deltaInput.x = 0f;
 	}
@@ -101,7 +101,7 @@ public class TopFiveRatingControll : MonoBehaviour
 	void OnUp(tk2dUIItem item)
 	{
 		fingerId = -1;
-		CancelInvoke();
+		CancelInvoke("StopRotate");
 	}
 	
 	void Update()
