@@ -30,14 +30,14 @@ public class Button : MonoBehaviour {
 		if (Input.touchCount > 0) {
 			foreach (var i in Input.touches) {
 				
-				if (pressed) {
+				if (pressed && i.fingerId == fingerID) {
 					if ((previousPosition - i.position).magnitude > MAX_DELTA_MOVEMENT) {
 						pressed = false;
 					}
 				}
 				
 				if (i.phase != TouchPhase.Began && (i.phase != TouchPhase.Ended || !pressed)) {
-					break;
+					continue;
 				}
 				
 				int count = tk2dUIManager.allCameras.Count;
@@ -70,6 +70,7 @@ public class Button : MonoBehaviour {
 				}
 				
 				if (i.phase == TouchPhase.Began) {
+					fingerID = i.fingerId;
 					previousPosition = i.position;
 					previousTime = Time.time;
 					pressed = true;
