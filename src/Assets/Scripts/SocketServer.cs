@@ -2540,7 +2540,7 @@ public class SocketServer : MonoBehaviour
 				
 			case ExtensionResponses.stamina:
 				if (SniperArena.SOCKET_DEBUGMODE)
-					Debug.Log("Stamina data, value: " + response.GetInt("value") + ", lastusingtime: " + response.GetDouble("lastusingtime") + ", facebooktime: " + response.GetInt("facebooktime"));
+					Debug.Log("Stamina data, value: " + response.GetFloat("value") + ", lastusingtime: " + response.GetInt("lastusingtime") + ", facebooktime: " + response.GetInt("facebooktime"));
 				if (OnStaminaUpdate != null) OnStaminaUpdate(response.GetFloat("value"), response.GetInt("lastusingtime"), response.GetInt("facebooktime"));
 				break;
 				
