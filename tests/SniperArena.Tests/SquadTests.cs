@@ -323,6 +323,13 @@ public class SquadTests
 		Assert.Empty(SAUser.squad_invites);
 		EngineLoop.Run(5);
 		Assert.Equal(("HAWKS", false), (SAUser.squad.name, page.squadJoinButton.activeSelf));
+
+		// a new invitation from a player whose avatar is not in the shop: listed all the same
+		GameServer.Push("squad_invites_ok", Json("{'squad_invites':[{'user_id':9,'squad_id':43,'flag_id':1,'avatar_id':0,'emblem_id':1,'name':'Rook','squad_name':'BEARS'}]}"));
+		nav.OnBackBtn();
+		Assert.True(On("MainMenu"));
+		EngineLoop.Run(30);
+		Assert.Equal(("Rook", true), (Assert.Single(Rows<SquadInviteRow>(invites.scroll)).userName.text, invites.contentgo.activeSelf));
 	}
 
 	[Fact]

@@ -80,7 +80,8 @@ public class SquadsInviteMenu : MonoBehaviour
 			
 			ratingRow.userBadge.spriteId=ratingRow.userBadge.GetSpriteIdByName(Title.GetImageName(invites[i].rankpoints));
 			ratingRow.userFlag.spriteId=ratingRow.userFlag.GetSpriteIdByName(ServerData.flagInfo[invites[i].flag_id].name);
-			ratingRow.userAvatar.spriteId=ratingRow.userAvatar.GetSpriteIdByName(Shop.avatars[invites[i].avatar_id].name);
+			if(Shop.avatars.ContainsKey(invites[i].avatar_id))
+				ratingRow.userAvatar.spriteId=ratingRow.userAvatar.GetSpriteIdByName(Shop.avatars[invites[i].avatar_id].name);
 
 			ratingRow.userName.text=invites[i].name;
 		}  
