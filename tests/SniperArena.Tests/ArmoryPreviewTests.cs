@@ -631,6 +631,7 @@ public class ArmoryPreviewTests : IDisposable
 
 		Pinch(area, 100, 400, 10);
 		Assert.Equal(Vector3.one, fullscreen.element3D.localScale);
+		Vector3 border = area.GetComponent<BoxCollider>().size;
 
 		fullscreen.GetComponent<tk2dUIItem>().SimulateClick();
 		EngineLoop.Run(60);
@@ -639,6 +640,14 @@ public class ArmoryPreviewTests : IDisposable
 		Assert.Equal(3, fullscreen.element3D.localScale.x, 1);
 		Pinch(area, 400, 100, 20);
 		Assert.InRange(fullscreen.element3D.localScale.x, 1f, 1.15f);
+
+		// Escape leaves full screen: the touch area is the border's again and two fingers zoom no more
+		Input.SetKey(KeyCode.Escape, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.Escape, false);
+		Assert.Equal(border, area.GetComponent<BoxCollider>().size);
+		Pinch(area, 100, 400, 20);
+		Assert.Equal(Vector3.one, fullscreen.element3D.localScale);
 	}
 
 	// ---- the lock on the helmet buttons ----

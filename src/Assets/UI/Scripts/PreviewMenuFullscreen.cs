@@ -235,6 +235,9 @@ public class PreviewMenuFullscreen : MonoBehaviour {
         {
             if (Input.GetKeyDown(KeyCode.Escape))
             {
+                inputRotate.allowScale = false;
+                elementBorder.GetComponent<BoxCollider>().size = colliderElementBorderSize;
+
                 topMenuControl.localPosition = new Vector3(
                     topMenuControl.localPosition.x,
                     0,
