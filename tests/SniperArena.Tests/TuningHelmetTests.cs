@@ -1,6 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using Sfs2X;
+using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
 using static Scene;
@@ -377,6 +380,31 @@ public class TuningHelmetTests
 		Assert.False(menu.bottomNavigator.selector.GetComponent<tk2dUIItem>().enabled);
 		Assert.Equal(0, recon.aero_type);
 		Assert.Equal(Upgrade, Shown(buttons));
+	}
+
+	// The server's armory_update while a paint menu is open: the login's weapons and helmets, no helmet worn.
+	static void ArmoryWithoutHelmet()
+	{
+		ISFSObject login = SFSObject.NewFromJsonData(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Sfs2X", "login.json")));
+		string[] helmets = login.GetSFSObject("helmets").GetUtfStringArray("jsonhelmets").Select(h => h.Replace("\"a\":1", "\"a\":0")).ToArray();
+		GameServer.Push("armory_update", SFSObject.NewFromJsonData(JsonSerializer.Serialize(new { jsonweapons = login.GetSFSObject("weapons").GetUtfStringArray("jsonweapons"), jsonhelmets = helmets })));
+		EngineLoop.Run(10);
+	}
+
+	[Fact]
+	public void AeroPaintClickedWithNoHelmetWornTakesNoMoneyAndSendsNothing()
+	{
+		ToMenu();
+		WearRecon();
+		PaintsOnSale();
+		MenuHelmetAero menu = AeroMenu();
+		Assert.True(EngineLoop.RunUntil(() => Settled(menu.buttons.transform, Upgrade), 500));
+		ArmoryWithoutHelmet();
+		Assert.Null(Helmets.GetActiveHelmet());
+
+		Button<MenuAeroButton>(menu.buttons.transform, Upgrade).button.SimulateClick();
+		Assert.Equal(15000, Money.Dollars);
+		Assert.Empty(Sent("buytuning"));
 	}
 
 	[Fact]

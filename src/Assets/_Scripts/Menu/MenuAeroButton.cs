@@ -175,6 +175,10 @@ public class MenuAeroButton : MonoBehaviour
 
 	void BuyCamo(SniperArena.Items item)
 	{
+		if (Helmets.GetActiveHelmet() == null)
+		{
+			return;
+		}
 		if (menuCamBtns.menuCamo.GetCurrentCamo().moneytype == Money.MoneyTypes.Dollars)
 		{
 			if (Money.Pay(cost, Money.MoneyTypes.Dollars))
