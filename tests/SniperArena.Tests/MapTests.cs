@@ -20,6 +20,7 @@ public class MapTests
 	{
 		Scene.Reset(true);
 		SniperArena.battle_mode = Tournament.registration = Tournament.instance_id = 0;
+		Tournament.season_end = 0;
 		MenuMapsScroll.lastplayedid = -1;
 	}
 
@@ -346,7 +347,8 @@ public class MapTests
 		Assert.Equal(0, Sent("findgame") + Sent("creategame"));
 	}
 
-	static ISFSObject Info(int registration, int instance) => Json($"{{'server_time':{Now},'mmr':1500,'registration':{registration},'instance_id':{instance},'t_battles':4,'t_wins':3,'season_end':{Now + 3 * 86400000L}}}");
+	// The tournament's info; the season ends in `days` days (a past end when negative).
+	static ISFSObject Info(int registration, int instance, long days = 3) => Json($"{{'server_time':{Now},'mmr':1500,'registration':{registration},'instance_id':{instance},'t_battles':4,'t_wins':3,'season_end':{Now + days * 86400000L}}}");
 
 	[Fact]
 	public void TournamentShowsInfoAndNextStartRegistersTheSquad()
@@ -375,5 +377,17 @@ public class MapTests
 		node.GetComponent<tk2dUIItem>().SimulateClick();
 		var attack = Last("war_attack_node");
 		Assert.Equal((1, 1, 55), (attack.GetInt("territory_id"), attack.GetInt("node_id"), attack.GetInt("instance_id")));
+	}
+
+	[Fact]
+	public void TournamentSeasonPastItsEndShowsNoTimeLeft()
+	{
+		MenuStamina st = ToMenu();
+		War12();
+		ServerData.tournament_schedule = new List<int> { 900, 1130, 1500 };
+		GameServer.Reply("tournament_get_info", "tournament_info_ok", Info(0, 0, -1));
+		var e = Map(Scroll(Mode.SquadTournament, 3, st), "Map0");
+		EngineLoop.Run(60);
+		Assert.Equal(" 0:00:00", e.endSeasonTime.text);
 	}
 }

@@ -273,6 +273,8 @@ public class MenuMapElement : MonoBehaviour
 				
 				
 				long end_msec = Tournament.season_end - now_msec;
+				if(end_msec < 0)
+					end_msec = 0;
 				
 				System.DateTime season_end = new System.DateTime(end_msec * 10000);
 				
@@ -301,6 +303,8 @@ public class MenuMapElement : MonoBehaviour
 				endSeasonText.text = Localization.GetTranslationForWord(Localization.GetWord("SEASON_START"));
 				
 				long end_msec = Tournament.season_start - now_msec;
+				if(end_msec < 0)
+					end_msec = 0;
 				
 				System.DateTime season_end = new System.DateTime(end_msec * 10000);
 				
