@@ -179,6 +179,27 @@ public class MenuNavigationTests
 	}
 
 	[Fact]
+	public void BackFromAScreenOpenedAgainReturnsToTheScreenBeforeIt()
+	{
+		MenuNavigator nav = MenuScene();
+		MenuNavigateRequest toShop = Button<MenuNavigateRequest>("ShopButton"), toProfile = Button<MenuNavigateRequest>("ProfileButton");
+		toShop.menuName = "ShopBaseMenu";
+		toProfile.menuName = "ProfileMenu";
+		Activate(toShop, toProfile);
+		EngineLoop.Step();
+		foreach (MenuNavigateRequest request in new[] { toShop, toProfile, toShop })
+		{
+			Click(request);
+			Settle(nav);
+		}
+
+		nav.backBtn.SimulateClick();
+		Settle(nav);
+		Assert.Equal(new[] { "MainMenu", "ShopBaseMenu", "ProfileMenu" }, nav.history.Select(m => m.name));
+		Assert.True(Shown(Current(nav)) && Hidden(Menu(nav.transform.parent, "ShopBaseMenu")));
+	}
+
+	[Fact]
 	public void ARequestForTheShownScreenOrDuringASlideChangesNothing()
 	{
 		MenuNavigator nav = MenuScene();

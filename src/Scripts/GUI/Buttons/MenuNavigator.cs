@@ -320,7 +320,7 @@ public class MenuNavigator : MonoBehaviour {
 
 				if(isBack)
 				{
-					history.Remove(history[pose]);
+					history.RemoveAt(pose);
 					pose--;
 				}
 				else
