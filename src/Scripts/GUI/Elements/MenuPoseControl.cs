@@ -4,6 +4,10 @@ public class MenuPoseControl : MonoBehaviour {
 	public Transform[] elements;
 	Vector3 oldPos;
 
+	void Awake () {
+		oldPos = transform.position;
+	}
+
 	// Update is called once per frame
 	void Update () {
 		if(transform.position != oldPos)
