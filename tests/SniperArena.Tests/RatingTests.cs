@@ -223,6 +223,18 @@ public class RatingTests
 	}
 
 	[Fact]
+	public void TournamentTimerShowsNoTimeLeftOnceTheSeasonHasEnded()
+	{
+		ToMenu();
+		MenuRatingPersonalControl c = Page(Ratings(), 0);
+		long now = Util.GetUTCUnixTimeMSecs();
+		// the season ended an hour ago; the server's info still names its end
+		GameServer.Push("tournament_info_ok", Json($"{{'server_time':{now},'mmr':1500,'registration':0,'instance_id':0,'t_battles':4,'t_wins':3,'season_end':{now - 3600000}}}"));
+		EngineLoop.Run(60);
+		Assert.Equal(string.Format(Localization.GetTranslationForWord(Localization.GetWord("DAY_HOURS")), 0, 0), c.TournamentTimer.text);
+	}
+
+	[Fact]
 	public void CupRatingListsTheFlagsWithTheirCupsAndThePlayersFlag()
 	{
 		ToMenu();

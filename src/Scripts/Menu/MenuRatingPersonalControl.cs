@@ -297,7 +297,7 @@ public class MenuRatingPersonalControl : MonoBehaviour {
 			if(TournamentBtn != null){
 				if(Tournament.season_end != 0){
 					long unixTime = Util.GetUTCUnixTimeMSecs() - War.server_time_delta;
-					long sec1 = Tournament.season_end - unixTime;
+					long sec1 = System.Math.Max(0L, Tournament.season_end - unixTime);
 					System.DateTime time = new System.DateTime(sec1 * 10000, System.DateTimeKind.Utc);
 					int ggday = time.Day - 1;
 					int hhour = time.Hour;
