@@ -233,6 +233,7 @@ public class SquadTests
 		Assert.Equal(21, Last("squad_leave").GetInt("squad_id"));
 		Assert.True(On("MainMenu"));
 		Assert.Equal(((Squad)null, 0, "Sniper"), (SAUser.squad, SAUser.squad_id, nick.text));
+		Assert.Null(SocketServerLink.Instance.OnSquadLeaveOk);
 	}
 
 	[Fact]
@@ -255,6 +256,7 @@ public class SquadTests
 		Assert.False(s.errormesh.renderer.enabled);
 		EngineLoop.Run(5);
 		Assert.True(s.errormesh.renderer.enabled);
+		Assert.False(s.loadingGO.activeSelf);
 		Assert.Null(SAUser.squad);
 
 		Money.Cry = 99;

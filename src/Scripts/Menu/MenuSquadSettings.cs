@@ -362,17 +362,21 @@ public class MenuSquadSettings : MonoBehaviour
 
 		SocketServerLink.Instance.SquadLeave(SAUser.squad_id);
 
-		SocketServerLink.Instance.OnSquadLeaveOk += () =>
-		{
-			MenuNavigator nav = GameObject.FindObjectOfType(typeof(MenuNavigator)) as MenuNavigator;
-			nav.OnBackBtn();
-			
-			MenuElements prevMenu = GameObject.Find("SquadMenu").GetComponent<MenuElements>();
-			nav.SetNextmenu(prevMenu);
-			
-			tk2dTextMesh myNickMesh = GameObject.FindGameObjectWithTag("TopPlayerBlockNickname").GetComponent<tk2dTextMesh>();
-			myNickMesh.text = SAUser.PLAYER_NAME;
-		};
+		SocketServerLink.Instance.OnSquadLeaveOk -= OnLeaveOk;
+		SocketServerLink.Instance.OnSquadLeaveOk += OnLeaveOk;
+	}
+
+	private void OnLeaveOk()
+	{
+		SocketServerLink.Instance.OnSquadLeaveOk -= OnLeaveOk;
+		MenuNavigator nav = GameObject.FindObjectOfType(typeof(MenuNavigator)) as MenuNavigator;
+		nav.OnBackBtn();
+		
+		MenuElements prevMenu = GameObject.Find("SquadMenu").GetComponent<MenuElements>();
+		nav.SetNextmenu(prevMenu);
+		
+		tk2dTextMesh myNickMesh = GameObject.FindGameObjectWithTag("TopPlayerBlockNickname").GetComponent<tk2dTextMesh>();
+		myNickMesh.text = SAUser.PLAYER_NAME;
 	}
 
 	void OnSave()
@@ -408,6 +412,7 @@ public class MenuSquadSettings : MonoBehaviour
 	void OnDuplicateName()
 	{
 		SetError("SQUAD_ERROR_DUPLICATE_NAME");
+		loadingGO.SetActive(false);
 		SocketServerLink.Instance.OnSquadDuplicateName -= OnDuplicateName;
 		SocketServerLink.Instance.OnSquadCreateOk -= OnCreateOk;
 	}
