@@ -300,7 +300,7 @@ public class ProfileEquipmentsMenu : MonoBehaviour
                 levelAdd++;
             }
         }
-        if (w.type < weaponNames.Length)
+        if (w.type <= weaponNames.Length)
         {
             return Weapons.GetWeaponViaType(w.type).DefaultName + " Mk." + levelAdd + " Mod." + levelMod;
         }
