@@ -115,6 +115,15 @@ public class RatingPlayerRow: MonoBehaviour
 		}
 	}
 	
+	void OnDisable()
+	{
+		Localization.OnRefresh -= OnRefreshLocalization;
+		if(ProfileButton !=null)
+		{
+			ProfileButton.OnPressed -=  OnProfileButton;
+		}
+	}
+	
 	private void OnDestroy()
 	{
 		Localization.OnRefresh -= OnRefreshLocalization;
