@@ -109,6 +109,15 @@ public class RatingSquadRow: MonoBehaviour
 		}
 	}
 	
+	void OnDisable()
+	{
+		Localization.OnRefresh -= OnRefreshLocalization;
+		if(SquadButton !=null)
+		{
+			SquadButton.OnPressed -= OnSquadButton;
+		}
+	}
+	
 	private void OnDestroy()
 	{
 		Localization.OnRefresh -= OnRefreshLocalization;
