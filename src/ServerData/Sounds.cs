@@ -184,26 +184,26 @@ public static class Sounds
 
         public void PlaySoundRandom(string[] clipsName)
         {
-            int clipId = UnityEngine.Random.Range(1, clipsName.Length);
+            int clipId = UnityEngine.Random.Range(0, clipsName.Length);
             PlaySound(clipsName[clipId]);
         }
 
         public void PlaySoundRandom(string[] clipsName, float volume)
         {
-            int clipId = UnityEngine.Random.Range(1, clipsName.Length);
+            int clipId = UnityEngine.Random.Range(0, clipsName.Length);
             PlaySound(clipsName[clipId], volume);
         }
 
         public int PlaySoundRandom(string[] clipsName, float volume, float waitTime)
         {
-            int clipId = UnityEngine.Random.Range(1, clipsName.Length);
+            int clipId = UnityEngine.Random.Range(0, clipsName.Length);
             PlaySoundDelayed(clipsName[clipId], waitTime);
             return clipId;
         }
 
         public void PlaySoundRandom(AudioClip[] clips)
         {
-            int clipId = UnityEngine.Random.Range(1, clips.Length);
+            int clipId = UnityEngine.Random.Range(0, clips.Length);
             PlaySound(clips[clipId]);
         }
 
