@@ -283,6 +283,8 @@ public class Matchmaking : MonoBehaviour
         Tunings.Tuning t = Tunings.GetTuning(Tunings.TuningGroups.WeaponCamo, weapon.type, weapon.camo_type);
         foreach (Texture2D tex2d in bundle.tex2D)
         {
+            if (tex2d == null)
+                continue;
             if (tex2d.name.Contains(t.name))
             {
                 texture = tex2d;
