@@ -79,5 +79,15 @@ public class CoreTests
 		element.gameObject.SetActive(true);
 		EngineLoop.Run(3);
 		Assert.Equal(new Vector3(-290, 40, 5), element.transform.position);
+
+		// aligned on x only: the offset's y and depth don't pile up frame after frame
+		GUIAnchorAlignPoint xOnly = Scene.Add<GUIAnchorAlignPoint>("xOnly");
+		Scene.Set(xOnly, "alignPoint", AlignPoint.Left);
+		Scene.Set(xOnly, "align", 0);
+		Scene.Set(xOnly, "offset", new Vector3(10, 20, 1));
+		xOnly.transform.position = new Vector3(0, 0, 5);
+		xOnly.gameObject.SetActive(true);
+		EngineLoop.Run(3);
+		Assert.Equal(new Vector3(-290, 0, 5), xOnly.transform.position);
 	}
 }

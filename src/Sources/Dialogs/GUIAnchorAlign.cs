@@ -23,16 +23,16 @@ public class GUIAnchorAlign : MonoBehaviour
 		if (align == AlignType.XYAlign)
 		{
 			this.transform.position =
-				new Vector3(anchor.position.x, anchor.position.y, this.transform.position.z);
+				new Vector3(anchor.position.x, anchor.position.y, this.transform.position.z - offset.z);
 			this.transform.position += offset;
 		}
 		else
 		{
 			transform.position =
 				new Vector3(
-					align == AlignType.XAlign ? anchor.position.x : this.transform.position.x, 
-					align == AlignType.YAlign ? anchor.position.y : this.transform.position.y,
-					this.transform.position.z);
+					align == AlignType.XAlign ? anchor.position.x : this.transform.position.x - offset.x, 
+					align == AlignType.YAlign ? anchor.position.y : this.transform.position.y - offset.y,
+					this.transform.position.z - offset.z);
 			transform.position += offset;
 		}
 	}
