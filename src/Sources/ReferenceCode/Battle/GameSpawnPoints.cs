@@ -53,7 +53,9 @@ public class GameSpawnPoints : MonoBehaviour
 
 	public void ResetAllEnemies() {
 		while(gameEnemies.Count > 0) {
-			RemoveEnemy(gameEnemies[0].nameEnemy);
+			GameEnemy first = gameEnemies[0];
+			RemoveEnemy(first.nameEnemy);
+			gameEnemies.Remove(first);
 		}
 	}
 
