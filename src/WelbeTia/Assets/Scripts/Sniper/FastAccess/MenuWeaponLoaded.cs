@@ -134,6 +134,7 @@ public class MenuWeaponLoaded : MonoBehaviour
             }
             WeaponDownloader.Instance.DownloadComplete += () =>
             {
+                if (this == null) return;
                 ShowLoaderWeapon(false);
                 if (weapon.bundleOptions.model != null)
                 {
@@ -234,6 +235,7 @@ public class MenuWeaponLoaded : MonoBehaviour
                 WeaponCamoDownloader.Instance.DownloadCamo(newWeapon, camo_type);
                 WeaponCamoDownloader.Instance.DownloadComplete += () =>
                 {
+                    if (this == null) return;
 					ShowLoader(false);
 					if( selectedcamobundle.tex2D.Count > 0)
                     {
