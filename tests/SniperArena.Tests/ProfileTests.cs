@@ -263,14 +263,19 @@ public class ProfileTests
 		Assert.Single(GameServer.Requests, r => r.Cmd == "get_player_profile");
 	}
 
-	// The achievements page opened from the page given (the navigator's current one).
-	static AchivementItemRow Achievements(string from)
+	// The achievements page opened from the page given (the navigator's current one); late: the other player's achievements the server sends after the page's loading delay.
+	static AchivementItemRow Achievements(string from, ISFSObject late = null)
 	{
 		MenuAchivements m = Add<MenuAchivements>("Achivements");
 		m.menuNavigator = Navigator(Page(from, Node(null, from)));
 		m.achivementrowprefab = Prefab<AchivementItemRow>("AchivementRow").gameObject;
 		Fill(m).gameObject.SetActive(true);
 		EngineLoop.Run(30);
+		if (late != null)
+		{
+			GameServer.Push("player_profile_achievements", late);
+			EngineLoop.Run(30);
+		}
 		return Assert.Single(Rows<AchivementItemRow>(m.scroll));
 	}
 
@@ -305,6 +310,16 @@ public class ProfileTests
 		Assert.Equal(("100/100", "10"), (row.progressText.text, row.rewardText.text));
 		Assert.False(row.getButton.gameObject.activeSelf);
 		Assert.Equal(4, SAUser.achievements.achievements[1].progress);
+	}
+
+	[Fact]
+	public void AnotherPlayersAchievementsAnsweredAfterTheLoadingDelayAreListedOnce()
+	{
+		ToMenu();
+		GameServer.Push("player_profile", Json(Hunter));
+		EngineLoop.Run(10);
+		AchivementItemRow row = Achievements("ProfileMenu", Json("{'achievementprogress':[{'id':1,'stage':2,'rewarded_stage':1,'progress':150}]}"));
+		Assert.Equal(("100/100", "10"), (row.progressText.text, row.rewardText.text));
 	}
 
 	// The friends page's search button clicked: the search dialog open over it.

@@ -147,7 +147,8 @@ public class MenuAchivements : MonoBehaviour
 			SocketServerLink.Instance.GetPlayerProfileAchievements((int)id);
 		}
 		
-		On();
+		if(id == SAUser.USER_DB_ID)
+			On();
 
 		Invoke("FixCollider", 1f);
 	}
