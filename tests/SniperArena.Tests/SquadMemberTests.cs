@@ -282,6 +282,7 @@ public class SquadMemberTests
 		Settle();
 		Assert.Equal((Id, "MainMenu", "Sniper"), (Last("squad_leave"), nav.GetCurrentMenu().name, nickname.text));
 		Assert.Null(SAUser.squad);
+		Assert.Null(SocketServerLink.Instance.OnSquadLeaveOk);
 	}
 
 	[Fact]

@@ -251,16 +251,20 @@ public class SquadPlayerElement : MonoBehaviour
     {
         LoadingGO.SetActive(true);
         SocketServerLink.Instance.SquadLeave(SAUser.squad_id);
-        SocketServerLink.Instance.OnSquadLeaveOk += delegate
-            {
-                MenuNavigator navigator = FindObjectOfType(typeof(MenuNavigator)) as MenuNavigator;
-                navigator.OnBackBtn();
-                MenuElements nextmenu = GameObject.Find("SquadMenu").GetComponent<MenuElements>();
-                navigator.SetNextmenu(nextmenu);
+        SocketServerLink.Instance.OnSquadLeaveOk -= OnLeaveOk;
+        SocketServerLink.Instance.OnSquadLeaveOk += OnLeaveOk;
+    }
 
-                tk2dTextMesh MenuRightPlayerBlockNickname = GameObject.FindGameObjectWithTag("TopPlayerBlockNickname").GetComponent<tk2dTextMesh>();
-                MenuRightPlayerBlockNickname.text = SAUser.PLAYER_NAME;
-            };
+    private void OnLeaveOk()
+    {
+        SocketServerLink.Instance.OnSquadLeaveOk -= OnLeaveOk;
+        MenuNavigator navigator = FindObjectOfType(typeof(MenuNavigator)) as MenuNavigator;
+        navigator.OnBackBtn();
+        MenuElements nextmenu = GameObject.Find("SquadMenu").GetComponent<MenuElements>();
+        navigator.SetNextmenu(nextmenu);
+
+        tk2dTextMesh MenuRightPlayerBlockNickname = GameObject.FindGameObjectWithTag("TopPlayerBlockNickname").GetComponent<tk2dTextMesh>();
+        MenuRightPlayerBlockNickname.text = SAUser.PLAYER_NAME;
     }
 
     private void OnPromoteButton()
