@@ -408,6 +408,22 @@ public class TuningHelmetTests
 	}
 
 	[Fact]
+	public void CamouflageClickedWithNoHelmetWornTakesNoMoneyAndKeepsTheInput()
+	{
+		ToMenu();
+		WearRecon();
+		PaintsOnSale();
+		MenuHelmetCamouflages menu = CamoMenu();
+		Assert.True(EngineLoop.RunUntil(() => Settled(menu.buttons.transform, Upgrade), 500));
+		ArmoryWithoutHelmet();
+
+		Button<MenuCamouflageButton>(menu.buttons.transform, Upgrade).button.SimulateClick();
+		Assert.Equal(120, Money.Cry);
+		Assert.Empty(Sent("buytuning"));
+		Assert.True(tk2dUIManager.Instance.InputEnabled);
+	}
+
+	[Fact]
 	public void TheHelmetWithoutPaintsOffersNothingToBuy()
 	{
 		ToMenu();

@@ -216,6 +216,10 @@ public class MenuCamouflageButton : MonoBehaviour
 
     private void BuyCamo(SniperArena.Items item)
     {
+        if (item == SniperArena.Items.special)
+        {
+            return;
+        }
         if (menuCamBtns.menuCamo.GetCurrentCamo().moneytype == Money.MoneyTypes.Dollars)
         {
             if (Money.Pay(cost, Money.MoneyTypes.Dollars))
