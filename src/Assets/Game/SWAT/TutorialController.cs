@@ -436,7 +436,7 @@ public class TutorialController : MonoBehaviour {
 			    target.tag == "EnemyBody" ||
 			    target.tag == "EnemyArms" ||
 			    target.tag == "EnemyLegs"){
-				if(lookAtEnemy == null){
+				if(lookAtEnemy == null || lookAtEnemy.transform.root != target.transform.root){
 					lookAtEnemy = target.transform.root.GetComponent<GameEnemy>();
 					enemyState = lookAtEnemy.GetComponent<EnemyAnimationControl>();
 					enemyId = lookAtEnemy.nameEnemy;
