@@ -106,6 +106,8 @@ public class WeaponAnimationControl : MonoBehaviour
 
         foreach (Texture2D t in bundle.tex2D)
         {
+            if (t == null)
+                continue;
             if (t.name.Contains(tuning.name))
             {
                 tex = t;
