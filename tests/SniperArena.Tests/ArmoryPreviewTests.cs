@@ -631,6 +631,7 @@ public class ArmoryPreviewTests : IDisposable
 
 		Pinch(area, 100, 400, 10);
 		Assert.Equal(Vector3.one, fullscreen.element3D.localScale);
+		Vector3 border = area.GetComponent<BoxCollider>().size;
 
 		fullscreen.GetComponent<tk2dUIItem>().SimulateClick();
 		EngineLoop.Run(60);
@@ -639,6 +640,14 @@ public class ArmoryPreviewTests : IDisposable
 		Assert.Equal(3, fullscreen.element3D.localScale.x, 1);
 		Pinch(area, 400, 100, 20);
 		Assert.InRange(fullscreen.element3D.localScale.x, 1f, 1.15f);
+
+		// Escape leaves full screen: the touch area is the border's again and two fingers zoom no more
+		Input.SetKey(KeyCode.Escape, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.Escape, false);
+		Assert.Equal(border, area.GetComponent<BoxCollider>().size);
+		Pinch(area, 100, 400, 20);
+		Assert.Equal(Vector3.one, fullscreen.element3D.localScale);
 	}
 
 	// ---- the lock on the helmet buttons ----
@@ -719,5 +728,33 @@ public class ArmoryPreviewTests : IDisposable
 		Assert.Null(LockOn(paint));
 		Assert.Equal(Color.white, paint.icon.color);
 		Assert.True(paint.GetComponent<tk2dUIItem>().enabled);
+	}
+
+	// ---- the bottom item list: a second drag ----
+
+	[Fact]
+	public void ASecondTouchDragOfTheItemListStartsWhereTheFingerIsPut()
+	{
+		BottomScroll list = WeaponList(new List<string>());
+		tk2dUIItem selector = list.selector.GetComponent<tk2dUIItem>();
+		SniperArena.inputType = SniperArena.InputType.mobile;
+		// a finger swipes the list left: the next weapon comes under the selector
+		Press(selector, new Vector2(644, 60));
+		for (int x = 644; x >= 640; x--)
+		{
+			Touch(x, TouchPhase.Moved);
+			EngineLoop.Step();
+		}
+		Touch(640, TouchPhase.Ended);
+		Release(selector);
+		EngineLoop.Run(60);
+		Assert.Equal("SR25", UnderSelector(list));
+
+		// later a finger is put down elsewhere: the list does not move before the finger does
+		float at = list.transform.position.x;
+		Press(selector, new Vector2(300, 60));
+		Touch(300, TouchPhase.Moved);
+		EngineLoop.Step();
+		Assert.Equal(at, list.transform.position.x, 1);
 	}
 }

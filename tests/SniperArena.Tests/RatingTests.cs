@@ -223,6 +223,18 @@ public class RatingTests
 	}
 
 	[Fact]
+	public void TournamentTimerShowsNoTimeLeftOnceTheSeasonHasEnded()
+	{
+		ToMenu();
+		MenuRatingPersonalControl c = Page(Ratings(), 0);
+		long now = Util.GetUTCUnixTimeMSecs();
+		// the season ended an hour ago; the server's info still names its end
+		GameServer.Push("tournament_info_ok", Json($"{{'server_time':{now},'mmr':1500,'registration':0,'instance_id':0,'t_battles':4,'t_wins':3,'season_end':{now - 3600000}}}"));
+		EngineLoop.Run(60);
+		Assert.Equal(string.Format(Localization.GetTranslationForWord(Localization.GetWord("DAY_HOURS")), 0, 0), c.TournamentTimer.text);
+	}
+
+	[Fact]
 	public void CupRatingListsTheFlagsWithTheirCupsAndThePlayersFlag()
 	{
 		ToMenu();
@@ -359,6 +371,14 @@ public class RatingTests
 		Assert.Equal(40f, t.scrollGO.transform.eulerAngles.y, 0);
 		Assert.Equal(new[] { .5f, 1, .5f, 1, 1, 1, 1, 1, .5f }, alphas());
 		Assert.Equal(new[] { true, false }, new[] { t.squadList[3].activeSelf, t.personalList[3].activeSelf });
+
+		// shown again and pressed at once: its camera still comes on after the half second
+		t.gameObject.SetActive(false);
+		t.gameObject.SetActive(true);
+		Assert.False(t.cam.enabled);
+		t.GetComponent<tk2dUIItem>().SimulateClick();
+		EngineLoop.Run(30);
+		Assert.True(t.cam.enabled);
 	}
 
 	[Fact]

@@ -233,6 +233,7 @@ public class SquadTests
 		Assert.Equal(21, Last("squad_leave").GetInt("squad_id"));
 		Assert.True(On("MainMenu"));
 		Assert.Equal(((Squad)null, 0, "Sniper"), (SAUser.squad, SAUser.squad_id, nick.text));
+		Assert.Null(SocketServerLink.Instance.OnSquadLeaveOk);
 	}
 
 	[Fact]
@@ -255,6 +256,7 @@ public class SquadTests
 		Assert.False(s.errormesh.renderer.enabled);
 		EngineLoop.Run(5);
 		Assert.True(s.errormesh.renderer.enabled);
+		Assert.False(s.loadingGO.activeSelf);
 		Assert.Null(SAUser.squad);
 
 		Money.Cry = 99;
@@ -323,6 +325,13 @@ public class SquadTests
 		Assert.Empty(SAUser.squad_invites);
 		EngineLoop.Run(5);
 		Assert.Equal(("HAWKS", false), (SAUser.squad.name, page.squadJoinButton.activeSelf));
+
+		// a new invitation from a player whose avatar is not in the shop: listed all the same
+		GameServer.Push("squad_invites_ok", Json("{'squad_invites':[{'user_id':9,'squad_id':43,'flag_id':1,'avatar_id':0,'emblem_id':1,'name':'Rook','squad_name':'BEARS'}]}"));
+		nav.OnBackBtn();
+		Assert.True(On("MainMenu"));
+		EngineLoop.Run(30);
+		Assert.Equal(("Rook", true), (Assert.Single(Rows<SquadInviteRow>(invites.scroll)).userName.text, invites.contentgo.activeSelf));
 	}
 
 	[Fact]
