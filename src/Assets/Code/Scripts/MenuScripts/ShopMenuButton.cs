@@ -9,12 +9,11 @@ public class ShopMenuButton : MonoBehaviour
 	private void Start()
 	{
 		guicamera = tk2dCamera.Instance;
-		float num = (guicamera.ScreenExtents.xMax * 2f - 96f - 108f) / 3f;
-		tk2dSlicedSprite[] array = slicedSprites;
-		foreach (tk2dSlicedSprite tk2dSlicedSprite in array)
+		float width = (guicamera.ScreenExtents.xMax * 2f - 96f - 108f) / 3f;
+		foreach (tk2dSlicedSprite slicedSprite in slicedSprites)
 		{
-			tk2dSlicedSprite.dimensions = new Vector2(num, tk2dSlicedSprite.dimensions.y);
+			slicedSprite.dimensions = new Vector2(width, slicedSprite.dimensions.y);
 		}
-		base.gameObject.GetComponent<BoxCollider>().size = new Vector3(num, base.gameObject.GetComponent<BoxCollider>().size.y, base.gameObject.GetComponent<BoxCollider>().size.z);
+		base.gameObject.GetComponent<BoxCollider>().size = new Vector3(width, base.gameObject.GetComponent<BoxCollider>().size.y, base.gameObject.GetComponent<BoxCollider>().size.z);
 	}
 }
