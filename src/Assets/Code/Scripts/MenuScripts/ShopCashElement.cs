@@ -135,19 +135,19 @@ public class ShopCashElement : MonoBehaviour
 	private void MoveLabel()
 	{
 		delivery.renderer.enabled = true;
-		float num = label.GetEstimatedMeshBoundsForString(label.text).size.y / 2f + delivery.GetEstimatedMeshBoundsForString(delivery.text).size.y / 2f;
-		label.transform.localPosition = new Vector3(label.transform.localPosition.x, label.transform.localPosition.y + num / 2f, label.transform.localPosition.z);
-		delivery.transform.localPosition = new Vector3(delivery.transform.localPosition.x, delivery.transform.localPosition.y - num / 2f, delivery.transform.localPosition.z);
+		float centerDistance = label.GetEstimatedMeshBoundsForString(label.text).size.y / 2f + delivery.GetEstimatedMeshBoundsForString(delivery.text).size.y / 2f;
+		label.transform.localPosition = new Vector3(label.transform.localPosition.x, label.transform.localPosition.y + centerDistance / 2f, label.transform.localPosition.z);
+		delivery.transform.localPosition = new Vector3(delivery.transform.localPosition.x, delivery.transform.localPosition.y - centerDistance / 2f, delivery.transform.localPosition.z);
 	}
 
 	private SpinerDialog CreateSpinerDialog(string header, string message)
 	{
-		GameObject gameObject = Object.Instantiate(spinerDialogPrefab) as GameObject;
-		gameObject.transform.parent = GameObject.FindGameObjectWithTag("DialogCamera").GetComponent<DialogCamera>().centerPosition;
-		gameObject.transform.localPosition = Vector3.zero;
-		SpinerDialog component = gameObject.GetComponent<SpinerDialog>();
-		component.SetHeader(header);
-		component.SetMessage(message);
-		return component;
+		GameObject dialogObject = Object.Instantiate(spinerDialogPrefab) as GameObject;
+		dialogObject.transform.parent = GameObject.FindGameObjectWithTag("DialogCamera").GetComponent<DialogCamera>().centerPosition;
+		dialogObject.transform.localPosition = Vector3.zero;
+		SpinerDialog dialog = dialogObject.GetComponent<SpinerDialog>();
+		dialog.SetHeader(header);
+		dialog.SetMessage(message);
+		return dialog;
 	}
 }
