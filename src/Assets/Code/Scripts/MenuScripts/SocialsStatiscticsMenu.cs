@@ -18,10 +18,10 @@ public class SocialsStatiscticsMenu : MonoBehaviour
 
 	private void Start()
 	{
-		tk2dCamera component = GameObject.FindGameObjectWithTag("GuiCamera").GetComponent<tk2dCamera>();
-		float num = (component.ScreenExtents.xMax * 2f - 96f) * Multiplier / 2f;
-		scuadsText.transform.localPosition = new Vector3(0f - num - (component.ScreenExtents.xMax * 2f - 96f) / 4f, scuadsText.transform.localPosition.y, scuadsText.transform.localPosition.z);
-		recruitsText.transform.localPosition = new Vector3(0f - num + (component.ScreenExtents.xMax * 2f - 96f) / 4f, recruitsText.transform.localPosition.y, recruitsText.transform.localPosition.z);
+		tk2dCamera guiCamera = GameObject.FindGameObjectWithTag("GuiCamera").GetComponent<tk2dCamera>();
+		float offset = (guiCamera.ScreenExtents.xMax * 2f - 96f) * Multiplier / 2f;
+		scuadsText.transform.localPosition = new Vector3(0f - offset - (guiCamera.ScreenExtents.xMax * 2f - 96f) / 4f, scuadsText.transform.localPosition.y, scuadsText.transform.localPosition.z);
+		recruitsText.transform.localPosition = new Vector3(0f - offset + (guiCamera.ScreenExtents.xMax * 2f - 96f) / 4f, recruitsText.transform.localPosition.y, recruitsText.transform.localPosition.z);
 	}
 
 	private void OnEnable()
