@@ -10,8 +10,8 @@ public class SpecialButton : MonoBehaviour
 	{
 		if (worktime != 0f)
 		{
-			float num = workedtime * 100f / worktime / 100f;
-			mask.size = new Vector2(mask.size.x, maskmaxvalue * num);
+			float progress = workedtime * 100f / worktime / 100f;
+			mask.size = new Vector2(mask.size.x, maskmaxvalue * progress);
 			mask.Build();
 		}
 	}
