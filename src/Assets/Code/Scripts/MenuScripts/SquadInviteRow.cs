@@ -48,8 +48,8 @@ public class SquadInviteRow : MonoBehaviour
 	{
 		MenuSquad.squadID = squad_id;
 		MenuNavigator menuNavigator = Object.FindObjectOfType(typeof(MenuNavigator)) as MenuNavigator;
-		MenuElements component = GameObject.Find("SquadMenu").GetComponent<MenuElements>();
-		menuNavigator.SetNextmenu(component);
+		MenuElements squadMenu = GameObject.Find("SquadMenu").GetComponent<MenuElements>();
+		menuNavigator.SetNextmenu(squadMenu);
 	}
 
 	private void OnDestroy()
