@@ -29,41 +29,39 @@ public class SpritesAlphaControl : MonoBehaviour
 
 	public void ApplyAlpha(float alpha)
 	{
-		tk2dBaseSprite[] array = sprites;
-		foreach (tk2dBaseSprite tk2dBaseSprite in array)
+		foreach (tk2dBaseSprite sprite in sprites)
 		{
-			MenuButtonGlowAnimate component = tk2dBaseSprite.GetComponent<MenuButtonGlowAnimate>();
-			if (component != null)
+			MenuButtonGlowAnimate glowAnimate = sprite.GetComponent<MenuButtonGlowAnimate>();
+			if (glowAnimate != null)
 			{
-				if (component.glow != null)
+				if (glowAnimate.glow != null)
 				{
-					component.glow.color = new Color(component.glow.color.r, component.glow.color.g, component.glow.color.b, 0f);
+					glowAnimate.glow.color = new Color(glowAnimate.glow.color.r, glowAnimate.glow.color.g, glowAnimate.glow.color.b, 0f);
 				}
-				if (component.spriteglow != null)
+				if (glowAnimate.spriteglow != null)
 				{
-					component.spriteglow.color = new Color(component.spriteglow.color.r, component.spriteglow.color.g, component.spriteglow.color.b, 0f);
+					glowAnimate.spriteglow.color = new Color(glowAnimate.spriteglow.color.r, glowAnimate.spriteglow.color.g, glowAnimate.spriteglow.color.b, 0f);
 				}
-				Object.Destroy(component);
+				Object.Destroy(glowAnimate);
 			}
-			tk2dBaseSprite.color = new Color(tk2dBaseSprite.color.r, tk2dBaseSprite.color.g, tk2dBaseSprite.color.b, alpha);
+			sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, alpha);
 		}
-		tk2dTextMesh[] array2 = texts;
-		foreach (tk2dTextMesh tk2dTextMesh in array2)
+		foreach (tk2dTextMesh text in texts)
 		{
-			MenuButtonGlowAnimate component2 = tk2dTextMesh.GetComponent<MenuButtonGlowAnimate>();
-			if (component2 != null)
+			MenuButtonGlowAnimate glowAnimate = text.GetComponent<MenuButtonGlowAnimate>();
+			if (glowAnimate != null)
 			{
-				if (component2.glow != null)
+				if (glowAnimate.glow != null)
 				{
-					component2.glow.color = new Color(component2.glow.color.r, component2.glow.color.g, component2.glow.color.b, 0f);
+					glowAnimate.glow.color = new Color(glowAnimate.glow.color.r, glowAnimate.glow.color.g, glowAnimate.glow.color.b, 0f);
 				}
-				if (component2.spriteglow != null)
+				if (glowAnimate.spriteglow != null)
 				{
-					component2.spriteglow.color = new Color(component2.spriteglow.color.r, component2.spriteglow.color.g, component2.spriteglow.color.b, 0f);
+					glowAnimate.spriteglow.color = new Color(glowAnimate.spriteglow.color.r, glowAnimate.spriteglow.color.g, glowAnimate.spriteglow.color.b, 0f);
 				}
-				Object.Destroy(component2);
+				Object.Destroy(glowAnimate);
 			}
-			tk2dTextMesh.color = new Color(tk2dTextMesh.color.r, tk2dTextMesh.color.g, tk2dTextMesh.color.b, alpha);
+			text.color = new Color(text.color.r, text.color.g, text.color.b, alpha);
 		}
 		if (!(externalGlow != null) || !(externalGlow.maxglow - 0.95f > alpha))
 		{
