@@ -24,8 +24,8 @@ public class SocketServerLink : MonoBehaviour
 
 	private void Awake()
 	{
-		SocketServerLink[] array = (SocketServerLink[])Object.FindObjectsOfType(typeof(SocketServerLink));
-		if (array.Length > 1)
+		SocketServerLink[] links = (SocketServerLink[])Object.FindObjectsOfType(typeof(SocketServerLink));
+		if (links.Length > 1)
 		{
 			Object.Destroy(base.gameObject);
 		}
