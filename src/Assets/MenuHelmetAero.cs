@@ -93,19 +93,19 @@ public class MenuHelmetAero : MonoBehaviour
 			this.buttons.SetButtonText(this.buttons.installed,string.Format(Localization.GetTranslationForWord(Localization.GetWord("LEFT_BATTLES")),this.activeHelmet.aero_leftuses));
         }
 	
-		bool flag = true;
+		bool activeHelmetMissing = true;
 		foreach(GameObject go in this.menuHelmetLoaded.helmetcontroller.HelmetStorage)
 		{
 			if(go == null) continue;
 			if(this.menuHelmetLoaded.helmetcontroller.currentHelmet == null) break;
 			if(this.menuHelmetLoaded.helmetcontroller.currentHelmet.name.Contains(this.activeHelmet.name))
 			{
-				flag = false;
+				activeHelmetMissing = false;
 				break;
 			}
 		}
 		
-		if(flag) animStatus = AnimStatus.hiding;
+		if(activeHelmetMissing) animStatus = AnimStatus.hiding;
 		this.LockBottomButtons();
 	}
 	
