@@ -17,10 +17,9 @@ public class MenuWeaponLights : MonoBehaviour
 
 	public void SetLightsForWeapon(int type)
 	{
-		MenuWeaponLights.Preset[] array = this.presets;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < presets.Length; i++)
 		{
-			MenuWeaponLights.Preset preset = array[i];
+			MenuWeaponLights.Preset preset = presets[i];
 			if (preset.weaponType == type)
 			{
 				this.baseLight.intensity = preset.baseIntensity;
