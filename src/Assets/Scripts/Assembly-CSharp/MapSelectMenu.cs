@@ -162,8 +162,8 @@ public class MapSelectMenu : UnityEngine.MonoBehaviour
     {
         if (obj.name == "Fill")
         {
-            tk2dSlicedSprite component = obj.GetComponent<tk2dSlicedSprite>();
-            component.dimensions = new UnityEngine.Vector2(blockSize.x, component.dimensions.y);
+            tk2dSlicedSprite fillSprite = obj.GetComponent<tk2dSlicedSprite>();
+            fillSprite.dimensions = new UnityEngine.Vector2(blockSize.x, fillSprite.dimensions.y);
         }
     }
 
@@ -171,11 +171,11 @@ public class MapSelectMenu : UnityEngine.MonoBehaviour
     {
         if (obj.name == "BorderX" || obj.name == "BgX")
         {
-            tk2dSlicedSprite component = obj.GetComponent<tk2dSlicedSprite>();
-            component.dimensions = new UnityEngine.Vector2(blockSize.x, component.dimensions.y);
-            if (component.collider)
+            tk2dSlicedSprite borderSprite = obj.GetComponent<tk2dSlicedSprite>();
+            borderSprite.dimensions = new UnityEngine.Vector2(blockSize.x, borderSprite.dimensions.y);
+            if (borderSprite.collider)
             {
-                UnityEngine.BoxCollider boxCollider = component.GetComponent(typeof(UnityEngine.BoxCollider)) as UnityEngine.BoxCollider;
+                UnityEngine.BoxCollider boxCollider = borderSprite.GetComponent(typeof(UnityEngine.BoxCollider)) as UnityEngine.BoxCollider;
                 boxCollider.size = new UnityEngine.Vector3(blockSize.x, boxCollider.size.y, boxCollider.size.z);
             }
         }
@@ -227,27 +227,27 @@ public class MapSelectMenu : UnityEngine.MonoBehaviour
     }
     private void TextUpdate()
     {
-        UnityEngine.GameObject gameObject1 = this.elements[1].transform.GetComponentInChildren<MapSelectMenuElement>().HeaderName;
-        gameObject1.transform.localPosition = new UnityEngine.Vector3(UnityEngine.Mathf.SmoothDamp(gameObject1.transform.localPosition.x, 0.0f, ref this.velo[1], this.switchSpeed * UnityEngine.Time.deltaTime), UnityEngine.Mathf.SmoothDamp(gameObject1.transform.localPosition.y, 600f, ref this.velo[2], this.switchSpeed * UnityEngine.Time.deltaTime), gameObject1.transform.localPosition.z);
-        tk2dTextMesh component1 = gameObject1.GetComponent<tk2dTextMesh>();
-        component1.wordWrapWidth = 3000;
-        component1.formatting = false;
-        component1.scale = new UnityEngine.Vector3(UnityEngine.Mathf.SmoothDamp(component1.scale.x, 1.45f, ref this.velo[3], this.switchSpeed * UnityEngine.Time.deltaTime), UnityEngine.Mathf.SmoothDamp(component1.scale.y, 1.45f, ref this.velo[4], this.switchSpeed * UnityEngine.Time.deltaTime), component1.scale.z);
-        component1.color = new UnityEngine.Color(component1.color.r, component1.color.g, component1.color.b, UnityEngine.Mathf.SmoothDamp(component1.color.a, 1f, ref this.velo[13], this.switchSpeed * UnityEngine.Time.deltaTime));
-        UnityEngine.GameObject gameObject2 = this.elements[0].transform.GetComponentInChildren<MapSelectMenuElement>().HeaderName;
-        gameObject2.transform.localPosition = new UnityEngine.Vector3(UnityEngine.Mathf.SmoothDamp(gameObject2.transform.localPosition.x, this.headerDisablePos.x, ref this.velo[5], this.switchSpeed * UnityEngine.Time.deltaTime), UnityEngine.Mathf.SmoothDamp(gameObject2.transform.localPosition.y, 440f, ref this.velo[6], this.switchSpeed * UnityEngine.Time.deltaTime), gameObject2.transform.localPosition.z);
-        tk2dTextMesh component2 = gameObject2.GetComponent<tk2dTextMesh>();
-        component2.wordWrapWidth = 214;
-        component2.formatting = true;
-        component2.scale = new UnityEngine.Vector3(UnityEngine.Mathf.SmoothDamp(component2.scale.x, 1f, ref this.velo[7], this.switchSpeed * UnityEngine.Time.deltaTime), UnityEngine.Mathf.SmoothDamp(component2.scale.y, 1f, ref this.velo[8], this.switchSpeed * UnityEngine.Time.deltaTime), component2.scale.z);
-        component2.color = new UnityEngine.Color(component2.color.r, component2.color.g, component2.color.b, UnityEngine.Mathf.SmoothDamp(component2.color.a, 0.5f, ref this.velo[14], this.switchSpeed * UnityEngine.Time.deltaTime));
-        UnityEngine.GameObject gameObject3 = this.elements[2].transform.GetComponentInChildren<MapSelectMenuElement>().HeaderName;
-        gameObject3.transform.localPosition = new UnityEngine.Vector3(UnityEngine.Mathf.SmoothDamp(gameObject3.transform.localPosition.x, this.headerDisablePos.x * -1f, ref this.velo[9], this.switchSpeed * UnityEngine.Time.deltaTime), UnityEngine.Mathf.SmoothDamp(gameObject3.transform.localPosition.y, 440f, ref this.velo[10], this.switchSpeed * UnityEngine.Time.deltaTime), gameObject3.transform.localPosition.z);
-        tk2dTextMesh component3 = gameObject3.GetComponent<tk2dTextMesh>();
-        component3.wordWrapWidth = 214;
-        component3.formatting = true;
-        component3.scale = new UnityEngine.Vector3(UnityEngine.Mathf.SmoothDamp(component3.scale.x, 1f, ref this.velo[11], this.switchSpeed * UnityEngine.Time.deltaTime), UnityEngine.Mathf.SmoothDamp(component3.scale.y, 1f, ref this.velo[12], this.switchSpeed * UnityEngine.Time.deltaTime), component3.scale.z);
-        component3.color = new UnityEngine.Color(component3.color.r, component3.color.g, component3.color.b, UnityEngine.Mathf.SmoothDamp(component3.color.a, 0.5f, ref this.velo[15], this.switchSpeed * UnityEngine.Time.deltaTime));
+        UnityEngine.GameObject centerHeaderObject = this.elements[1].transform.GetComponentInChildren<MapSelectMenuElement>().HeaderName;
+        centerHeaderObject.transform.localPosition = new UnityEngine.Vector3(UnityEngine.Mathf.SmoothDamp(centerHeaderObject.transform.localPosition.x, 0.0f, ref this.velo[1], this.switchSpeed * UnityEngine.Time.deltaTime), UnityEngine.Mathf.SmoothDamp(centerHeaderObject.transform.localPosition.y, 600f, ref this.velo[2], this.switchSpeed * UnityEngine.Time.deltaTime), centerHeaderObject.transform.localPosition.z);
+        tk2dTextMesh centerHeader = centerHeaderObject.GetComponent<tk2dTextMesh>();
+        centerHeader.wordWrapWidth = 3000;
+        centerHeader.formatting = false;
+        centerHeader.scale = new UnityEngine.Vector3(UnityEngine.Mathf.SmoothDamp(centerHeader.scale.x, 1.45f, ref this.velo[3], this.switchSpeed * UnityEngine.Time.deltaTime), UnityEngine.Mathf.SmoothDamp(centerHeader.scale.y, 1.45f, ref this.velo[4], this.switchSpeed * UnityEngine.Time.deltaTime), centerHeader.scale.z);
+        centerHeader.color = new UnityEngine.Color(centerHeader.color.r, centerHeader.color.g, centerHeader.color.b, UnityEngine.Mathf.SmoothDamp(centerHeader.color.a, 1f, ref this.velo[13], this.switchSpeed * UnityEngine.Time.deltaTime));
+        UnityEngine.GameObject leftHeaderObject = this.elements[0].transform.GetComponentInChildren<MapSelectMenuElement>().HeaderName;
+        leftHeaderObject.transform.localPosition = new UnityEngine.Vector3(UnityEngine.Mathf.SmoothDamp(leftHeaderObject.transform.localPosition.x, this.headerDisablePos.x, ref this.velo[5], this.switchSpeed * UnityEngine.Time.deltaTime), UnityEngine.Mathf.SmoothDamp(leftHeaderObject.transform.localPosition.y, 440f, ref this.velo[6], this.switchSpeed * UnityEngine.Time.deltaTime), leftHeaderObject.transform.localPosition.z);
+        tk2dTextMesh leftHeader = leftHeaderObject.GetComponent<tk2dTextMesh>();
+        leftHeader.wordWrapWidth = 214;
+        leftHeader.formatting = true;
+        leftHeader.scale = new UnityEngine.Vector3(UnityEngine.Mathf.SmoothDamp(leftHeader.scale.x, 1f, ref this.velo[7], this.switchSpeed * UnityEngine.Time.deltaTime), UnityEngine.Mathf.SmoothDamp(leftHeader.scale.y, 1f, ref this.velo[8], this.switchSpeed * UnityEngine.Time.deltaTime), leftHeader.scale.z);
+        leftHeader.color = new UnityEngine.Color(leftHeader.color.r, leftHeader.color.g, leftHeader.color.b, UnityEngine.Mathf.SmoothDamp(leftHeader.color.a, 0.5f, ref this.velo[14], this.switchSpeed * UnityEngine.Time.deltaTime));
+        UnityEngine.GameObject rightHeaderObject = this.elements[2].transform.GetComponentInChildren<MapSelectMenuElement>().HeaderName;
+        rightHeaderObject.transform.localPosition = new UnityEngine.Vector3(UnityEngine.Mathf.SmoothDamp(rightHeaderObject.transform.localPosition.x, this.headerDisablePos.x * -1f, ref this.velo[9], this.switchSpeed * UnityEngine.Time.deltaTime), UnityEngine.Mathf.SmoothDamp(rightHeaderObject.transform.localPosition.y, 440f, ref this.velo[10], this.switchSpeed * UnityEngine.Time.deltaTime), rightHeaderObject.transform.localPosition.z);
+        tk2dTextMesh rightHeader = rightHeaderObject.GetComponent<tk2dTextMesh>();
+        rightHeader.wordWrapWidth = 214;
+        rightHeader.formatting = true;
+        rightHeader.scale = new UnityEngine.Vector3(UnityEngine.Mathf.SmoothDamp(rightHeader.scale.x, 1f, ref this.velo[11], this.switchSpeed * UnityEngine.Time.deltaTime), UnityEngine.Mathf.SmoothDamp(rightHeader.scale.y, 1f, ref this.velo[12], this.switchSpeed * UnityEngine.Time.deltaTime), rightHeader.scale.z);
+        rightHeader.color = new UnityEngine.Color(rightHeader.color.r, rightHeader.color.g, rightHeader.color.b, UnityEngine.Mathf.SmoothDamp(rightHeader.color.a, 0.5f, ref this.velo[15], this.switchSpeed * UnityEngine.Time.deltaTime));
     }
 
     private void MoveElements()
