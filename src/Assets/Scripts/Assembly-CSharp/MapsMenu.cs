@@ -45,15 +45,15 @@ public class MapsMenu : UnityEngine.MonoBehaviour
       this.noTeamDeathmatch.SetActive(!this.dailyQuestsActive && !this.warBidActive && !this.checkInActive && SAUser.squad_id == 0);
       if (this.warBidActive)
       {
-        MenuMapsScroll component = this.transform.parent.GetComponent<MenuMapsScroll>();
-        component.SetWarBid();
+        MenuMapsScroll mapsScroll = this.transform.parent.GetComponent<MenuMapsScroll>();
+        mapsScroll.SetWarBid();
       }
       else
       {
         if (!this.dailyQuestsActive)
           return;
-        MenuMapsScroll component = this.transform.parent.GetComponent<MenuMapsScroll>();
-        component.SetDailyQuests();
+        MenuMapsScroll mapsScroll = this.transform.parent.GetComponent<MenuMapsScroll>();
+        mapsScroll.SetDailyQuests();
       }
     }
 }
