@@ -81,22 +81,22 @@ public class MenuDollars : MonoBehaviour
         double deltaTime = Time.deltaTime;
         double maxSpeed = double.PositiveInfinity;
         smoothTime = Math.Max(0.0001f, smoothTime);
-        double num1 = 2.0 / smoothTime;
-        double num2 = num1 * deltaTime;
-        double num3 = 1.0 / (1.0 + num2 + 0.47999998927116394 * num2 * num2 + 0.23499999940395355 * num2 * num2 * num2);
-        double num4 = current - target;
-        double target1 = target;
+        double omega = 2.0 / smoothTime;
+        double x = omega * deltaTime;
+        double exp = 1.0 / (1.0 + x + 0.47999998927116394 * x * x + 0.23499999940395355 * x * x * x);
+        double change = current - target;
+        double originalTarget = target;
         double max = maxSpeed * smoothTime;
-        double num5 = Clamp(num4, -max, max);
-        target = current - num5;
-        double num6 = (currentVelocity + num1 * num5) * deltaTime;
-        currentVelocity = (currentVelocity - num1 * num6) * num3;
-        double num7 = target + (num5 + num6) * num3;
-        if (target1 - current > 0.0 == num7 > target1) {
-            num7 = target1;
-            currentVelocity = (num7 - target1) / deltaTime;
+        double clampedChange = Clamp(change, -max, max);
+        target = current - clampedChange;
+        double temp = (currentVelocity + omega * clampedChange) * deltaTime;
+        currentVelocity = (currentVelocity - omega * temp) * exp;
+        double output = target + (clampedChange + temp) * exp;
+        if (originalTarget - current > 0.0 == output > originalTarget) {
+            output = originalTarget;
+            currentVelocity = (output - originalTarget) / deltaTime;
         }
-        return num7;
+        return output;
     }
 
     public static double Clamp(double value, double min, double max) {
