@@ -39,10 +39,10 @@ public class MenuUpgradeButtons : MonoBehaviour
         dialog.transform.parent = cameraComponent.centerPosition;
         dialog.transform.localPosition = Vector3.zero;
 
-        MessageGirl01Dialog component = dialog.GetComponent<MessageGirl01Dialog>();
-        component.SetHeader(header);
-        component.SetMessage(message);
-        return component;
+        MessageGirl01Dialog messageDialog = dialog.GetComponent<MessageGirl01Dialog>();
+        messageDialog.SetHeader(header);
+        messageDialog.SetMessage(message);
+        return messageDialog;
     }
 
     void Start()
