@@ -110,22 +110,22 @@ public class GameSpecialDevice : MonoBehaviour
 		{
 			if (go.GetComponent<SkinnedMeshRenderer>() != null)
 			{
-				SkinnedMeshRenderer component = go.GetComponent<SkinnedMeshRenderer>();
+				SkinnedMeshRenderer skinnedMeshRenderer = go.GetComponent<SkinnedMeshRenderer>();
 				if (go.tag == "EnemyMeshBody")
 				{
-					specialMaterials.defBodyMaterial = component.material;
+					specialMaterials.defBodyMaterial = skinnedMeshRenderer.material;
 				}
 				if (go.gameObject.tag == "EnemyMeshHead")
 				{
-					specialMaterials.defHeadMaterial = component.material;
+					specialMaterials.defHeadMaterial = skinnedMeshRenderer.material;
 				}
 			}
 			if (go.GetComponent<MeshRenderer>() != null)
 			{
-				MeshRenderer component2 = go.GetComponent<MeshRenderer>();
+				MeshRenderer meshRenderer = go.GetComponent<MeshRenderer>();
 				if (go.gameObject.tag == "EnemyMeshWeapon")
 				{
-					specialMaterials.defWeaponMaterial = component2.material;
+					specialMaterials.defWeaponMaterial = meshRenderer.material;
 				}
 			}
 		}, true);
@@ -295,36 +295,34 @@ public class GameSpecialDevice : MonoBehaviour
 					}
 					float chance = UnityEngine.Random.Range(0, 100);
 					SkinnedMeshRenderer[] meshParts = enemy.GetComponentsInChildren<SkinnedMeshRenderer>();
-					SkinnedMeshRenderer[] array = meshParts;
-					foreach (SkinnedMeshRenderer mesh in array)
+					foreach (SkinnedMeshRenderer mesh in meshParts)
 					{
-						if (mesh.tag == "EnemyMeshHead" && (float)chance > enemy.hideChance)
+						if (mesh.tag == "EnemyMeshHead" && chance > enemy.hideChance)
 						{
 							mesh.material = specialMaterials.detectedHeadMaterial;
 						}
-						if (mesh.tag == "EnemyMeshBody" && (float)chance > enemy.hideChance)
+						if (mesh.tag == "EnemyMeshBody" && chance > enemy.hideChance)
 						{
 							mesh.material = specialMaterials.detectedBodyMaterial;
 						}
-						if (!((float)chance <= enemy.hideChance) || mesh.sharedMaterial == specialMaterials.detectedHeadMaterial || mesh.sharedMaterial == specialMaterials.detectedBodyMaterial)
+						if (!(chance <= enemy.hideChance) || mesh.sharedMaterial == specialMaterials.detectedHeadMaterial || mesh.sharedMaterial == specialMaterials.detectedBodyMaterial)
 						{
 							continue;
 						}
 						mesh.material = specialMaterials.hidedMaterial;
 					}
 					MeshRenderer[] meshWeaponParts = enemy.GetComponentsInChildren<MeshRenderer>();
-					MeshRenderer[] array2 = meshWeaponParts;
-					foreach (MeshRenderer mesh in array2)
+					foreach (MeshRenderer mesh in meshWeaponParts)
 					{
 						if (mesh.tag != "EnemyMeshWeapon")
 						{
 							continue;
 						}
-						if ((float)chance > enemy.hideChance)
+						if (chance > enemy.hideChance)
 						{
 							mesh.material = specialMaterials.detectedHeadMaterial;
 						}
-						if ((float)chance <= enemy.hideChance && mesh.sharedMaterial != specialMaterials.detectedHeadMaterial)
+						if (chance <= enemy.hideChance && mesh.sharedMaterial != specialMaterials.detectedHeadMaterial)
 						{
 							mesh.material = specialMaterials.hidedMaterial;
 						}
@@ -375,8 +373,7 @@ public class GameSpecialDevice : MonoBehaviour
 					continue;
 				}
 				SkinnedMeshRenderer[] meshParts = enemy2.GetComponentsInChildren<SkinnedMeshRenderer>();
-				SkinnedMeshRenderer[] array3 = meshParts;
-				foreach (SkinnedMeshRenderer mesh in array3)
+				foreach (SkinnedMeshRenderer mesh in meshParts)
 				{
 					if (mesh.tag == "EnemyMeshHead")
 					{
@@ -388,8 +385,7 @@ public class GameSpecialDevice : MonoBehaviour
 					}
 				}
 				MeshRenderer[] meshWeaponParts = enemy2.GetComponentsInChildren<MeshRenderer>();
-				MeshRenderer[] array4 = meshWeaponParts;
-				foreach (MeshRenderer mesh in array4)
+				foreach (MeshRenderer mesh in meshWeaponParts)
 				{
 					if (mesh.tag == "EnemyMeshWeapon")
 					{
