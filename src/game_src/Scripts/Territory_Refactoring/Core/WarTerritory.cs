@@ -117,22 +117,22 @@ public class WarTerritory
 
 		for(int i = 0; i < sfsa.Count; i++)
 		{
-			ISFSObject array = sfsa.GetSFSObject(i);
-			int nodeId = array.GetInt("id");
+			ISFSObject nodeData = sfsa.GetSFSObject(i);
+			int nodeId = nodeData.GetInt("id");
 
 			if(!nodes.ContainsKey(nodeId))
 				continue;
 
 			WarNode n = nodes[nodeId];
 
-			n.battle_start = array.GetLong("battle_start");
-			n.cooldown_start = array.GetLong("cooldown_start");
-			n.battle_timer = array.GetInt("battle_timer");
-			n.cooldown_timer = array.GetInt("cooldown_timer");
-			n.owner = array.GetInt("current_owner");
-			n.attackers_count = array.GetInt("attackers");
-			n.defenders_count = array.GetInt("defenders");
-			n.score = array.GetInt("score");
+			n.battle_start = nodeData.GetLong("battle_start");
+			n.cooldown_start = nodeData.GetLong("cooldown_start");
+			n.battle_timer = nodeData.GetInt("battle_timer");
+			n.cooldown_timer = nodeData.GetInt("cooldown_timer");
+			n.owner = nodeData.GetInt("current_owner");
+			n.attackers_count = nodeData.GetInt("attackers");
+			n.defenders_count = nodeData.GetInt("defenders");
+			n.score = nodeData.GetInt("score");
 		}
 	}
 	
