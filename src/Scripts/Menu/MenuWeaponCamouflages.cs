@@ -311,175 +311,175 @@ public class MenuWeaponCamouflages : MenuCamouflages
 
 	private void SetupInfoBlock(Tunings.Tuning camo)
 	{
-		float num = 35f;
-		float num2 = 40.54193f;
-		float num3 = 0f;
+		float spacing = 35f;
+		float iconGap = 40.54193f;
+		float width = 0f;
 		if (camo.dollars != 0)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
-			gameObject.transform.parent = this.infoBlock.transform;
-			gameObject.transform.localPosition = new Vector3(num3, 0f, 0f);
-			MenuPaintStat component = gameObject.GetComponent<MenuPaintStat>();
-			component.icon.SetSprite("MenuCash");
-			string text = (camo.dollars <= 0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
-			component.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("DOLLARS")) + " " + text + camo.dollars.ToString() + ((!camo.dollarsPercent) ? string.Empty : "%");
-			component.textMesh.maxChars = component.textMesh.text.Length;
-			component.textMesh.Commit();
-			num3 += component.icon.GetBounds().size.x + num2 + component.textMesh.GetEstimatedMeshBoundsForString(component.textMesh.text).size.x + num;
+			GameObject statObject = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
+			statObject.transform.parent = this.infoBlock.transform;
+			statObject.transform.localPosition = new Vector3(width, 0f, 0f);
+			MenuPaintStat stat = statObject.GetComponent<MenuPaintStat>();
+			stat.icon.SetSprite("MenuCash");
+			string valuePrefix = (camo.dollars <= 0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
+			stat.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("DOLLARS")) + " " + valuePrefix + camo.dollars.ToString() + ((!camo.dollarsPercent) ? string.Empty : "%");
+			stat.textMesh.maxChars = stat.textMesh.text.Length;
+			stat.textMesh.Commit();
+			width += stat.icon.GetBounds().size.x + iconGap + stat.textMesh.GetEstimatedMeshBoundsForString(stat.textMesh.text).size.x + spacing;
 		}
 		if (camo.crystals != 0)
 		{
-			GameObject gameObject2 = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
-			gameObject2.transform.parent = this.infoBlock.transform;
-			gameObject2.transform.localPosition = new Vector3(num3, 0f, 0f);
-			MenuPaintStat component2 = gameObject2.GetComponent<MenuPaintStat>();
-			component2.icon.SetSprite("MenuDiamond");
-			string text2 = (camo.crystals <= 0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
-			component2.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("CRYSTALS")) + " " + text2 + camo.crystals.ToString() + ((!camo.crystalsPercent) ? string.Empty : "%");
-			component2.textMesh.maxChars = component2.textMesh.text.Length;
-			component2.textMesh.Commit();
-			num3 += component2.icon.GetBounds().size.x + num2 + component2.textMesh.GetEstimatedMeshBoundsForString(component2.textMesh.text).size.x + num;
+			GameObject statObject = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
+			statObject.transform.parent = this.infoBlock.transform;
+			statObject.transform.localPosition = new Vector3(width, 0f, 0f);
+			MenuPaintStat stat = statObject.GetComponent<MenuPaintStat>();
+			stat.icon.SetSprite("MenuDiamond");
+			string valuePrefix = (camo.crystals <= 0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
+			stat.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("CRYSTALS")) + " " + valuePrefix + camo.crystals.ToString() + ((!camo.crystalsPercent) ? string.Empty : "%");
+			stat.textMesh.maxChars = stat.textMesh.text.Length;
+			stat.textMesh.Commit();
+			width += stat.icon.GetBounds().size.x + iconGap + stat.textMesh.GetEstimatedMeshBoundsForString(stat.textMesh.text).size.x + spacing;
 		}
 		if (camo.rankpoints != 0)
 		{
-			GameObject gameObject3 = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
-			gameObject3.transform.parent = this.infoBlock.transform;
-			gameObject3.transform.localPosition = new Vector3(num3, 0f, 0f);
-			MenuPaintStat component3 = gameObject3.GetComponent<MenuPaintStat>();
-			component3.icon.SetSprite("rankpoints_icon2");
-			component3.icon.color = new Color(1f, 0.7019f, 0f, 1f);
-			string text3 = (camo.rankpoints <= 0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
-			component3.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("RANKPOINTS_LABEL")) + " " + text3 + camo.rankpoints.ToString() + ((!camo.rankpointsPercent) ? string.Empty : "%");
-			component3.textMesh.maxChars = component3.textMesh.text.Length;
-			component3.textMesh.Commit();
-			num3 += component3.icon.GetBounds().size.x + num2 + component3.textMesh.GetEstimatedMeshBoundsForString(component3.textMesh.text).size.x + num;
+			GameObject statObject = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
+			statObject.transform.parent = this.infoBlock.transform;
+			statObject.transform.localPosition = new Vector3(width, 0f, 0f);
+			MenuPaintStat stat = statObject.GetComponent<MenuPaintStat>();
+			stat.icon.SetSprite("rankpoints_icon2");
+			stat.icon.color = new Color(1f, 0.7019f, 0f, 1f);
+			string valuePrefix = (camo.rankpoints <= 0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
+			stat.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("RANKPOINTS_LABEL")) + " " + valuePrefix + camo.rankpoints.ToString() + ((!camo.rankpointsPercent) ? string.Empty : "%");
+			stat.textMesh.maxChars = stat.textMesh.text.Length;
+			stat.textMesh.Commit();
+			width += stat.icon.GetBounds().size.x + iconGap + stat.textMesh.GetEstimatedMeshBoundsForString(stat.textMesh.text).size.x + spacing;
 		}
 		if (camo.experience != 0)
 		{
-			GameObject gameObject4 = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
-			gameObject4.transform.parent = this.infoBlock.transform;
-			gameObject4.transform.localPosition = new Vector3(num3, 0f, 0f);
-			MenuPaintStat component4 = gameObject4.GetComponent<MenuPaintStat>();
-			component4.icon.SetSprite("xp_icon");
-			component4.icon.color = new Color(1f, 0.7019f, 0f, 1f);
-			string text4 = (camo.experience <= 0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
-			component4.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("XP_LABEL")) + " " + text4 + camo.experience.ToString() + ((!camo.experiencePercent) ? string.Empty : "%");
-			component4.textMesh.maxChars = component4.textMesh.text.Length;
-			component4.textMesh.Commit();
-			num3 += component4.icon.GetBounds().size.x + num2 + component4.textMesh.GetEstimatedMeshBoundsForString(component4.textMesh.text).size.x + num;
+			GameObject statObject = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
+			statObject.transform.parent = this.infoBlock.transform;
+			statObject.transform.localPosition = new Vector3(width, 0f, 0f);
+			MenuPaintStat stat = statObject.GetComponent<MenuPaintStat>();
+			stat.icon.SetSprite("xp_icon");
+			stat.icon.color = new Color(1f, 0.7019f, 0f, 1f);
+			string valuePrefix = (camo.experience <= 0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
+			stat.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("XP_LABEL")) + " " + valuePrefix + camo.experience.ToString() + ((!camo.experiencePercent) ? string.Empty : "%");
+			stat.textMesh.maxChars = stat.textMesh.text.Length;
+			stat.textMesh.Commit();
+			width += stat.icon.GetBounds().size.x + iconGap + stat.textMesh.GetEstimatedMeshBoundsForString(stat.textMesh.text).size.x + spacing;
 		}
 		if (camo.stamina != 0)
 		{
-			GameObject gameObject5 = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
-			gameObject5.transform.parent = this.infoBlock.transform;
-			gameObject5.transform.localPosition = new Vector3(num3, 0f, 0f);
-			MenuPaintStat component5 = gameObject5.GetComponent<MenuPaintStat>();
-			component5.icon.SetSprite("staminaicon");
-			component5.icon.color = new Color(1f, 0.7019f, 0f, 1f);
-			string text5 = (camo.stamina <= 0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
-			component5.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("MENU_STAMINA_LABEL")) + " " + text5 + camo.stamina.ToString();
-			component5.textMesh.maxChars = component5.textMesh.text.Length;
-			component5.textMesh.Commit();
-			num3 += component5.icon.GetBounds().size.x + num2 + component5.textMesh.GetEstimatedMeshBoundsForString(component5.textMesh.text).size.x + num;
+			GameObject statObject = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
+			statObject.transform.parent = this.infoBlock.transform;
+			statObject.transform.localPosition = new Vector3(width, 0f, 0f);
+			MenuPaintStat stat = statObject.GetComponent<MenuPaintStat>();
+			stat.icon.SetSprite("staminaicon");
+			stat.icon.color = new Color(1f, 0.7019f, 0f, 1f);
+			string valuePrefix = (camo.stamina <= 0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
+			stat.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("MENU_STAMINA_LABEL")) + " " + valuePrefix + camo.stamina.ToString();
+			stat.textMesh.maxChars = stat.textMesh.text.Length;
+			stat.textMesh.Commit();
+			width += stat.icon.GetBounds().size.x + iconGap + stat.textMesh.GetEstimatedMeshBoundsForString(stat.textMesh.text).size.x + spacing;
 		}
 		if (camo.headshotDamagePercent != 0)
 		{
-			GameObject gameObject6 = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
-			gameObject6.transform.parent = this.infoBlock.transform;
-			gameObject6.transform.localPosition = new Vector3(num3, 0f, 0f);
-			MenuPaintStat component6 = gameObject6.GetComponent<MenuPaintStat>();
-			component6.icon.gameObject.SetActive(false);
-			string text6 = (camo.headshotDamagePercent < 0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
-			component6.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("TUNING_1SHOTKILL"));
-			component6.textMesh.maxChars = component6.textMesh.text.Length;
-			component6.textMesh.Commit();
-			num3 += component6.icon.GetBounds().size.x + num2 + component6.textMesh.GetEstimatedMeshBoundsForString(component6.textMesh.text).size.x + num;
+			GameObject statObject = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
+			statObject.transform.parent = this.infoBlock.transform;
+			statObject.transform.localPosition = new Vector3(width, 0f, 0f);
+			MenuPaintStat stat = statObject.GetComponent<MenuPaintStat>();
+			stat.icon.gameObject.SetActive(false);
+			string valuePrefix = (camo.headshotDamagePercent < 0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
+			stat.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("TUNING_1SHOTKILL"));
+			stat.textMesh.maxChars = stat.textMesh.text.Length;
+			stat.textMesh.Commit();
+			width += stat.icon.GetBounds().size.x + iconGap + stat.textMesh.GetEstimatedMeshBoundsForString(stat.textMesh.text).size.x + spacing;
 		}
 		if (camo.maxParamPercent != 0)
 		{
-			GameObject gameObject7 = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
-			gameObject7.transform.parent = this.infoBlock.transform;
-			gameObject7.transform.localPosition = new Vector3(num3, 0f, 0f);
-			MenuPaintStat component7 = gameObject7.GetComponent<MenuPaintStat>();
-			component7.icon.gameObject.SetActive(false);
-			string text7 = (camo.maxParamPercent < 0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
-			component7.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("ALL_PARAMETERS_LABEL")) + " " + text7 + camo.maxParamPercent + "%";
-			component7.textMesh.maxChars = component7.textMesh.text.Length;
-			component7.textMesh.Commit();
-			num3 += component7.icon.GetBounds().size.x + num2 + component7.textMesh.GetEstimatedMeshBoundsForString(component7.textMesh.text).size.x + num;
+			GameObject statObject = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
+			statObject.transform.parent = this.infoBlock.transform;
+			statObject.transform.localPosition = new Vector3(width, 0f, 0f);
+			MenuPaintStat stat = statObject.GetComponent<MenuPaintStat>();
+			stat.icon.gameObject.SetActive(false);
+			string valuePrefix = (camo.maxParamPercent < 0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
+			stat.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("ALL_PARAMETERS_LABEL")) + " " + valuePrefix + camo.maxParamPercent + "%";
+			stat.textMesh.maxChars = stat.textMesh.text.Length;
+			stat.textMesh.Commit();
+			width += stat.icon.GetBounds().size.x + iconGap + stat.textMesh.GetEstimatedMeshBoundsForString(stat.textMesh.text).size.x + spacing;
 		}
 		if (camo.damage != 0.0)
 		{
-			GameObject gameObject8 = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
-			gameObject8.transform.parent = this.infoBlock.transform;
-			gameObject8.transform.localPosition = new Vector3(num3, 0f, 0f);
-			MenuPaintStat component8 = gameObject8.GetComponent<MenuPaintStat>();
-			component8.icon.SetSprite("IconSpread");
-			string text8 = (camo.damage <= 0.0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
-			component8.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("WEAPON_DAMAGE")) + " " + text8 + camo.damage.ToString() + ((!camo.damagePercent) ? string.Empty : "%");
-			component8.textMesh.maxChars = component8.textMesh.text.Length;
-			component8.textMesh.Commit();
-			num3 += component8.icon.GetBounds().size.x + num2 + component8.textMesh.GetEstimatedMeshBoundsForString(component8.textMesh.text).size.x + num;
+			GameObject statObject = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
+			statObject.transform.parent = this.infoBlock.transform;
+			statObject.transform.localPosition = new Vector3(width, 0f, 0f);
+			MenuPaintStat stat = statObject.GetComponent<MenuPaintStat>();
+			stat.icon.SetSprite("IconSpread");
+			string valuePrefix = (camo.damage <= 0.0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
+			stat.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("WEAPON_DAMAGE")) + " " + valuePrefix + camo.damage.ToString() + ((!camo.damagePercent) ? string.Empty : "%");
+			stat.textMesh.maxChars = stat.textMesh.text.Length;
+			stat.textMesh.Commit();
+			width += stat.icon.GetBounds().size.x + iconGap + stat.textMesh.GetEstimatedMeshBoundsForString(stat.textMesh.text).size.x + spacing;
 		}
 		if (camo.speed != 0.0)
 		{
-			GameObject gameObject9 = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
-			gameObject9.transform.parent = this.infoBlock.transform;
-			gameObject9.transform.localPosition = new Vector3(num3, 0f, 0f);
-			MenuPaintStat component9 = gameObject9.GetComponent<MenuPaintStat>();
-			component9.icon.SetSprite("IconSpeed");
-			string text9 = (camo.speed <= 0.0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
-			component9.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("WEAPON_SPEED")) + " " + text9 + camo.speed.ToString() + ((!camo.speedPercent) ? string.Empty : "%");
-			component9.textMesh.maxChars = component9.textMesh.text.Length;
-			component9.textMesh.Commit();
-			num3 += component9.icon.GetBounds().size.x + num2 + component9.textMesh.GetEstimatedMeshBoundsForString(component9.textMesh.text).size.x + num;
+			GameObject statObject = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
+			statObject.transform.parent = this.infoBlock.transform;
+			statObject.transform.localPosition = new Vector3(width, 0f, 0f);
+			MenuPaintStat stat = statObject.GetComponent<MenuPaintStat>();
+			stat.icon.SetSprite("IconSpeed");
+			string valuePrefix = (camo.speed <= 0.0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
+			stat.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("WEAPON_SPEED")) + " " + valuePrefix + camo.speed.ToString() + ((!camo.speedPercent) ? string.Empty : "%");
+			stat.textMesh.maxChars = stat.textMesh.text.Length;
+			stat.textMesh.Commit();
+			width += stat.icon.GetBounds().size.x + iconGap + stat.textMesh.GetEstimatedMeshBoundsForString(stat.textMesh.text).size.x + spacing;
 		}
 		if (camo.zoom != 0.0)
 		{
-			GameObject gameObject10 = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
-			gameObject10.transform.parent = this.infoBlock.transform;
-			gameObject10.transform.localPosition = new Vector3(num3, 0f, 0f);
-			MenuPaintStat component10 = gameObject10.GetComponent<MenuPaintStat>();
-			component10.icon.SetSprite("IconZoom");
-			string text10 = (camo.zoom <= 0.0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
-			component10.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("WEAPON_ZOOM")) + " " + text10 + camo.zoom.ToString() + ((!camo.zoomPercent) ? string.Empty : "%");
-			component10.textMesh.maxChars = component10.textMesh.text.Length;
-			component10.textMesh.Commit();
-			num3 += component10.icon.GetBounds().size.x + num2 + component10.textMesh.GetEstimatedMeshBoundsForString(component10.textMesh.text).size.x + num;
+			GameObject statObject = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
+			statObject.transform.parent = this.infoBlock.transform;
+			statObject.transform.localPosition = new Vector3(width, 0f, 0f);
+			MenuPaintStat stat = statObject.GetComponent<MenuPaintStat>();
+			stat.icon.SetSprite("IconZoom");
+			string valuePrefix = (camo.zoom <= 0.0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
+			stat.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("WEAPON_ZOOM")) + " " + valuePrefix + camo.zoom.ToString() + ((!camo.zoomPercent) ? string.Empty : "%");
+			stat.textMesh.maxChars = stat.textMesh.text.Length;
+			stat.textMesh.Commit();
+			width += stat.icon.GetBounds().size.x + iconGap + stat.textMesh.GetEstimatedMeshBoundsForString(stat.textMesh.text).size.x + spacing;
 		}
 		if (camo.stability != 0.0)
 		{
-			GameObject gameObject11 = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
-			gameObject11.transform.parent = this.infoBlock.transform;
-			gameObject11.transform.localPosition = new Vector3(num3, 0f, 0f);
-			MenuPaintStat component11 = gameObject11.GetComponent<MenuPaintStat>();
-			component11.icon.SetSprite("IconStability");
-			string text11 = (camo.stability <= 0.0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
-			component11.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("WEAPON_STABILITY")) + " " + text11 + camo.stability.ToString() + ((!camo.stabilityPercent) ? string.Empty : "%");
-			component11.textMesh.maxChars = component11.textMesh.text.Length;
-			component11.textMesh.Commit();
-			num3 += component11.icon.GetBounds().size.x + num2 + component11.textMesh.GetEstimatedMeshBoundsForString(component11.textMesh.text).size.x + num;
+			GameObject statObject = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
+			statObject.transform.parent = this.infoBlock.transform;
+			statObject.transform.localPosition = new Vector3(width, 0f, 0f);
+			MenuPaintStat stat = statObject.GetComponent<MenuPaintStat>();
+			stat.icon.SetSprite("IconStability");
+			string valuePrefix = (camo.stability <= 0.0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
+			stat.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("WEAPON_STABILITY")) + " " + valuePrefix + camo.stability.ToString() + ((!camo.stabilityPercent) ? string.Empty : "%");
+			stat.textMesh.maxChars = stat.textMesh.text.Length;
+			stat.textMesh.Commit();
+			width += stat.icon.GetBounds().size.x + iconGap + stat.textMesh.GetEstimatedMeshBoundsForString(stat.textMesh.text).size.x + spacing;
 		}
 		if (camo.amount != 0.0)
 		{
-			GameObject gameObject12 = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
-			gameObject12.transform.parent = this.infoBlock.transform;
-			gameObject12.transform.localPosition = new Vector3(num3, 0f, 0f);
-			MenuPaintStat component12 = gameObject12.GetComponent<MenuPaintStat>();
-			component12.icon.SetSprite("IconAmount");
-			string text12 = (camo.amount <= 0.0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
-			component12.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("WEAPON_AMOUNT")) + " " + text12 + camo.amount.ToString() + ((!camo.amountPercent) ? string.Empty : "%");
-			component12.textMesh.maxChars = component12.textMesh.text.Length;
-			component12.textMesh.Commit();
-			num3 += component12.icon.GetBounds().size.x + num2 + component12.textMesh.GetEstimatedMeshBoundsForString(component12.textMesh.text).size.x + num;
+			GameObject statObject = UnityEngine.Object.Instantiate(this.paintStatPrefab) as GameObject;
+			statObject.transform.parent = this.infoBlock.transform;
+			statObject.transform.localPosition = new Vector3(width, 0f, 0f);
+			MenuPaintStat stat = statObject.GetComponent<MenuPaintStat>();
+			stat.icon.SetSprite("IconAmount");
+			string valuePrefix = (camo.amount <= 0.0) ? "^Cbc0b0bFF" : "^C82bc0bFF+";
+			stat.textMesh.text = Localization.GetTranslationForWord(Localization.GetWord("WEAPON_AMOUNT")) + " " + valuePrefix + camo.amount.ToString() + ((!camo.amountPercent) ? string.Empty : "%");
+			stat.textMesh.maxChars = stat.textMesh.text.Length;
+			stat.textMesh.Commit();
+			width += stat.icon.GetBounds().size.x + iconGap + stat.textMesh.GetEstimatedMeshBoundsForString(stat.textMesh.text).size.x + spacing;
 		}
-		Transform transform = this.infoBlock;
+		Transform infoBlockTransform = this.infoBlock;
 		Vector3 localPosition = this.infoBlock.localPosition;
-		float x = num3 / 2f * -1f + 33f;
+		float x = width / 2f * -1f + 33f;
 		Vector3 localPosition2 = this.infoBlock.localPosition;
 		float y = localPosition2.y;
 		Vector3 localPosition3 = this.infoBlock.localPosition;
-		transform.localPosition = new Vector3(x, y, localPosition3.z);
+		infoBlockTransform.localPosition = new Vector3(x, y, localPosition3.z);
 	}
 
 	private void Update()
