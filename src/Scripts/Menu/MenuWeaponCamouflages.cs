@@ -100,20 +100,20 @@ public class MenuWeaponCamouflages : MenuCamouflages
 		foreach (Transform current in this.bottomNavigator.elements)
 		{
 			int camotype = current.GetComponent<MenuWeaponCamoBtn>().camotype;
-			foreach (Transform transform in current)
+			foreach (Transform child in current)
 			{
-				if (transform.name == "Icon")
+				if (child.name == "Icon")
 				{
 					Tunings.Tuning tuning = Tunings.GetTuning(Tunings.TuningGroups.WeaponCamo, this.activeWeapon.type, camotype);
 					if (tuning != null)
 					{
 						if (!tuning.IsRequirementsMet() && ServerData.GetTuningReward(Tunings.TuningGroups.WeaponCamo, tuning.tuningType) == 0)
 						{
-							transform.GetChild(0).gameObject.SetActive(true);
+							child.GetChild(0).gameObject.SetActive(true);
 						}
 						else
 						{
-							transform.GetChild(0).gameObject.SetActive(false);
+							child.GetChild(0).gameObject.SetActive(false);
 						}
 					}
 					else
@@ -150,11 +150,11 @@ public class MenuWeaponCamouflages : MenuCamouflages
 		this.camoBlock.SetActive(false);
 		this.modelBlock.SetActive(true);
 		this.selectedcamobundle.tex2D = objects;
-		foreach (Transform transform in this.model)
+		foreach (Transform child in this.model)
 		{
-			if (transform.name == this.activeWeapon.name)
+			if (child.name == this.activeWeapon.name)
 			{
-				this.SetupCamo(transform.gameObject);
+				this.SetupCamo(child.gameObject);
 				break;
 			}
 		}
@@ -171,11 +171,11 @@ public class MenuWeaponCamouflages : MenuCamouflages
 				break;
 			}
 		}
-		foreach (Transform transform in weapon.transform)
+		foreach (Transform part in weapon.transform)
 		{
-			if (transform.renderer.material != null)
+			if (part.renderer.material != null)
 			{
-				transform.renderer.material.SetTexture("_MainTex", texture);
+				part.renderer.material.SetTexture("_MainTex", texture);
 			}
 		}
 	}
@@ -303,9 +303,9 @@ public class MenuWeaponCamouflages : MenuCamouflages
 
 	private void ClearInfoBlock()
 	{
-		foreach (Transform transform in this.infoBlock)
+		foreach (Transform child in this.infoBlock)
 		{
-			UnityEngine.Object.Destroy(transform.gameObject);
+			UnityEngine.Object.Destroy(child.gameObject);
 		}
 	}
 
@@ -487,14 +487,14 @@ public class MenuWeaponCamouflages : MenuCamouflages
 		GA.LogScreen("Weapon Camouflage");
 		if (this.animStatus == MenuWeaponCamouflages.AnimStatus.hiding)
 		{
-			Transform transform = this.model.transform;
+			Transform modelTransform = this.model.transform;
 			Vector3 localPosition = this.model.transform.localPosition;
 			localPosition.x = Mathf.SmoothDamp(localPosition.x, 150f, ref this.velo[0], this.switchSpeed * Time.deltaTime);
 			Transform transform2 = this.model.transform;
 			Vector3 localPosition2 = this.model.transform.localPosition;
 			float y = localPosition2.y;
 			Vector3 localPosition3 = this.model.transform.localPosition;
-			transform.localPosition = new Vector3(localPosition.x, y, localPosition3.z);
+			modelTransform.localPosition = new Vector3(localPosition.x, y, localPosition3.z);
 			Vector3 localPosition4 = this.model.transform.localPosition;
 			if (localPosition4.x >= 149f)
 			{
