@@ -10,7 +10,7 @@ using Xunit;
 using static Scene;
 using Sections = MenuShopBase.Sections;
 
-// The shop (issue 7): items bought and installed, boosters, cash packs through the billing, gifts to another player.
+// The shop: items bought and installed, boosters, cash packs through the billing, gifts to another player.
 public class ShopTests : IDisposable
 {
 	MenuNavigator nav;
