@@ -63,6 +63,19 @@ public class ArmoryPreviewTests : IDisposable
 		Input.touches = new[] { new Touch { fingerId = 0, position = new Vector2(x, 60), phase = phase } };
 	}
 
+	// A finger put on the item at one x, moved a pixel a frame to the other and lifted.
+	static void Swipe(tk2dUIItem item, int from, int to)
+	{
+		Press(item, new Vector2(from, 60));
+		for (int x = from; x != to + Math.Sign(to - from); x += Math.Sign(to - from))
+		{
+			Touch(x, TouchPhase.Moved);
+			EngineLoop.Step();
+		}
+		Touch(to, TouchPhase.Ended);
+		Release(item);
+	}
+
 	// ---- the bottom item list ----
 
 	// The armory's bottom list (BottomScroll with its selector): one button a weapon of the login data,
@@ -130,14 +143,7 @@ public class ArmoryPreviewTests : IDisposable
 
 		// a finger swipes it right: back to the first weapon
 		SniperArena.inputType = SniperArena.InputType.mobile;
-		Press(selector, new Vector2(640, 60));
-		for (int x = 640; x <= 644; x++)
-		{
-			Touch(x, TouchPhase.Moved);
-			EngineLoop.Step();
-		}
-		Touch(644, TouchPhase.Ended);
-		Release(selector);
+		Swipe(selector, 640, 644);
 		EngineLoop.Run(60);
 		Assert.Equal("ORSIS", UnderSelector(list));
 		Assert.Equal(new[] { "SR25", "ORSIS" }, selected);
@@ -739,14 +745,7 @@ public class ArmoryPreviewTests : IDisposable
 		tk2dUIItem selector = list.selector.GetComponent<tk2dUIItem>();
 		SniperArena.inputType = SniperArena.InputType.mobile;
 		// a finger swipes the list left: the next weapon comes under the selector
-		Press(selector, new Vector2(644, 60));
-		for (int x = 644; x >= 640; x--)
-		{
-			Touch(x, TouchPhase.Moved);
-			EngineLoop.Step();
-		}
-		Touch(640, TouchPhase.Ended);
-		Release(selector);
+		Swipe(selector, 644, 640);
 		EngineLoop.Run(60);
 		Assert.Equal("SR25", UnderSelector(list));
 
