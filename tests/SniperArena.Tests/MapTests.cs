@@ -227,10 +227,10 @@ public class MapTests
 		Assert.Equal("Matchmaking", Application.loadedLevelName);
 	}
 
-	// Twelve territories (squad 5's, prime time 12:00, bids from 20, a Map05 node); the player an officer of squad 9.
-	static void War12()
+	// Twelve territories (squad 5's, prime time 12:00, bids from 20, a node on `map`); the player an officer of squad 9.
+	static void War12(string map = "Map05")
 	{
-		string ts = string.Join(",", Enumerable.Range(1, 12).Select(i => $"{{'id':{i},'name':'T{i}','income':{10 * i},'prime_time':1200,'min_bid':20,'owner_squad_id':5,'owner_squad_name':'Owners','nodes':[{{'id':1,'map':'Map05','owner':1}}],'connections':[]}}"));
+		string ts = string.Join(",", Enumerable.Range(1, 12).Select(i => $"{{'id':{i},'name':'T{i}','income':{10 * i},'prime_time':1200,'min_bid':20,'owner_squad_id':5,'owner_squad_name':'Owners','nodes':[{{'id':1,'map':'{map}','owner':1}}],'connections':[]}}"));
 		War.Setup(Json("{'territories':[" + ts + "]}"));
 		SAUser.squad_id = 9;
 		SAUser.squad = new Squad(Json($"{{'id':9,'members':[{{'user_id':{SAUser.USER_DB_ID},'status':2,'online':true}}]}}"));
@@ -354,7 +354,7 @@ public class MapTests
 	public void TournamentShowsInfoAndNextStartRegistersTheSquad()
 	{
 		MenuStamina st = ToMenu();
-		War12();
+		War12("Map08");
 		ServerData.tournament_schedule = new List<int> { 900, 1130, 1500 };
 		GameServer.Reply("tournament_get_info", "tournament_info_ok", Info(0, 0));
 		GameServer.Reply("tournament_register", "tournament_info_ok", Info(1130, 0));
@@ -377,6 +377,11 @@ public class MapTests
 		node.GetComponent<tk2dUIItem>().SimulateClick();
 		var attack = Last("war_attack_node");
 		Assert.Equal((1, 1, 55), (attack.GetInt("territory_id"), attack.GetInt("node_id"), attack.GetInt("instance_id")));
+		// the node's map has no environment bundle: its level loads
+		GameServer.Push("war_attack_ok", new SFSObject());
+		Assert.True(InLevel("Matchmaking", 20));
+		Matchmaking();
+		Assert.True(InLevel("Game8", 500));
 	}
 
 	[Fact]

@@ -424,6 +424,9 @@ public class Matchmaking : MonoBehaviour
                 environmentLoading.Download();
                 break;
             case SniperArena.GameNames.Map04:
+            case SniperArena.GameNames.Map06:
+            case SniperArena.GameNames.Map07:
+            case SniperArena.GameNames.Map08:
                 DownloadLevelBundle();
                 break;
             case SniperArena.GameNames.Map05:
@@ -531,6 +534,18 @@ public class Matchmaking : MonoBehaviour
             case SniperArena.GameNames.Map05:
                 levelLoading.version = 55;
                 if (!Application.CanStreamedLevelBeLoaded("Game5"))
+                {
+                    levelLoading.DownloadLevel();
+                }
+                else
+                {
+                    levelLoading.onDownloadComplete();
+                }
+                break;
+            case SniperArena.GameNames.Map06:
+            case SniperArena.GameNames.Map07:
+            case SniperArena.GameNames.Map08:
+                if (!Application.CanStreamedLevelBeLoaded("Game" + mapName.Substring(4)))
                 {
                     levelLoading.DownloadLevel();
                 }
