@@ -81,6 +81,7 @@ namespace UnityEngine
 		public int renderQueue { get; set; }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public void SetFloat(string propertyName, float value) { props[propertyName] = value; }
+		public float GetFloat(string propertyName) { return props.TryGetValue(propertyName, out var f) ? (float)f : 0; }
 		public void SetTexture(string propertyName, Texture texture) { props[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { return props.TryGetValue(propertyName, out var t) ? t as Texture : null; }
 	}

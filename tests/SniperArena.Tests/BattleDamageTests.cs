@@ -20,6 +20,7 @@ public class BattleDamageTests
 	HitDirectionMarker marker;
 	GameStatisticBattle stats;
 	GameSpecialDevice device;
+	Material ground;
 	GameActionButtons buttons;
 	GameSpawnPoints spawns;
 	BlackScreen black;
@@ -227,6 +228,8 @@ public class BattleDamageTests
 		Booster("bullet");
 		Booster("location");
 
+		// the map's ground, under the tag Matchmaking resets its shader by
+		Root("Ground", "Ground").AddComponent<MeshRenderer>().material = ground = new Material();
 		spawns = Root("SpawnPoints").AddComponent<GameSpawnPoints>();
 		MapBonusSpawner bonuses = Root("Bonuses").AddComponent<MapBonusSpawner>();
 		Set(bonuses, "m_BonusPrefabs", new[] { MapBonus.MapBonusType.Battery, MapBonus.MapBonusType.Health }.Select(t =>
@@ -457,13 +460,13 @@ public class BattleDamageTests
 		Assert.False(device.gunLights.activeSelf);
 		Assert.Equal(Color.yellow, RenderSettings.ambientLight);
 		Assert.True(EngineLoop.RunUntil(() => device.state == GameSpecialDevice.States.on, 60));
-		Assert.Equal(BlackScreen.States.hided, black.state);
+		Assert.Equal((BlackScreen.States.hided, 0.15f), (black.state, ground.GetFloat("_Light")));
 		EngineLoop.Run(175);
 		Assert.Equal(1, Requests("ir_work_time")[0].Params.GetInt("time"));
 		Assert.Equal("5", device.counterMesh.text);
 		Assert.True(buttons.hideButton.GetComponent<SpecialButton>().mask.size.y > 30);
 		Assert.True(EngineLoop.RunUntil(() => device.state == GameSpecialDevice.States.off, 500));
-		Assert.Equal(0, float.Parse(device.counterMesh.text));
+		Assert.Equal((0f, 1f), (float.Parse(device.counterMesh.text), ground.GetFloat("_Light")));
 		Assert.False(device.noiseEffect.gameObject.activeSelf);
 		Assert.True(device.gunLights.activeSelf);
 	}

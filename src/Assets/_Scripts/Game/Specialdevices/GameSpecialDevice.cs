@@ -257,7 +257,7 @@ public class GameSpecialDevice : MonoBehaviour
 			RenderSettings.skybox = null;
 			try
 			{
-				GameObject.FindGameObjectWithTag("GroundTerrain").renderer.material.SetFloat("_Light", 0.15f);
+				GameObject.FindGameObjectWithTag("Ground").renderer.material.SetFloat("_Light", 0.15f);
 			}
 			catch
 			{
