@@ -360,8 +360,8 @@ public class ProfileEquipmentsMenu : MonoBehaviour
             }
         }
         menuHelmetLoaded.helmetcontroller.Reset();
-        menuHelmetLoaded.helmetcontroller.HelmetStorage[helmet.type - 1] = loadingbundle.gameobjects[0];
-        menuHelmetLoaded.helmetcontroller.SwitchHelmet(helmet.type - 1, helmet.camo_type, helmet.aero_type, helmet.camo_type);
+        menuHelmetLoaded.helmetcontroller.HelmetStorage[helmet.type] = loadingbundle.gameobjects[0];
+        menuHelmetLoaded.helmetcontroller.SwitchHelmet(helmet.type, helmet.camo_type, helmet.aero_type, helmet.camo_type);
         Destroy(loadingbundle.gameobjects[0]);
     }
 
